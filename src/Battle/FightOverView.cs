@@ -1,0 +1,53 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace BeastBreaker.Battle
+{
+    [RequireComponent(typeof(CanvasGroup))]
+    public class FightOverView : MonoBehaviour
+    {
+        [SerializeField] private TextAlertView diedAlertView;
+        [SerializeField] private TextAlertView rampageAlertView;
+        [SerializeField] private TextAlertView beastDefeated;
+        
+        private CanvasGroup canvasGroup;
+
+        /// <summary>
+        /// Starts invisible and does not block clicks until Show is called.
+        /// </summary>
+        private void Awake()
+        {
+            canvasGroup = GetComponent<CanvasGroup>();
+            canvasGroup.alpha = 0;
+            canvasGroup.blocksRaycasts = false;
+        }
+
+        /// <summary>
+        /// Completes when the chosen alert finishes showing; the panel is never hidden again here.
+        /// </summary>
+        public async Task Show(EndCondition endCondition)
+        {
+            gameObject.SetActive(true);
+            canvasGroup.alpha = 1f;
+            canvasGroup.blocksRaycasts = true;
+
+            switch (endCondition)
+            {
+                case EndCondition.PlayerDied:
+                    await diedAlertView.ShowAlert();
+                    break;
+                case EndCondition.Rampage:
+                // Retreat reuses the rampage alert.
+                case EndCondition.Retreat:
+                    await rampageAlertView.ShowAlert();
+                    break;
+                case EndCondition.BeastDefeated:
+                    await beastDefeated.ShowAlert();
+                    break;
+                default:
+                    Debug.LogError($"Unimplemented EndCondition {endCondition} in FightOverView");
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using BeastBreaker.Player;
+using UnityEngine;
+using Avatar = BeastBreaker.Player.Avatar;
+
+namespace BeastBreaker.Battle.StatusFields.Effects {
+    
+    public class ReduceAmmoEffect : StatusFieldEffect {
+        [SerializeField]
+        private int amount = 1;
+        
+        /// <summary>
+        /// Removes the set number of ammo from the avatar.
+        /// </summary>
+        public override async Task Apply(Avatar target) {
+            await target.ammo.Lose(amount);
+        }
+    }
+    
+}

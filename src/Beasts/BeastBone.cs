@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using BeastBreaker.Beasts.Parts;
+using BeastBreaker.Records;
+using UnityEngine;
+using Galnefen;
+
+namespace BeastBreaker.Beasts
+{
+    /// <summary>
+    /// A body segment whose death cascades to linked bones and whose regeneration restores its
+    /// scales and barriers.
+    /// </summary>
+    [SelectionBase]
+    public class BeastBone : MonoBehaviour
+    {
+        public bool isAlive => !didDie;
+        public bool didDie { get; private set; } = false;
+
+        [Tooltip("Bones that will die when this bone dies")]
+        public List<BeastBone> linkedBones;
+
+        public async Task Die(DeathRecord record) {
+            Beast beast = GetComponentInParent<Beast>();
+
+            // Recursive: a cycle of linked bones would recurse without end, as nothing marks a
+            // bone as already dead.
+            foreach (BeastBone bone in linkedBones) {
+                await bone.Die(record);
+
+                ExecuteOnChildComponents<BeastCore>(bone,
+                    core => {
+                        beast.destroyedCores.Remove(core);
+                    });
+            }
+        }
+
+        public void Regenerate() {
+            Beast beast = GetComponentInParent<Beast>();
+
+            ExecuteOnChildComponents<Entity>(this,
+                entity => {
+                    if (entity.TryGetComponent(out BeastScale beastScale)) {
+                        beast.allScales.Add(beastScale);
+                        beast.poppedScales.Add(beastScale);
+                    }
+                });
+
+            ExecuteOnChildComponents<BeastBarrier>(this,
+                barrier => {
+                    barrier.Show();
+                });
+
+            // Regenerating this bone puts the cores of linked bones back into the beast's
+            // destroyed set, undoing the removal made in Die.
+            foreach (BeastBone linkedBone in linkedBones) {
+                ExecuteOnChildComponents<BeastCore>(linkedBone,
+                    core => {
+                        beast.destroyedCores.Add(core);
+                    });
+            }
+        }
+
+        public void OnDrawGizmos() {
+            Gizmos.color = Color.red.Alpha(0.25f);
+            Gizmos.DrawWireSphere(transform.position, 25f);
+        }
+
+        private void ExecuteOnChildComponents<T>(MonoBehaviour target, Action<T> func) where T : Component {
+            foreach (T c in target.GetComponentsInChildren<T>()) {
+                func.Invoke(c);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using BeastBreaker.Beasts;
+using BeastBreaker.Data;
+using TMPro;
+using UnityEngine;
+
+namespace BeastBreaker.Player.Ability.Conditions
+{
+    public class VariableCounterCondition : PlayerAbilityEffectCondition
+    {
+        public VariableReference reference;
+        public CompareOp comparison;
+        public int threshold;
+
+        protected override bool EvaluateCondition(CheckConditionData conditionData)
+        {
+            // The casts to AbilityVariableData assume the ability's data is of that type. The
+            // upgraded flag picks which value applies.
+            int numberOfStatue = reference.GetValue((AbilityVariableData)conditionData.ability.abilityData, conditionData.ability.isUpgraded);
+            return Compare(comparison, numberOfStatue, threshold);
+           
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Threading.Tasks;
+using BeastBreaker.Data;
+using UnityEngine;
+
+namespace BeastBreaker.Player.Ability.Effects
+{
+    /// <summary>
+    /// Changes the remaining steps of every loaded projectile and grows its total distance to
+    /// match.
+    /// </summary>
+    public class ModifyRemainingStepsEffect : UniversalPlayerAbilityEffect
+    {
+        [SerializeField] private ModifyOp op;
+        [SerializeField] private VariableReference value;
+        [ShowIfBool("skipIfExceedsMaxSteps")]
+        [SerializeField] private int maxSteps = 1000;
+        [SerializeField] private bool skipIfExceedsMaxSteps;
+
+        protected override async Task Execute()
+        {
+            foreach (Projectile projectile in ability.targetAvatar.loadedProjectiles)
+            {
+                // With the skip enabled, projectiles that have already travelled maxSteps ×
+                // stepSize or more are left unchanged.
+                if (!skipIfExceedsMaxSteps || projectile.totalDistance < maxSteps * GameSettings.I.stepSize)
+                {
+                    projectile.stepsRemaining = ModifyInt.Modify(projectile.stepsRemaining, op,
+                        value.GetValue(ability.variableData, ability.isUpgraded));
+                    // Adds all remaining steps after the change, not only the difference: 5 steps
+                    // at size 1 adds 5 even if the change was +1.
+                    projectile.totalDistance += projectile.stepsRemaining * GameSettings.I.stepSize;
+                }
+            }
+        }
+    }
+}
