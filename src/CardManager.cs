@@ -5,7 +5,7 @@ namespace BeastBreaker
 	/// <summary>
 	/// Requires an Avatar component on the same object.
 	/// </summary>
-	[RequireComponent(typeof(Avatar))]
+	[RequireComponent(typeof(Player.Avatar))]
 	public class CardManager : MonoBehaviour
 	{
 

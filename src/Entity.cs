@@ -169,7 +169,7 @@ namespace BeastBreaker
 			{
 				// Non-damage deaths still notify attack listeners, passing the health resource as
 				// the attack amount.
-				var attackRecord = new AttackRecord(attacker, this, health);
+				var attackRecord = new AttackRecord(attacker, this, health, null);
 				await onAttacked.Invoke(attackRecord);
 			}
 

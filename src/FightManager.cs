@@ -649,20 +649,20 @@ namespace BeastBreaker {
                     if(hasTrackingStats) {
                         // Single throws if the stat is missing or duplicated, so tracking stats
                         // need exactly one entry per id.
-                        int traits = trackingData.stats.Single(s => s.id == StatId.VIEWED_ALL_TRAITS).amount;
+                        int traits = trackingData.stats.Single(s => s.id == StatId.Recon).amount;
                         Debug.Log(string.Format("Estimated renown from beast traits discovered during tracking: {0} traits x {1} beast level = {2} renown", traits, beastLevel, traits * beastLevel));
                         baseRenown += traits * beastLevel;
 
-                        int crystals = trackingData.stats.Single(s => s.id == StatId.WEAK_POINT_CRYSTALS_REMAINING).amount;
+                        int crystals = trackingData.stats.Single(s => s.id == StatId.Pool).amount;
                         Debug.Log(string.Format("Estimated renown from crystals left during tracking: {0} crystals x {1} beast level = {2} renown", crystals, beastLevel, crystals * beastLevel));
                         baseRenown += crystals * beastLevel;
                     }
 
-                    int cores = battleEndData.stats.Single(s => s.id == StatId.DESTROYED_CRYSTALS).amount;
+                    int cores = battleEndData.stats.Single(s => s.id == StatId.CoresDestroyed).amount;
                     Debug.Log(string.Format("Estimated renown from cores destroyed during battle: {0} cores x {1} beast level = {2} renown", cores, beastLevel, cores * beastLevel));
                     baseRenown += cores * beastLevel;
 
-                    int turnsUnderPar = battleEndData.stats.Single(s => s.id == StatId.MOVES_USED).amount;
+                    int turnsUnderPar = battleEndData.stats.Single(s => s.id == StatId.RoundsVsPar).amount;
                     Debug.Log(string.Format("Estimated renown from defeating the beast under par: {0} turns x {1} beast level = {2} renown", turnsUnderPar, beastLevel, turnsUnderPar * beastLevel));
                     baseRenown += turnsUnderPar * beastLevel;
                     

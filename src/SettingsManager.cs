@@ -68,6 +68,6 @@ public class SettingsManager : SingletonManager<SettingsManager>
     {
         gamePath,
         visualPath,
-        toolsPath,
+        weaponSoundPath,
     };
 }

@@ -8,7 +8,7 @@ namespace BeastBreaker
     {
         public class StunCondition : BeastCondition
         {
-            public override BeastConditionType conditionType => BeastConditionType.Damage;
+            public override BeastConditionType conditionType => BeastConditionType.Stun;
 
             /// <summary>
             /// Stun ticks on the beast's end of turn, not on the shared condition tick.

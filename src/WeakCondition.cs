@@ -7,7 +7,7 @@ namespace BeastBreaker
     {
         public class WeakCondition : BeastCondition
         {
-            public override BeastConditionType conditionType => BeastConditionType.MeleeAttack;
+            public override BeastConditionType conditionType => BeastConditionType.Weak;
             protected override void StartEvents()
             {
                 // Inactive attacks are included so hidden ones are drained too.

@@ -102,7 +102,7 @@ namespace BeastBreaker.Battle
         private async Task OnFightEnd(EndCondition endCondition)
         {
             // Returns before stopping anything, so the early win track keeps playing.
-            if (endCondition == EndCondition.BeastDefeated && doPlayWinMusicEarly)
+            if (endCondition == EndCondition.BEAST_DIED && doPlayWinMusicEarly)
             {
                 // We already played the win music
                 return;
@@ -120,12 +120,12 @@ namespace BeastBreaker.Battle
 
             switch (endCondition)
             {
-                case EndCondition.PlayerDied:
-                case EndCondition.Retreat:
-                case EndCondition.Rampage:
+                case EndCondition.AVATAR_DIED:
+                case EndCondition.ABANDONED:
+                case EndCondition.BEAST_FLED:
                     SoundController.I.PlayMusic(GlobalGameData.I.selectedExpedition.biome.loseTrack);
                     break;
-                case EndCondition.BeastDefeated:
+                case EndCondition.BEAST_DIED:
                     // When the next quest chains straight on and no score screen shows, no win
                     // track plays.
                     if (FightManager.I.doShowScoreScreen || !FightManager.I.willChainQuest)

@@ -53,7 +53,7 @@ namespace Battle {
             // without being awaited.
             if (hasUsedAbandon)
             {
-                FightManager.I.EndFight(EndCondition.Defeat);  // Defeat is the correct type for abandoning
+                FightManager.I.EndFight(EndCondition.ABANDONED);
                 AsyncUtils.FireAndForget(() => { return FightManager.I.avatar.weapon.EndTurn(); });
             }
         }

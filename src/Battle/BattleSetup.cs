@@ -1,5 +1,4 @@
 using BeastBreaker.AssetManagement;
-using BeastBreaker.Beasts.Data;
 using BeastBreaker.Data;
 using BeastBreaker.Data.Equipment;
 using BeastBreaker.Player;
@@ -84,7 +83,7 @@ namespace BeastBreaker.Battle
             config.companions = GetCompanions(config.quest);
 
             // A fight the player started skips the intro.
-            IntroMode introMode = trackingData.didPlayerStartFight ? IntroMode.NoIntro : IntroMode.FullIntro;
+            IntroMode introMode = trackingData.didPlayerStartFight ? IntroMode.NoIntro : IntroMode.AmbushIntro;
 
             Debug.Log("Executing battle setup");
             await Execute(config, introMode, data);

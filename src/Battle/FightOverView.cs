@@ -33,15 +33,15 @@ namespace BeastBreaker.Battle
 
             switch (endCondition)
             {
-                case EndCondition.PlayerDied:
+                case EndCondition.AVATAR_DIED:
                     await diedAlertView.ShowAlert();
                     break;
-                case EndCondition.Rampage:
-                // Retreat reuses the rampage alert.
-                case EndCondition.Retreat:
+                case EndCondition.BEAST_FLED:
+                // Abandoning reuses the rampage alert.
+                case EndCondition.ABANDONED:
                     await rampageAlertView.ShowAlert();
                     break;
-                case EndCondition.BeastDefeated:
+                case EndCondition.BEAST_DIED:
                     await beastDefeated.ShowAlert();
                     break;
                 default:

@@ -353,6 +353,8 @@ namespace BeastBreaker.Beasts {
 					return typeof(StunCondition);
 				case BeastConditionType.Weak:
 					return typeof(WeakCondition);
+				case BeastConditionType.Slow:
+					return typeof(SlowCondition);
 				default:
 					return null;
 			}
@@ -555,7 +557,7 @@ namespace BeastBreaker.Beasts {
 					}
 				} else if (!tile.data.entity.isAlive) {
 					// Let regrow if this is a dead scale/thorn (only pop on vital tiles/thorns)
-					if (tile.data.type == TileType.Vital || tile.data.type == TileType.Thorn) {
+					if (tile.data.type == TileType.Scale || tile.data.type == TileType.Thorn) {
 						var candidate = tile.GetComponent<BeastScale>();
 						if (!candidates.Contains(candidate))
 							candidates.Add(candidate);
@@ -763,7 +765,7 @@ namespace BeastBreaker.Beasts {
 		private async void Signal_RampageInterrupt() {
 			// The rampage is cut short only when a companion can still act and the fight has not
 			// already been won or drawn. Otherwise the clip runs on to its finished signal.
-			if (FightManager.I.AreAnyCompanionsUsable() && FightManager.I.endCondition != EndCondition.Win && FightManager.I.endCondition != EndCondition.Draw && waitingForSignal == AnimationSignal.Rampage) {
+			if (FightManager.I.AreAnyCompanionsUsable() && FightManager.I.endCondition != EndCondition.BEAST_DIED && FightManager.I.endCondition != EndCondition.BEAST_FLED && waitingForSignal == AnimationSignal.Rampage) {
 				PausePrimaryAnimation();
 				waitingForSignal = AnimationSignal.None;
 			}

@@ -103,7 +103,7 @@ namespace BeastBreaker.Beasts
         private async Task OnScaleDie(DeathRecord record)
         {
             GlyphTile tile = record.targetEntity.GetComponent<GlyphTile>();
-            if (tile == null) {
+            if (tile != null) {
                 RemoveGlyph(tile);
             }
             

@@ -110,7 +110,7 @@ namespace BeastBreaker.Beasts
 				// Each step lasts as long as the slower of the part's death and its wait, so a
 				// slow death stretches the rhythm.
 				await Task.WhenAll(
-					entity.Die(lastVitalCore, false, false, killed: true, record), 
+					entity.Die(lastVitalCore, false, false, overrideInvulnerable: true, record), 
 					WaitSeconds(
 						tilePopWaitTime * (i < TILE_POP_INTERVALS.Length ? TILE_POP_INTERVALS[i] : 1f)
 					)

@@ -11,8 +11,8 @@ namespace BeastBreaker.Beasts
 	public class BeastHealthDisplay : MonoBehaviour
 	{
 		public TMP_Text text;
-		public UI.Image glyph;
-		public UI.Image vital;
+		public UnityEngine.UI.Image glyph;
+		public UnityEngine.UI.Image vital;
 		public Canvas canvas;
 		
 		Entity entity;

@@ -131,7 +131,7 @@ namespace BeastBreaker.Beasts
 				attack.Hide();
 				// Death runs unawaited so the attack and the fake thorn animation proceed at once;
 				// OnDie will deactivate the real attack object.
-				AsyncUtils.FireAndForget(() => entity.Die());
+				AsyncUtils.FireAndForget(() => entity.Die(null, false));
 
 				// The center is sampled again because the tile may have moved since Start.
 				fakeThorn.transform.position = GetComponent<Tiles.Tile>().GetCenter();

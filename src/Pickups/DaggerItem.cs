@@ -74,7 +74,7 @@ namespace BeastBreaker.Pickups
                 // retries every projectile step.
                 if (Time.time > lastWarning + 1)
                 {
-                    StampManager.I.Stamp(
+                    VoStampManager.I.Stamp(
                         "No room to pickup!",
                         Color.green,
                         transform.position,
@@ -95,7 +95,7 @@ namespace BeastBreaker.Pickups
         {
             if (chargeBonusOnPickup > 0)
             {
-                StampManager.I.Stamp(
+                VoStampManager.I.Stamp(
                     $"+{chargeBonusOnPickup} Charge",
                     VoHelp.HexToColor("1DBFD2"),
                     transform.position,
@@ -110,7 +110,7 @@ namespace BeastBreaker.Pickups
 
             if (healthBonusOnPickup > 0)
             {
-                StampManager.I.Stamp(
+                VoStampManager.I.Stamp(
                     $"+{healthBonusOnPickup} Health",
                     Color.red,
                     transform.position,
@@ -123,7 +123,7 @@ namespace BeastBreaker.Pickups
 
             if (consumableOnPickup != null)
             {
-                StampManager.I.Stamp(
+                VoStampManager.I.Stamp(
                     "+" + consumableOnPickup.shortName,
                     Color.green,
                     transform.position,
@@ -143,7 +143,7 @@ namespace BeastBreaker.Pickups
 
             if (ability != null)
             {
-                StampManager.I.Stamp(
+                VoStampManager.I.Stamp(
                     "+" + ability.abilityData.GetDisplayName(false),
                     Color.green,
                     transform.position,

@@ -122,7 +122,7 @@ namespace BeastBreaker.Pickups
 
         protected override async Task OnSuckedUp()
         {
-            StampManager.I.Stamp(
+            VoStampManager.I.Stamp(
                 "+" + data.displayName,
                 data.stampColor,
                 transform.position,

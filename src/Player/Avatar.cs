@@ -588,7 +588,7 @@ namespace BeastBreaker.Player
         {
             // Death ends the fight only when the FightManager allows losing it.
             if (!VoSingleton<FightManager>.I.canLoseFight) return;
-	        VoSingleton<FightManager>.I.EndFight(EndCondition.PlayerDead); 
+	        VoSingleton<FightManager>.I.EndFight(EndCondition.AVATAR_DIED); 
         }
 
         private void OnDrawGizmos()

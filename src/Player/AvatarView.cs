@@ -254,16 +254,16 @@ namespace BeastBreaker.Player
         {
             switch (avatar.weapon.equipment[0].weaponType)
             {
-                case WeaponType.SWORD: 
+                case WeaponType.Sword: 
                     SoundController.I.PlayOneShot(drawSwordSound);
                     break;
-                case WeaponType.BOW:
+                case WeaponType.Bow:
                     SoundController.I.PlayOneShot(drawBowSound);
                     break;
-                case WeaponType.HAMMER:
+                case WeaponType.Hammer:
                     SoundController.I.PlayOneShot(drawHammerSound);
                     break;
-                case WeaponType.DAGGER:
+                case WeaponType.Dagger:
                     SoundController.I.PlayOneShot(drawDaggerSound);
                     break;
             }
@@ -288,7 +288,7 @@ namespace BeastBreaker.Player
                 if (data.type != type) continue;
                 // The dagger is drawn by spawning the selected ability's projectile prefab instead
                 // of using static objects.
-                if (type == WeaponType.DAGGER)
+                if (type == WeaponType.Dagger)
                 {
                     var ability = avatar.weapon.selectedAbility;
                     // With no usable selected ability, or a dagger already spawned, this is

@@ -227,7 +227,7 @@ namespace BeastBreaker.Rendering
             }
 
             // Cached after the first successful lookup. Without TileData nothing is applied, and
-            // tile types other than Barrier and Normal are left unchanged.
+            // tile types other than Barrier and Scale are left unchanged.
             if (tileData == null && !TryGetComponent(out tileData))
             {
                 return;
@@ -237,7 +237,7 @@ namespace BeastBreaker.Rendering
             {
                 ApplyBarrierShaders();
             }
-            else if (tileData.type == TileType.Normal)
+            else if (tileData.type == TileType.Scale)
             {
                 ApplyScaleShaders();
             }
@@ -414,10 +414,10 @@ namespace BeastBreaker.Rendering
                 }
             }
 
-            // Normal tiles drop the block entirely, since their look comes from vertex data.
+            // Scale tiles drop the block entirely, since their look comes from vertex data.
             // Barrier tiles keep the block because it holds their tiling and tint. Using tileData
             // here assumes ApplyShaders has already cached it.
-            if (tileData.type == TileType.Normal)
+            if (tileData.type == TileType.Scale)
             {
                 ClearMaterialBlock();
             }
@@ -427,7 +427,7 @@ namespace BeastBreaker.Rendering
         {
             // Barriers only clear the add colour, keeping their tiling and tint settings in the
             // block.
-            if (tileData.type == TileType.Normal)
+            if (tileData.type == TileType.Scale)
             {
                 ClearMaterialBlock();
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BeastBreaker.Avatar;
 using BeastBreaker.Data;
 using BeastBreaker.AssetManagement;
 using BeastBreaker.Shared;

@@ -71,7 +71,7 @@ namespace BeastBreaker.Scoring
 			}
 
 			// Fetch the line data based on the existing reference
-			var line = endCondition == EndCondition.TOTAL_VICTORY ? winLine : loseLine;
+			var line = endCondition == EndCondition.BEAST_DIED ? winLine : loseLine;
 			if (line == null || !line.RuntimeKeyIsValid())
 			{
 				if (hideIfNoLineFound)
@@ -85,7 +85,7 @@ namespace BeastBreaker.Scoring
 				return;
 			}
 			
-			var data = await BBAssetManager.I.Load<DialogueDataObj>(line, BBAssetGroup.BATTLE, "end of combat dialogue data");
+			var data = await BBAssetManager.I.Load<DialogueDataObj>(line, BBAssetGroup.Battle, "end of combat dialogue data");
 			// Only the first line of the dialogue asset is shown.
 			var lineData = data.data.lines[0];
 			textView.SetString(lineData.text);
@@ -93,17 +93,17 @@ namespace BeastBreaker.Scoring
 			{
 				// Companion data is loaded by address from the line's actor name, so the asset
 				// must sit under the Companions/ key.
-				companion = await BBAssetManager.I.Load<CompanionData>("Companions/" + lineData.actor, BBAssetGroup.BATTLE, $"{lineData.actor} companion data during end of combat");
+				companion = await BBAssetManager.I.Load<CompanionData>("Companions/" + lineData.actor, BBAssetGroup.Battle, $"{lineData.actor} companion data during end of combat");
 			}
 			
 			// Load the sprite collection prefab
 			var assetReference = companion.spritesPrefab;
-			var spriteColletionPrefab = await BBAssetManager.I.Load<GameObject>(assetReference, BBAssetGroup.BATTLE, $"sprite prefab for companion \"{companion.name}\" during end of combat");
+			var spriteColletionPrefab = await BBAssetManager.I.Load<GameObject>(assetReference, BBAssetGroup.Battle, $"sprite prefab for companion \"{companion.name}\" during end of combat");
 			
 			// The portrait prefab is added under portraitParent each time Setup runs.
 			var spawned = Instantiate(spriteColletionPrefab, portraitParent, false);
 			characterSprites = spawned.GetComponent<CharacterSpriteCollection>();
-			characterSprites.assetGroup = BBAssetGroup.BATTLE;
+			characterSprites.assetGroup = BBAssetGroup.Battle;
 			
 			characterSprites.SetExpression(lineData.expression);
 		}

@@ -46,13 +46,13 @@ namespace BeastBreaker.Scoring
 			// What is the stage about
 			switch (battleData.endCondition)
 			{
-				case EndCondition.PLAYER_DIED:
+				case EndCondition.AVATAR_DIED:
 					resultText.SetString(resultPlayerDiedString);
 					break;
 				
 				// For Killed and Fled, just state that the beast retreated
-				case EndCondition.KILLED_BEAST:
-				case EndCondition.FLED_BATTLE:
+				case EndCondition.BEAST_DIED:
+				case EndCondition.BEAST_FLED:
 					resultText.SetString(resultBeastFleeString);
 					break;
 			}

@@ -8,6 +8,7 @@ using BeastBreaker.Data;
 using UnityAsync;
 using Galnefen;
 using Galnefen.GameDesign.Resources;
+using BeastBreaker.Resources;
 using FMODUnity;
 using Galnefen.Localization;
 

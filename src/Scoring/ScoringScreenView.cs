@@ -117,8 +117,8 @@ namespace BeastBreaker.Scoring
             TrackingData trackingData = sceneData.GetData<TrackingData>();
             BattleEndData battleEndData = sceneData.GetData<BattleEndData>();
 
-            // Only a cleared level counts as a win. Every other end condition shows the lose view.
-            didWin = battleEndData.endCondition == EndCondition.ClearedLevel;
+            // Only a dead beast counts as a win. Every other end condition shows the lose view.
+            didWin = battleEndData.endCondition == EndCondition.BEAST_DIED;
 
             //Setup the view for the result
             if (didWin == true)

@@ -8,6 +8,7 @@ using FMODUnity;
 using UnityAsync;
 using UnityEngine;
 using Galnefen.GameDesign.Resources;
+using BeastBreaker.Resources;
 
 namespace BeastBreaker.Scoring
 {
@@ -100,7 +101,7 @@ namespace BeastBreaker.Scoring
                 AddStat(poolLabel, trackingData.stats.Single(s => s.id == StatId.Pool).amount);
             
             AddStat(coresLabel, battleData.stats.Single(s => s.id == StatId.CoresDestroyed).amount);
-            AddStat(parLabel, battleData.stats.Single(s => s.id == StatId.Move).amount);
+            AddStat(parLabel, battleData.stats.Single(s => s.id == StatId.RoundsVsPar).amount);
             
             void AddStat(string label, int value)
             {

@@ -1,4 +1,3 @@
-using BeastBreaker.Avatar;
 using BeastBreaker.Battle;
 using BeastBreaker.Data;
 using Promises;

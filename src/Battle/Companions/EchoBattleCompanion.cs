@@ -87,7 +87,7 @@ namespace BeastBreaker.Battle.Companions
                             return projectileObj.Aim(VoHelp2D.GetVector(angle, 1f), projectileData);
                         });
                         projectileObj.onImpact += OnArrowImpact;
-                        AsyncUtils.FireAndForget(() => projectileObj.Shoot());
+                        AsyncUtils.FireAndForget(() => projectileObj.Shoot(null));
                         SoundController.I.PlayOneShot(shootSound);
                         await Await.Seconds(midDelay);
                         // Only the first edge that the ray crosses spawns a projectile; a ray

@@ -83,7 +83,7 @@ namespace BeastBreaker.Battle.Companions
                         projectileObj.onEndMove += OnEndMove;
                         // Shoot tasks are collected so Execute returns only after every throw has
                         // ended.
-                        tasks.Add(projectileObj.Shoot());
+                        tasks.Add(projectileObj.Shoot(null));
                         SoundController.I.PlayOneShot(shootSound);
                         await Await.Seconds(midDelay);
                         break;

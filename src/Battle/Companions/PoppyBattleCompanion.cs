@@ -66,7 +66,7 @@ namespace BeastBreaker.Battle.Companions {
 					AsyncUtils.FireAndForget(() => projectileObj.Aim(VoHelp2D.GetVector(shootAngle, 1f), projectileData));
 					projectileObj.onImpact += OnBounce;
 					projectileObj.onEndMove += OnEndMove;
-					taskList.Add(projectileObj.Shoot());
+					taskList.Add(projectileObj.Shoot(null));
 
 					SoundController.I.PlayOneShot(shootSound);
 

@@ -79,7 +79,7 @@ namespace BeastBreaker.Battle.Companions {
 				projectileObj.onEndMove += OnEndMove;
 
 				Instantiate(shootParticles).transform.position = ballTargetSpot;
-				AsyncUtils.FireAndForget(() => projectileObj.Shoot());
+				AsyncUtils.FireAndForget(() => projectileObj.Shoot(null));
 
 				SoundController.I.PlayOneShot(shootSound);
 
@@ -118,7 +118,7 @@ namespace BeastBreaker.Battle.Companions {
 				if (entity.isBeastScale) {
 					// Only scale entities are destroyed, and this is done without triggering their
 					// interaction.
-					AsyncUtils.FireAndForget(() => entity.Die(shouldInteract: false));
+					AsyncUtils.FireAndForget(() => entity.Die(null, fromTouch: false));
 				}
 			}
 		}

@@ -29,7 +29,7 @@ namespace BeastBreaker.Battle.Essences
                         continue;
                     // The entity dies before the effects play, so the particles and popup follow
                     // its removal.
-                    await entity.Die();
+                    await entity.Die(null, false);
 
                     var tile = entity.GetComponent<Tile>();
                     // Particles fall back to the transform position when the entity has no Tile.
@@ -37,7 +37,7 @@ namespace BeastBreaker.Battle.Essences
                     particles.GetComponent<ParticleSystem>().Play();
                     VoSingleton<WorldCamera>.I.shaker.Shake(shake, 1f);
                     SingletonManager<VoStampManager>.I.Stamp("Dispelled!", Color.magenta, particles.transform.position,
-                        VisualSettings.I.genericStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
+                        VisualSettings.I.genericStamp, restrictBounds: VoSingleton<FightManager>.I.arena.bounds);
 
                     // The pause runs before the glyph is destroyed, and hits are handled one at a
                     // time, so several dispels happen one after another.

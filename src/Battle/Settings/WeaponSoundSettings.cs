@@ -77,7 +77,7 @@ namespace BeastBreaker.Battle.Settings {
         public string GetLaunchSound(WeaponType weaponType, AbilityMovementType movementType) {
             var weaponSettings = GetWeapon(weaponType);
             switch (movementType) {
-                case AbilityMovementType.Avatar:
+                case AbilityMovementType.Player:
                     return weaponSettings.avatarLaunch;
                 case AbilityMovementType.Projectile:
                     return weaponSettings.projectileLaunch;

@@ -53,7 +53,7 @@ namespace BeastBreaker.Battle.TileModifiers
                 SoundController.I.PlayOneShot(damageSound);
             
                 // Damage the Beast
-                await beastPart.entity.Damage(damage);
+                await beastPart.entity.Damage(damage, null);
 
                 // Add some wait
                 await Await.Seconds(.125f);

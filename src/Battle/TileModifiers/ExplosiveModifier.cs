@@ -56,7 +56,7 @@ namespace BeastBreaker.Battle.TileModifiers
             foreach (var entity in entities)
             {
                 // Each entity is damaged in turn; every hit is awaited before the next.
-                await entity.Damage(damage);
+                await entity.Damage(damage, null);
             }
         }
     }

@@ -98,7 +98,7 @@ namespace BeastBreaker.Battle.TileModifiers
             foreach (Entity entity in entities)
             {
                 // Each overlapped entity takes a fixed 2 indirect damage, one after another.
-                await entity.Damage(2, null, isDirectAttack: false, flavor: DamageRecord.DamageFlavor.Normal);
+                await entity.Damage(2, null, flavor: DamageRecord.DamageFlavor.Normal);
             }
         }
     }

@@ -48,7 +48,7 @@ namespace BeastBreaker.Battle.TileModifiers
 
             await record.damage.Gain(bonusDamage);
             SingletonManager<VoStampManager>.I.Stamp("WEAK POINT", Color.yellow, transform.position,
-                VisualSettings.I.genericStamp, bounds: VoSingleton<FightManager>.I.arena.bounds);
+                VisualSettings.I.genericStamp, restrictBounds: VoSingleton<FightManager>.I.arena.bounds);
 
             // Removed before the Weak buildup, so the marker is gone even while that awaited call
             // runs.

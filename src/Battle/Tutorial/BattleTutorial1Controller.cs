@@ -23,7 +23,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Galnefen;
 using Debug = UnityEngine.Debug;
-using Unit = BeastBreaker.Records.Unit;
 
 namespace BeastBreaker.Battle.Tutorial
 {

@@ -149,7 +149,7 @@ namespace BeastBreaker.Battle.Tutorial
 
       // But don't wait for the fight loop to play out -- the ambush ability
       // should be bypassing part of this screens scripted flow
-      FightManager.I.RunFightLoop(IntroMode.AmbushIntro, runRoundZero: false);
+      FightManager.I.RunFightLoop(IntroMode.AmbushIntro, isTutorial: true);
       // The first player turn after the ambush moves the tutorial on to phase 2.
       FightManager.I.onPlayerTurnStart += OnPlayerTurnStart;
     }

@@ -75,7 +75,7 @@ namespace BeastBreaker.Battle.Tutorial {
         private async Task OnAbilityEnd(PlayerAbility ability) {
             // Avatar-movement abilities are skipped; the first other ability ends the subscription
             // and plays the throw dialogue.
-            if (ability.movementType == AbilityMovementType.Avatar)
+            if (ability.movementType == AbilityMovementType.Player)
                 return;
             
             FightManager.I.avatar.onAbilityEnd -= OnAbilityEnd;

@@ -52,7 +52,7 @@ namespace BeastBreaker.Battle.Tutorial
             beast.animator.speed = 1;
             // During the tutorial we do a slowed version of regrow, since its super overwehlming first turn of combat with regrow off cooldown and no abilities
             beast.regrowSpeedMod = 0.2f;
-            FightManager.I.RunFightLoop(IntroMode.AmbushIntro, phaseJump: true);
+            FightManager.I.RunFightLoop(IntroMode.AmbushIntro, isTutorial: true);
 
             // Subscribed only after the fight loop starts; OnEnd removes it so later phases do not
             // rerun the reveal.

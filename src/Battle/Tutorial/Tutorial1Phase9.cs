@@ -8,6 +8,7 @@ using BeastBreaker.Resources;
 using BeastBreaker.Shared.Tutorial;
 using BeastBreaker.UI;
 using BeastBreaker.Player.Ability;
+using DG.Tweening;
 using UnityAsync;
 using UnityEngine;
 using UnityEngine.UI;

@@ -197,7 +197,7 @@ namespace BeastBreaker.Beasts.Brains
 				SingletonManager<VoStampManager>.I.Stamp("+1 Action!", UnityEngine.Color.yellow,
 					FightManager.I.avatar.transform.position,
 					VisualSettings.I.genericStamp,
-					activeClipRect: FightManager.I.arena.bounds);
+					restrictBounds: FightManager.I.arena.bounds);
 				FireAndForget(() => FightManager.I.avatar.actions.Gain(1));
 			}
 			else
@@ -205,7 +205,7 @@ namespace BeastBreaker.Beasts.Brains
 				SingletonManager<VoStampManager>.I.Stamp("+15 Charge!", UnityEngine.Color.cyan,
 					FightManager.I.avatar.transform.position,
 					VisualSettings.I.genericStamp,
-					activeClipRect: FightManager.I.arena.bounds);
+					restrictBounds: FightManager.I.arena.bounds);
 				FireAndForget(() => FightManager.I.avatar.charge.Gain(15));
 			}
 		}

@@ -5,8 +5,7 @@ using UnityEngine;
 namespace BeastBreaker.Beasts.Conditions {
 	public class AngerCondition : BeastCondition {
 		public override BeastConditionType conditionType {
-			// Uses the default value of the enum as its type.
-			get { return default(BeastConditionType); }
+			get { return BeastConditionType.Anger; }
 		}
 
 		protected override void StartEvents() {
@@ -17,8 +16,8 @@ namespace BeastBreaker.Beasts.Conditions {
 
 		public override async Task ApplyInstantEffect() {
 			Debug.Log("beep?");
-			// Adds one aggro without spending a mote.
-			await beast.stats.aggro.Gain(1, spendMote: false);
+			// Adds one aggro.
+			await beast.stats.aggro.Gain(1);
 		}
 	}
 }

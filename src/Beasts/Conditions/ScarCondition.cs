@@ -6,7 +6,7 @@ namespace BeastBreaker.Beasts.Conditions
 {
     public class ScarCondition : BeastCondition
     {
-        public override BeastConditionType conditionType => BeastConditionType.Defense;
+        public override BeastConditionType conditionType => BeastConditionType.Scar;
         protected override void StartEvents()
         {
         }

@@ -8,7 +8,7 @@ namespace BeastBreaker.Beasts.Conditions
         /// <summary>
         /// Slow has no instant effect and no events; the condition itself is its only trace.
         /// </summary>
-        public override BeastConditionType conditionType => BeastConditionType.Speed;
+        public override BeastConditionType conditionType => BeastConditionType.Slow;
         protected override void StartEvents()
         {
         }

@@ -152,9 +152,9 @@ namespace BeastBreaker.Beasts.Parts{
                 pos += VoHelp2D.GetRandomDir() * 50;
                 // Zero damage shows "Blocked!" in white instead of a red "-N".
                 if (record.damageRecieved > 0)
-                    VoStampManager.I.Stamp($"-{record.damageRecieved}", Color.red, pos, VisualSettings.I.damageStamp, arenaBounds: FightManager.I.arena.bounds);
+                    VoStampManager.I.Stamp($"-{record.damageRecieved}", Color.red, pos, VisualSettings.I.damageStamp, restrictBounds: FightManager.I.arena.bounds);
                 else
-                    VoStampManager.I.Stamp($"Blocked!", Color.white, pos, VisualSettings.I.damageStamp, arenaBounds: FightManager.I.arena.bounds);
+                    VoStampManager.I.Stamp($"Blocked!", Color.white, pos, VisualSettings.I.damageStamp, restrictBounds: FightManager.I.arena.bounds);
             }
         }
 

@@ -22,7 +22,7 @@ namespace BeastBreaker.DebugTools.Tools
                 // Vitals that are already dead are skipped, so none of them dies twice.
                 if (tileData.entity.isAlive)
                 {
-                    await tileData.entity.Die();
+                    await tileData.entity.Die(null, false);
                 }
             }
             // Runs only after every Die call has finished.

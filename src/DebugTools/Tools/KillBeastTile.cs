@@ -25,7 +25,7 @@ namespace BeastBreaker.DebugTools.Tools
                     if (part != null)
                     {
                         beast = part.beast;
-                        await part.entity.Die();
+                        await part.entity.Die(null, false);
                     }
                 }
 

@@ -15,10 +15,10 @@ namespace BeastBreaker.DebugTools.Tools
             // Only these four conditions are offered; the popup shows their enum names.
             BeastConditionType[] choices = new BeastConditionType[]
             {
-                BeastConditionType.Angry,
-                BeastConditionType.Downed,
-                BeastConditionType.Exhausted,
-                BeastConditionType.Fleeing
+                BeastConditionType.Anger,
+                BeastConditionType.Scar,
+                BeastConditionType.Stun,
+                BeastConditionType.Weak
             };
             viewController.ShowChoicePopup(choices.Select(x => x.ToString()).ToArray()).Then(choice => 
             {

@@ -11,7 +11,6 @@ using BeastBreaker.Beasts.Tiles;
 using BeastBreaker.Data;
 using BeastBreaker.Data.Equipment;
 using BeastBreaker.Player.Ability;
-using BeastBreaker.UI.Battle;
 using DG.Tweening;
 using FMODUnity;
 using UnityAsync;

@@ -11,7 +11,7 @@ namespace BeastBreaker.Battle.StatusFields.Effects {
         
         public override async Task Apply(Avatar target) {
             // The stamp shows before the loss and stays within the arena bounds.
-            SingletonManager<VoStampManager>.I.Stamp($"-{amount} Charge!", Color.cyan, target.transform.position, VisualSettings.I.genericStamp, restrictRect: FightManager.I.arena.bounds);
+            SingletonManager<VoStampManager>.I.Stamp($"-{amount} Charge!", Color.cyan, target.transform.position, VisualSettings.I.genericStamp, restrictBounds: FightManager.I.arena.bounds);
             await target.charge.Lose(amount);
         }
     }

@@ -34,7 +34,7 @@ namespace BeastBreaker.Player.Ability.Conditions
 					case TileModifierType.Explosive when bb.HasTileModifier<ExplosiveModifier>():
 					case TileModifierType.Fragile when bb.HasTileModifier<FragileModifier>():
 					case TileModifierType.Loot when bb.HasTileModifier<LootModifier>():
-					case TileModifierType.Stunted when bb.HasTileModifier<BonusActionModifier>():
+					case TileModifierType.Stunted when bb.HasTileModifier<StuntedModifier>():
 					case TileModifierType.Unstable when bb.HasTileModifier<UnstableModifier>():
 					case TileModifierType.WeakPoint when bb.HasTileModifier<WeakPointModifier>():
 					case TileModifierType.Decay when bb.HasTileModifier<DecayModifier>():

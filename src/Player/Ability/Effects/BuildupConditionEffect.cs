@@ -69,7 +69,7 @@ namespace BeastBreaker.Player.Ability.Effects
 			
 			switch (conditionType)
 			{
-				case BeastConditionType.Taunt:
+				case BeastConditionType.Anger:
 					conditionName = "Taunt";
 					alreadyActive = VoSingleton<FightManager>.I.beast.isAngry;
 					break;
@@ -81,7 +81,7 @@ namespace BeastBreaker.Player.Ability.Effects
 					conditionName = "Stun";
 					alreadyActive = VoSingleton<FightManager>.I.beast.isStunned;
 					break;
-				case BeastConditionType.Drain:
+				case BeastConditionType.Weak:
 					conditionName = "Drain";
 					alreadyActive = VoSingleton<FightManager>.I.beast.isWeakened;
 					break;

@@ -33,7 +33,7 @@ namespace BeastBreaker.Player.Ability.Effects
             {
                 if (addStatusEffectIfMissing)
                 {
-                    statusEffect = ability.targetAvatar.AddStatusEffect(statusEffectPrefab);
+                    statusEffect = ability.targetAvatar.AddStatusEffect(statusEffectPrefab, 0);
                 }
                 else
                 {

@@ -34,7 +34,7 @@ namespace BeastBreaker.Player.Ability.Effects {
 
             // Tiles are hit one after another with a pause between them, so the shatter spreads
             // visibly.
-            foreach (var adjacent in FightManager.I.beast.GetAdjacentTiles(tile, this.maxDamage.GetValue(this.ability.variableData, ability.isUpgraded), FilterNonScales)) {
+            foreach (var adjacent in BeastUtil.GetAdjacentTiles(FightManager.I.beast, tile, this.maxDamage.GetValue(this.ability.variableData, ability.isUpgraded), FilterNonScales)) {
                 SoundController.I.PlayOneShot(shatterSound);
                 await this.DealDamage(DamagePerTile, projectile, impact, adjacent.GetComponent<Entity>(), DamageRecord.DamageFlavor.Normal);
                 await Await.Seconds(pauseBetweenHits);

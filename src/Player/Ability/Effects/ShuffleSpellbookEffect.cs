@@ -7,7 +7,7 @@ namespace BeastBreaker.Player.Ability.Effects {
         public async Task OnAbilityStart() {
             // Assumes the avatar's weapon is a spellbook; any other weapon fails the cast and
             // throws.
-            await(this.ability.targetAvatar.weapon as SpellbookViewController).ShuffleSpread();
+            await(this.ability.targetAvatar.weapon as SpellbookViewController).ShuffleSpread(true);
         }
     }
 }

@@ -22,12 +22,12 @@ namespace BeastBreaker.Player.Ability.Events
         {
             foreach(Entity entity in hitEntities)
             {
-                // Each record is built fresh with a fixed damage of 1, no repel and no pierce, and
-                // is marked as an AoE overlap. It is placed at the projectile's position and
+                // Each record is built fresh for the one entity hit, with no pierce and no grind,
+                // and is marked as an AoE overlap. It is placed at the projectile's position and
                 // direction, with the normal facing back along the move.
                 ImpactRecord impactRecord = new ImpactRecord(projectile, projectile.transform.position, 
                     projectile.moveDir, projectile.moveDir, -projectile.moveDir, 
-                    damage: 1, repel: false, pierced: false, aoeOverlap: true);
+                    numObjectsHit: 1, isPierce: false, isGrind: false, isAreaOfEffect: true);
                 impactRecord.AddEntity(entity);
                 
                 CheckConditionData conditionData = new CheckConditionData(ability, projectile, impactRecord);

@@ -1,0 +1,12 @@
+namespace BeastBreaker.Data
+{
+    public enum WeaponType
+    {
+        Basic,
+        Sword,
+        Bow,
+        Hammer,
+        Dagger,
+        Spellbook,
+    }
+}

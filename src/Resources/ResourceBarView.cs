@@ -1,0 +1,7 @@
+namespace BeastBreaker.Resources
+{
+    // A Resource shown as a bar filled by amount out of max.
+    public class ResourceBarView : ResourceView
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace BeastBreaker
+{
+    public enum SceneID
+    {
+        Menus,
+        Town,
+        PackPreparation,
+        Battle
+    }
+}

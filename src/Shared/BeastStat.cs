@@ -1,0 +1,12 @@
+namespace BeastBreaker.Shared
+{
+    public enum BeastStat
+    {
+        Strength,
+        Defense,
+        Aggro,
+        Agility,
+        Rage,
+        Frost,
+    }
+}

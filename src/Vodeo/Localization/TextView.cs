@@ -1,0 +1,8 @@
+namespace Vodeo.Localization
+{
+    // The same text view under the framework's older namespace (TileModifierView imports it
+    // from here).
+    public class TextView : Galnefen.Localization.TextView
+    {
+    }
+}
