@@ -1,10 +1,39 @@
+using System;
+using System.IO;
+
 namespace Host
 {
+    // The start: plays the engine's part for the Battle scene. Usage:
+    //   dotnet run --project host -- [--weapon Sword|Bow|Dagger|Hammer|Spellbook] [--intro none|ambush] [--level N]
+    //                                [--max-seconds N] [play-script-file]   (the script is read from stdin without a file)
     public static class Program
     {
         public static int Main(string[] args)
         {
-            return 0;
+            var options = new Options();
+            string scriptPath = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--weapon": options.weapon = args[++i]; break;
+                    case "--intro": options.intro = args[++i]; break;
+                    case "--max-seconds": options.maxSeconds = float.Parse(args[++i]); break;
+                    case "--level": options.level = int.Parse(args[++i]); break;
+                    default: scriptPath = args[i]; break;
+                }
+            }
+            TextReader script = scriptPath != null ? new StreamReader(scriptPath) : Console.In;
+            Session.Result result = new Session(options, script, Console.Out).Run();
+            return result.scene != null ? 0 : 1;
         }
+    }
+
+    public class Options
+    {
+        public string weapon = "Sword";
+        public string intro = "none";
+        public float maxSeconds = 600f;
+        public int level = 3;
     }
 }

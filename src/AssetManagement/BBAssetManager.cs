@@ -126,6 +126,12 @@ namespace BeastBreaker.AssetManagement
 
         private async Task<T> LoadAsset<T>(object key, BBAssetGroup group, string debugPurpose)
         {
+            if (key == null || (key is string address && address.Length == 0))
+            {
+                string message = $"Could not load {debugPurpose} ({group}): the reference is empty";
+                Debug.LogError(message);
+                throw new Exception(message);
+            }
             try
             {
                 T asset = await Addressables.LoadAssetAsync<T>(key).Task;

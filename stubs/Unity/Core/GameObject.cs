@@ -2,6 +2,7 @@
 // Awake/OnEnable/OnDisable propagation, tags and layers, and the registry of live GameObjects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -18,6 +19,7 @@ namespace UnityEngine
         internal static GameObject constructing;
 
         internal readonly List<Component> components = new List<Component>();
+        private readonly HashSet<Type> adding = new HashSet<Type>();
         internal bool m_ActiveSelf = true;
         private bool dying;
         private Transform m_Transform;
@@ -111,15 +113,24 @@ namespace UnityEngine
                 Debug.LogError("Cannot add component of type " + componentType.Name + " to " + name);
                 return null;
             }
-            foreach (RequireComponent rc in componentType.GetCustomAttributes<RequireComponent>(true))
+            // A requirement on a type that is itself being added here (a cycle) counts as met.
+            adding.Add(componentType);
+            try
             {
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (RequireComponent rc in componentType.GetCustomAttributes<RequireComponent>(true))
                 {
-                    if (req != null && !req.IsAbstract && GetComponent(req) == null)
+                    foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     {
-                        AddComponent(req);
+                        if (req != null && !req.IsAbstract && GetComponent(req) == null && !adding.Any(req.IsAssignableFrom))
+                        {
+                            AddComponent(req);
+                        }
                     }
                 }
+            }
+            finally
+            {
+                adding.Remove(componentType);
             }
             Component c = AddComponentRaw(componentType);
             FieldCopier.InitSerializedDefaults(c);

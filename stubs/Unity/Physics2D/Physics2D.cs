@@ -101,7 +101,10 @@ namespace UnityEngine
             int n = 0;
             foreach (var item in items)
             {
-                if (n >= results.Length) break;
+                if (n >= results.Length)
+                {
+                    break;
+                }
                 results[n++] = item;
             }
             return n;
@@ -478,7 +481,7 @@ namespace UnityEngine
                 }
             }
             t = best;
-            return best <= maxDist;
+            return best < double.MaxValue && best <= maxDist;
         }
 
         // Updates best with the swept circle's first contact with segment ab (its flat side or its corner a).

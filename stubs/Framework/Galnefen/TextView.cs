@@ -1,3 +1,4 @@
+// Stand-in for the studio framework's localized text view (framework not available here): keeps the text set on it.
 using System;
 using UnityEngine;
 

@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.IO;
+using BeastBreaker;
+using BeastBreaker.Arenas;
+using BeastBreaker.Battle;
+using BeastBreaker.Data;
+using BeastBreaker.Player.Ability;
+using BeastBreaker.Player.Weapons;
+using BeastBreaker.Scoring;
+using BeastBreaker.UI;
+using Galnefen;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Host
+{
+    // The Battle scene, built as its .unity file would hold it: the scene objects and their serialized fields.
+    // Everything is built under an inactive root and woken at once, as a scene load does.
+    public class BattleScene
+    {
+        private readonly Prefabs prefabs;
+        private readonly TextWriter output;
+
+        public BattleScene(Prefabs prefabs, TextWriter output)
+        {
+            this.prefabs = prefabs;
+            this.output = output;
+        }
+
+        public GameObject[] Build()
+        {
+            var root = new GameObject("Battle");
+            root.SetActive(false);
+            root.AddComponent<EventSystem>();
+
+            Camera camera = root.Add<Camera>("World Camera");
+            camera.orthographicSize = 3000f;
+            WorldCamera worldCamera = camera.gameObject.AddComponent<WorldCamera>();
+            worldCamera.camera = camera;
+            worldCamera.shaker = camera.gameObject.AddComponent<CameraShaker>();
+            worldCamera.transform.position = new Vector3(0f, 0f, -10f);
+
+            FightManager fightManager = root.Add<FightManager>("Fight Manager");
+            fightManager.arena = BuildArena(root);
+            fightManager.battleStatTracker = root.Add<BattleStatTracker>("Battle Stat Tracker");
+            fightManager.effects = BuildEffects(root);
+            fightManager.moteData = ScriptableObject.CreateInstance<MoteDataLookup>();
+
+            FightViewController fightView = root.Add<FightViewController>("Fight View");
+            fightView.fightManager = fightManager;
+            fightView.worldCamera = worldCamera;
+
+            BattleSetup setup = root.Add<BattleSetup>("Battle Setup");
+            setup.Set("avatarPrefab", new BeastBreaker.AssetManagement.AssetReferenceAvatar("avatar"));
+            setup.Set("swordViewController", WeaponView<SwordViewController>(root));
+            setup.Set("bowViewController", WeaponView<BowViewController>(root));
+            setup.Set("daggerViewController", WeaponView<DaggerViewController>(root));
+            setup.Set("hammerViewController", WeaponView<HammerViewController>(root));
+            setup.Set("spellbookViewController", WeaponView<SpellbookViewController>(root));
+
+            Wire.Fill(root);
+            CachedAttribute.FillIn(root);
+            root.SetActive(true);
+            return new[] { root };
+        }
+
+        private Arena BuildArena(GameObject root)
+        {
+            Arena arena = root.Add<Arena>("Arena");
+            arena.topWall = Wall(arena.gameObject, "Top Wall");
+            arena.bottomWall = Wall(arena.gameObject, "Bottom Wall");
+            arena.leftWall = Wall(arena.gameObject, "Left Wall");
+            arena.rightWall = Wall(arena.gameObject, "Right Wall");
+            return arena;
+        }
+
+        private static BoxCollider2D Wall(GameObject arena, string name)
+        {
+            BoxCollider2D wall = arena.Add<BoxCollider2D>(name);
+            wall.size = Vector2.one;
+            wall.gameObject.tag = "Arena";
+            wall.gameObject.layer = (int)GameLayer.Wall;
+            return wall;
+        }
+
+        private BattleEffects BuildEffects(GameObject root)
+        {
+            BattleEffects effects = root.Add<BattleEffects>("Effects");
+            effects.shatteredTileFragmentPrefabPool = Pool<BeastBreaker.Beasts.Tiles.ShatteredTileFragment>(effects.gameObject, "Shattered Tile Fragments");
+            effects.tileAfterImagePrefabPool = Pool<BeastBreaker.Beasts.Tiles.TileAfterImage>(effects.gameObject, "Tile After Images");
+            effects.tileSparklesPrefabPool = Pool<ParticleEffect>(effects.gameObject, "Tile Sparkles");
+            effects.omnidirectionalTileSparklesPrefabPool = Pool<ParticleEffect>(effects.gameObject, "Omnidirectional Tile Sparkles");
+            effects.coreExplosionPrefabPool = Pool<ParticleEffect>(effects.gameObject, "Core Explosions");
+            effects.coreVortexPrefabPool = Pool<ParticleEffect>(effects.gameObject, "Core Vortices");
+            effects.vitalCoreExplosionPrefabPool = Pool<ParticleEffect>(effects.gameObject, "Vital Core Explosions");
+            effects.vitalCoreVortexPrefabPool = Pool<ParticleEffect>(effects.gameObject, "Vital Core Vortices");
+            return effects;
+        }
+
+        private PrefabPool Pool<T>(GameObject parent, string name) where T : Component
+        {
+            GameObject prefab = prefabs.Prefab(name);
+            prefab.AddComponent<T>();
+            if (typeof(T) == typeof(ParticleEffect))
+            {
+                ParticleSystem.MainModule main = prefab.AddComponent<ParticleSystem>().main;
+                main.duration = 1f;
+            }
+            PrefabPool pool = parent.Add<PrefabPool>(name);
+            pool.prefab = prefab;
+            return pool;
+        }
+
+        private T WeaponView<T>(GameObject root) where T : WeaponViewController
+        {
+            T view = root.Add<T>(typeof(T).Name);
+            GameObject bar = view.gameObject.Child("Ability Bar");
+            view.abilityViews = new List<PlayerAbilityView>();
+            for (int i = 0; i < 4; i++)
+            {
+                PlayerAbilityView abilityView = bar.Add<PlayerAbilityView>($"Ability {i + 1}");
+                abilityView.button = abilityView.gameObject.AddComponent<ToggleButton>();
+                view.abilityViews.Add(abilityView);
+            }
+            view.endTurnButton = view.gameObject.Add<ToggleButton>("End Turn");
+            return view;
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using BeastBreaker;
+using BeastBreaker.Player.Weapons;
+using Galnefen;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+namespace Host
+{
+    // The player's hands: one command a line, fed to the game only through the stand-in input.
+    //   ability N      press "Battle/Ability Hotkey N" once the player can choose
+    //   aim X Y        point the mouse at world point (X, Y) from now on
+    //   fire           press "Battle/Use Ability" once an ability is selected
+    //   end            press "Battle/End Turn" once the player can choose
+    //   press ACTION   press any named action;   confirm / cancel   press that button
+    //   wait SECONDS   let game time pass
+    public class PlayScript
+    {
+        private readonly Queue<string> lines = new Queue<string>();
+        private readonly TextWriter output;
+        private string current;
+        private float waitUntil = -1f;
+        private Vector2? aimTarget;
+
+        public PlayScript(TextReader reader, TextWriter output)
+        {
+            this.output = output;
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length > 0 && !line.StartsWith("#"))
+                {
+                    lines.Enqueue(line);
+                }
+            }
+        }
+
+        private static WeaponViewController weapon => FightManager.I != null && FightManager.I.avatar != null ? FightManager.I.avatar.weapon : null;
+
+        private static bool canChoose => weapon != null && (bool)weapon.Get("canUseAbilities") && !weapon.isResolvingAbility && !weapon.isAbilitySelected;
+
+        // Called before each frame.
+        public void Feed()
+        {
+            if (aimTarget.HasValue && WorldCamera.I != null)
+            {
+                Mouse.current.position.value = WorldCamera.I.GetScreenPos(aimTarget.Value);
+            }
+            if (current == null)
+            {
+                if (lines.Count == 0)
+                {
+                    return;
+                }
+                current = lines.Dequeue();
+                waitUntil = -1f;
+            }
+            if (TryRun(current.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+            {
+                output.WriteLine($"> {current}");
+                current = null;
+            }
+        }
+
+        private bool TryRun(string[] words)
+        {
+            GalnefenInput input = GalnefenInput.I;
+            switch (words[0])
+            {
+                case "ability":
+                    if (!canChoose) return false;
+                    input.TriggerForOneFrame("Battle/Ability Hotkey " + words[1]);
+                    return true;
+                case "aim":
+                    aimTarget = new Vector2(Number(words[1]), Number(words[2]));
+                    return true;
+                case "fire":
+                    if (weapon == null || !weapon.isAbilitySelected) return false;
+                    input.TriggerForOneFrame("Battle/Use Ability");
+                    return true;
+                case "end":
+                    if (!canChoose) return false;
+                    input.TriggerForOneFrame("Battle/End Turn");
+                    return true;
+                case "press":
+                    input.TriggerForOneFrame(words[1]);
+                    return true;
+                case "confirm":
+                    input.PressButtonForOneFrame(GalnefenInput.ButtonKind.Confirm);
+                    return true;
+                case "cancel":
+                    input.PressButtonForOneFrame(GalnefenInput.ButtonKind.Cancel);
+                    return true;
+                case "wait":
+                    if (waitUntil < 0f) waitUntil = Time.time + Number(words[1]);
+                    return Time.time >= waitUntil;
+                default:
+                    throw new InvalidDataException("Unknown play script command: " + string.Join(" ", words));
+            }
+        }
+
+        private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BeastBreaker;
+using BeastBreaker.AssetManagement;
+using BeastBreaker.Data;
+using Galnefen;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    // One run of the game from the start: the game-level objects, the prefabs, the Battle scene's builder, then
+    // TransitionToScene(SceneID.Battle) and frames of simulated time fed by the play script.
+    public class Session
+    {
+        public class Result
+        {
+            public SceneID? scene;
+            public EndCondition endCondition;
+            public int rounds;
+            public float seconds;
+        }
+
+        public const float FrameTime = 1f / 60f;
+
+        private readonly Options options;
+        private readonly PlayScript script;
+        private readonly TextWriter output;
+        private readonly Result result = new Result();
+
+        public Prefabs prefabs { get; private set; }
+
+        public Session(Options options, TextReader script, TextWriter output)
+        {
+            this.options = options;
+            this.output = output;
+            this.script = new PlayScript(script, output);
+        }
+
+        public Result Run()
+        {
+            EngineLoop.ResetWorld();
+            EngineLoop.Install();
+            Debug.echoToConsole = false;
+            Application.logMessageReceived += (message, stackTrace, type) => output.WriteLine(type == LogType.Log ? message : type == LogType.Exception ? $"[{type}] {message}\n{stackTrace}" : $"[{type}] {message}");
+            Layers.Setup();
+
+            // The game-level objects, as the game's boot scene leaves them.
+            var game = new GameObject("Game");
+            GlobalGameData globalData = game.AddComponent<GlobalGameData>();
+            BBToolbox toolbox = game.AddComponent<BBToolbox>();
+            toolbox.input = GalnefenInput.I;
+            game.AddComponent<BBAssetManager>();
+            PlatformState.isUsingMouse = true;
+            PlatformState.isUsingGamepad = false;
+
+            prefabs = new Prefabs();
+            prefabs.Build(options);
+
+            globalData.avatarData.equipment.selectedWeapon = prefabs.weapon.weaponType;
+            globalData.avatarData.equipment.equippedWeapons.Add(prefabs.weapon);
+            globalData.selectedExpedition = new ExpeditionData
+            {
+                biome = prefabs.biome,
+                beast = new ExpeditionBeast { identity = prefabs.beastIdentity, level = options.level },
+            };
+
+            var tracking = new TrackingData
+            {
+                beastIdentity = prefabs.beastIdentity,
+                beastStats = new BeastStats(prefabs.beastIdentity, options.level),
+                consumables = new ConsumableData[0],
+                didPlayerStartFight = options.intro != "ambush",
+                stats = new StatData[0],
+            };
+
+            var scene = new BattleScene(prefabs, output);
+            toolbox.sceneTransitioner.sceneBuilders[SceneID.Battle] = data => scene.Build();
+            AsyncUtils.FireAndForget(() => toolbox.sceneTransitioner.TransitionToScene(SceneID.Battle, globalData.selectedExpedition, tracking));
+
+            var watcher = new FightWatcher(output);
+            int maxFrames = (int)(options.maxSeconds / FrameTime);
+            for (int frame = 0; frame < maxFrames; frame++)
+            {
+                script.Feed();
+                EngineLoop.RunFrame(FrameTime);
+                watcher.Update();
+                SceneID? current = toolbox.sceneTransitioner.currentScene;
+                if (current.HasValue && current.Value != SceneID.Battle)
+                {
+                    result.scene = current;
+                    break;
+                }
+            }
+            result.seconds = Time.time;
+            if (FightManager.I != null)
+            {
+                result.endCondition = FightManager.I.endCondition;
+                result.rounds = FightManager.I.fullTurnCount;
+            }
+            output.WriteLine(result.scene.HasValue
+                ? $"== The game went to scene {result.scene} after {result.seconds:0.0}s: {result.endCondition}, {result.rounds} full rounds"
+                : $"== Stopped after {result.seconds:0.0}s without leaving the Battle scene");
+            return result;
+        }
+    }
+}
