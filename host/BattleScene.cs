@@ -45,6 +45,10 @@ namespace Host
             fightManager.battleStatTracker = root.Add<BattleStatTracker>("Battle Stat Tracker");
             fightManager.effects = BuildEffects(root);
             fightManager.moteData = ScriptableObject.CreateInstance<MoteDataLookup>();
+            // The scoring screen's view sits on the UI canvas, apart from its controller, which FightManager.Awake
+            // switches off.
+            fightManager.scoringController = root.Add<ScoringScreenController>("Scoring Screen Controller");
+            fightManager.scoringController.Set("view", root.Child("Canvas").Add<ScoringScreenView>("Scoring Screen"));
 
             FightViewController fightView = root.Add<FightViewController>("Fight View");
             fightView.fightManager = fightManager;

@@ -16,7 +16,8 @@ namespace Host
     //   fire           press "Battle/Use Ability" once an ability is selected
     //   end            press "Battle/End Turn" once the player can choose
     //   press ACTION   press any named action;   confirm / cancel   press that button
-    //   wait SECONDS   let game time pass
+    //   confirm-all    press confirm every second from now on (through the scoring screen)
+    //   wait SECONDS   let game time pass;   wait-end   wait until the fight is over
     public class PlayScript
     {
         private readonly Queue<string> lines = new Queue<string>();
@@ -92,9 +93,19 @@ namespace Host
                 case "confirm":
                     input.PressButtonForOneFrame(GalnefenInput.ButtonKind.Confirm);
                     return true;
+                case "confirm-all":
+                    if (waitUntil < 0f) waitUntil = Time.time;
+                    if (Time.time >= waitUntil)
+                    {
+                        input.PressButtonForOneFrame(GalnefenInput.ButtonKind.Confirm);
+                        waitUntil = Time.time + 1f;
+                    }
+                    return false;
                 case "cancel":
                     input.PressButtonForOneFrame(GalnefenInput.ButtonKind.Cancel);
                     return true;
+                case "wait-end":
+                    return FightManager.I != null && FightManager.I.isFightOver;
                 case "wait":
                     if (waitUntil < 0f) waitUntil = Time.time + Number(words[1]);
                     return Time.time >= waitUntil;

@@ -148,7 +148,7 @@ namespace Host
             go.AddComponent<Entity>().team = EntityTeam.BEAST_1;
             TileData data = go.AddComponent<TileData>();
             data.type = isCore ? TileType.Core : TileType.Scale;
-            data.baseHealth = isCore ? 3 : 1;
+            data.baseHealth = isCore ? 2 : 1;
             Tile tile = go.AddComponent<Tile>();
             MeshGenerator inner = go.Add<MeshGenerator>("Inner Tile");
             inner.outline = Square(half);
@@ -173,6 +173,7 @@ namespace Host
             go.AddComponent<Entity>().team = EntityTeam.PLAYERS;
             Projectile projectile = go.AddComponent<Projectile>();
             Avatar avatar = go.AddComponent<Avatar>();
+            avatar.startingHealth = 10;
             AvatarView view = go.GetComponent<AvatarView>();
             Wire.MoveToEnd(view);
             PickupCollector collector = go.AddComponent<PickupCollector>();

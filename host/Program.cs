@@ -34,6 +34,6 @@ namespace Host
         public string weapon = "Sword";
         public string intro = "none";
         public float maxSeconds = 600f;
-        public int level = 3;
+        public int level = 1;
     }
 }

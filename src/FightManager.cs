@@ -633,6 +633,7 @@ namespace BeastBreaker {
                 }
             }
 
+            this.scoringController.gameObject.SetActive(true);
             if(this.doShowScoreScreen) {
                 await this.scoringController.Resolve(this.sceneData);
 
