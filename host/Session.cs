@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BeastBreaker;
 using BeastBreaker.AssetManagement;
 using BeastBreaker.Data;
@@ -41,10 +42,24 @@ namespace Host
 
         public Result Run()
         {
+            SynchronizationContext caller = SynchronizationContext.Current;
+            try
+            {
+                return Play();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(caller);
+            }
+        }
+
+        private Result Play()
+        {
             EngineLoop.ResetWorld();
             EngineLoop.Install();
             Debug.echoToConsole = false;
-            Application.logMessageReceived += (message, stackTrace, type) => output.WriteLine(type == LogType.Log ? message : type == LogType.Exception ? $"[{type}] {message}\n{stackTrace}" : $"[{type}] {message}");
+            LogCallback log = (message, stackTrace, type) => output.WriteLine(type == LogType.Log ? message : type == LogType.Exception ? $"[{type}] {message}\n{stackTrace}" : $"[{type}] {message}");
+            Application.logMessageReceived += log;
             Layers.Setup();
 
             // The game-level objects, as the game's boot scene leaves them.
@@ -103,6 +118,7 @@ namespace Host
             output.WriteLine(result.scene.HasValue
                 ? $"== The game went to scene {result.scene} after {result.seconds:0.0}s: {result.endCondition}, {result.rounds} full rounds"
                 : $"== Stopped after {result.seconds:0.0}s without leaving the Battle scene");
+            Application.logMessageReceived -= log;
             return result;
         }
     }

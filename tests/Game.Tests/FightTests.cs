@@ -1,0 +1,51 @@
+using BeastBreaker;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FightTests
+    {
+        [Fact]
+        public void BattleSceneStartsThroughBattleSetupAndReachesThePlayersTurn()
+        {
+            var (result, log) = Play.Run("", maxSeconds: 8f);
+
+            Assert.Contains("Beginning to bootstrop Battle scene in BattleSetup", log);
+            Assert.Contains("[Battle] Phase: Resolve Avatar Turn", log);
+            Assert.Null(result.scene);
+        }
+
+        [Fact]
+        public void SwordSlashBreaksTheScaleInItsPathAndTheBeastsAttackHitsTheAvatar()
+        {
+            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nend\nwait 6", maxSeconds: 30f);
+
+            Assert.Contains("Scale -1,0: health 1 -> 0", log);
+            Assert.DoesNotContain("Core: health", log);
+            Assert.Contains("Avatar(Clone): health 10 -> 9, block 0 -> 0", log);
+        }
+
+        [Fact]
+        public void EmptyRampageCounterMakesTheBeastFlee()
+        {
+            var (result, log) = Play.Run("end\nend\nwait-end\nconfirm-all");
+
+            Assert.Contains("Rampage counter: 0/1", log);
+            Assert.Equal(EndCondition.BEAST_FLED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void KillingTheVitalCoreWinsAndAwardsRenown()
+        {
+            string turn = "ability 1\naim 0 0\nfire\nability 1\naim 0 0\nfire\n";
+            var (result, log) = Play.Run(turn + turn + "wait-end\nconfirm-all");
+
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+            // 100 x level 1 + 1 core + 4 rounds under par, +50% for the new sword = 158.
+            Assert.Contains("Estimated total renown: 105 renown + 50% weapon bonus = 158 renown", log);
+            Assert.Equal(158, GlobalGameData.I.avatarData.renownExp);
+        }
+    }
+}

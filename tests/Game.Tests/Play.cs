@@ -1,0 +1,20 @@
+using System.IO;
+using Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // Runs the start with a play script, as `dotnet run --project host` does.
+    public static class Play
+    {
+        public static (Session.Result result, string log) Run(string script, float maxSeconds = 120f, string weapon = "Sword", int level = 1)
+        {
+            var output = new StringWriter();
+            var options = new Options { weapon = weapon, level = level, maxSeconds = maxSeconds };
+            Session.Result result = new Session(options, new StringReader(script), output).Run();
+            return (result, output.ToString());
+        }
+    }
+}
