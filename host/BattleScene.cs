@@ -62,6 +62,7 @@ namespace Host
             setup.Set("hammerViewController", WeaponView<HammerViewController>(root));
             setup.Set("spellbookViewController", WeaponView<SpellbookViewController>(root));
 
+            DebugScene.Build(root, prefabs);
             Wire.Fill(root);
             CachedAttribute.FillIn(root);
             root.SetActive(true);

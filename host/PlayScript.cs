@@ -15,7 +15,8 @@ namespace Host
     //   aim X Y        point the mouse at world point (X, Y) from now on
     //   fire           press "Battle/Use Ability" once an ability is selected
     //   end            press "Battle/End Turn" once the player can choose
-    //   press ACTION   press any named action;   confirm / cancel   press that button
+    //   press ACTION   press any named action (the rest of the line);   confirm / cancel   press that button
+    //   set VALUE ACTION   give a named action a value (the rest of the line), e.g. a popup's answer
     //   confirm-all    press confirm every second from now on (through the scoring screen)
     //   wait SECONDS   let game time pass;   wait-end   wait until the fight is over
     public class PlayScript
@@ -88,7 +89,10 @@ namespace Host
                     input.TriggerForOneFrame("Battle/End Turn");
                     return true;
                 case "press":
-                    input.TriggerForOneFrame(words[1]);
+                    input.TriggerForOneFrame(string.Join(" ", words, 1, words.Length - 1));
+                    return true;
+                case "set":
+                    input.SetValue(string.Join(" ", words, 2, words.Length - 2), Number(words[1]));
                     return true;
                 case "confirm":
                     input.PressButtonForOneFrame(GalnefenInput.ButtonKind.Confirm);

@@ -221,12 +221,15 @@ namespace Host
                     abilities.Add(PlayerMoveAbility<SwordShieldAbility>("Slash", damage: 1, steps: 20, chargeCost: 0));
                     abilities.Add(PlayerMoveAbility<SwordShieldAbility>("Heavy Slash", damage: 2, steps: 16, chargeCost: 10));
                     break;
+                default:
+                    abilities.AddRange(Weapons.Abilities(this, weapon.weaponType));
+                    break;
             }
             weapon.abilities = abilities.ToArray();
             return weapon;
         }
 
-        private AbilityData Data(string name, int damage, int steps, int chargeCost)
+        public AbilityData Data(string name, int damage, int steps, int chargeCost)
         {
             AbilityData data = ScriptableObject.CreateInstance<AbilityData>();
             data.name = name;
