@@ -601,8 +601,8 @@ namespace BeastBreaker {
             this.flee.onPushedZero -= this.OnFlee;
             this.beast.onDie -= this.OnBeastDie;
             this.beast.onCoreDie -= this.OnBeastCoreDie;
+            this.avatar.LeaveFight(this.endCondition);
 
-            
 
             if(this.tutorialController != null) {
                 this.tutorialController.Hide();

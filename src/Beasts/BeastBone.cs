@@ -23,9 +23,9 @@ namespace BeastBreaker.Beasts
 
         public async Task Die(DeathRecord record) {
             Beast beast = GetComponentInParent<Beast>();
+            didDie = true;
 
-            // Recursive: a cycle of linked bones would recurse without end, as nothing marks a
-            // bone as already dead.
+            // Recursive: a cycle of linked bones would recurse without end.
             foreach (BeastBone bone in linkedBones) {
                 await bone.Die(record);
 
@@ -38,6 +38,7 @@ namespace BeastBreaker.Beasts
 
         public void Regenerate() {
             Beast beast = GetComponentInParent<Beast>();
+            didDie = false;
 
             ExecuteOnChildComponents<Entity>(this,
                 entity => {

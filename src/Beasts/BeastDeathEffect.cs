@@ -142,6 +142,7 @@ namespace BeastBreaker.Beasts
 				FightManager.I.effects.vitalCoreExplosionPrefabPool.Despawn(explosionParticles);
 			};
 			explosionParticles.Play();
+			hasCompletedDeathAnimation = true;
 		}
 		
 		private async Task WaitSeconds(float seconds)

@@ -182,6 +182,7 @@ namespace BeastBreaker.UI
             // Unsubscribing here pairs with OnFightStart so a later fight does not get duplicate
             // handlers.
             canvasGroup.DOFade(0f, 1f);
+            AsyncUtils.FireAndForget(() => fightOver.Show(endCondition));
 
             fightManager.avatar.entity.onDamaged -= OnAvatarDamaged;
             fightManager.avatar.projectile.onStartMove -= OnAvatarStartMove;

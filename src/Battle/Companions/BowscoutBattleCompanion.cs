@@ -118,7 +118,7 @@ namespace BeastBreaker.Battle.Companions
             }
         }
 
-        public string damageDealerName { get; }
+        public string damageDealerName => name;
 
         #endregion
     }

@@ -37,7 +37,7 @@ namespace BeastBreaker.Battle.Companions
         [SerializeField, FMODUnity.EventRef]
         private string hitSound;
 
-        public string damageDealerName { get; }
+        public string damageDealerName => name;
 
         public override async Task Execute()
         {

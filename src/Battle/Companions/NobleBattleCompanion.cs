@@ -36,7 +36,7 @@ namespace BeastBreaker.Battle.Companions
         [SerializeField]
         private bool isUpgraded;
 
-        public string damageDealerName { get; }
+        public string damageDealerName => name;
 
         public override async Task Execute()
         {

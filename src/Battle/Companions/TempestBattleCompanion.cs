@@ -25,7 +25,7 @@ namespace BeastBreaker.Battle.Companions {
 		[SerializeField] private float postDelay = 2f;
 		[SerializeField] private bool isUpgraded;
 
-		public string damageDealerName { get; }
+		public string damageDealerName => name;
 
 		[Header("Cannon Anim")]
 		public float startOffset = 400f;

@@ -133,6 +133,12 @@ namespace BeastBreaker.Beasts.Brains
             {
                 return;
             }
+            BeastCore core = part.GetComponent<BeastCore>();
+            if (core != null)
+            {
+                await beast.OnCoreRegenerate(core);
+                return;
+            }
             BeastScale scale = part.GetComponent<BeastScale>();
             if (scale != null)
             {
