@@ -54,6 +54,9 @@ namespace Host
             fightView.fightManager = fightManager;
             fightView.worldCamera = worldCamera;
 
+            root.Add<global::Battle.BattlePauseController>("Battle Pause Controller");
+            root.Add<BattleMusicController>("Battle Music Controller");
+
             BattleSetup setup = root.Add<BattleSetup>("Battle Setup");
             setup.Set("avatarPrefab", new BeastBreaker.AssetManagement.AssetReferenceAvatar("avatar"));
             setup.Set("swordViewController", WeaponView<SwordViewController>(root));

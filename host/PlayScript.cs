@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Player.Weapons;
 using Galnefen;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -16,6 +18,7 @@ namespace Host
     //   fire           press "Battle/Use Ability" once an ability is selected
     //   end            press "Battle/End Turn" once the player can choose
     //   press ACTION   press any named action (the rest of the line);   confirm / cancel   press that button
+    //   click BUTTON   the EventSystem delivers a click to the shown button of that name
     //   set VALUE ACTION   give a named action a value (the rest of the line), e.g. a popup's answer
     //   confirm-all    press confirm every second from now on (through the scoring screen)
     //   wait SECONDS   let game time pass;   wait-end   wait until the fight is over
@@ -90,6 +93,11 @@ namespace Host
                     return true;
                 case "press":
                     input.TriggerForOneFrame(string.Join(" ", words, 1, words.Length - 1));
+                    return true;
+                case "click":
+                    ToggleButton button = Object.FindObjectsOfType<ToggleButton>().FirstOrDefault(b => b.name == words[1] && b.isActiveAndEnabled);
+                    if (button == null) return false;
+                    button.Confirm();
                     return true;
                 case "set":
                     input.SetValue(string.Join(" ", words, 2, words.Length - 2), Number(words[1]));

@@ -53,6 +53,17 @@ namespace Host
             }
         }
 
+        // The framework's pause menu with the game's part: the Abandon button.
+        private static PauseMenuController BuildPauseMenu()
+        {
+            var holder = new GameObject("Pause Menu Prefab");
+            holder.SetActive(false);
+            GameObject menu = holder.Child("Pause Menu");
+            PauseMenuController controller = menu.AddComponent<PauseMenuController>();
+            menu.AddComponent<BBPauseMenuController>().Set("pauseMenu", controller).Set("abandonButton", menu.Add<ToggleButton>("Abandon"));
+            return controller;
+        }
+
         private Result Play()
         {
             EngineLoop.ResetWorld();
@@ -67,6 +78,7 @@ namespace Host
             GlobalGameData globalData = game.AddComponent<GlobalGameData>();
             BBToolbox toolbox = game.AddComponent<BBToolbox>();
             toolbox.input = GalnefenInput.I;
+            toolbox.pauseMenuPrefab = BuildPauseMenu();
             game.AddComponent<BBAssetManager>();
             PlatformState.isUsingMouse = true;
             PlatformState.isUsingGamepad = false;

@@ -47,5 +47,33 @@ namespace Game.Tests
             Assert.Contains("Estimated total renown: 105 renown + 50% weapon bonus = 158 renown", log);
             Assert.Equal(158, GlobalGameData.I.avatarData.renownExp);
         }
+
+        [Fact]
+        public void AvatarKilledByTheBeastLosesTheFight()
+        {
+            var (result, log) = Play.Run("end\nend\nend\nwait-end\nconfirm-all", level: 4);
+
+            Assert.Contains("Avatar(Clone): health 2 -> 0", log);
+            Assert.Equal(EndCondition.AVATAR_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void AbandoningFromThePauseMenuEndsTheFight()
+        {
+            var (result, _) = Play.Run("wait 6\npress UI/Menu\nclick Abandon\nwait-end\nconfirm-all");
+
+            Assert.Equal(EndCondition.ABANDONED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void AFightThePlayerDidNotStartOpensWithTheAmbush()
+        {
+            var (_, log) = Play.Run("", maxSeconds: 8f, intro: "ambush");
+
+            Assert.Contains("Beast plan: IntroAmbush", log);
+            Assert.Contains("Banner: AMBUSHED - by a Shard Starter Beast", log);
+        }
     }
 }
