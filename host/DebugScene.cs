@@ -2,6 +2,7 @@ using BeastBreaker.Data;
 using BeastBreaker.DebugTools;
 using BeastBreaker.Player.StatusEffects;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
 
 namespace Host
@@ -21,6 +22,7 @@ namespace Host
             HardenedStatus hardened = prefabs.Prefab("Hardened").AddComponent<HardenedStatus>();
             hardened.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
             hardened.tooltipData.shortName = "Hardened";
+            hardened.icon = new AssetReferenceSprite(Prefabs.Blank);
             Prefabs.Register("Assets/Battle/PlayerStatusEffects/Hardened.prefab", hardened.gameObject);
         }
     }

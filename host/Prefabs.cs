@@ -28,6 +28,10 @@ namespace Host
         public Weapon weapon;
         public GameObject avatarPrefab;
         public GameObject beastPrefab;
+        // The spellbook's fixed Run and Shuffle pages (Weapons builds them; null for other weapons), for the scene's
+        // SpellbookViewController.runComponent / shuffleComponent.
+        public BeastBreaker.Data.Equipment.SpellbookComponent spellbookRun;
+        public BeastBreaker.Data.Equipment.SpellbookComponent spellbookShuffle;
 
         public const string Blank = "blank-sprite";
 

@@ -4,7 +4,7 @@ using System.IO;
 namespace Host
 {
     // The start: plays the engine's part for the Battle scene. Usage:
-    //   dotnet run --project host -- [--weapon Sword|Bow|Dagger|Hammer|Spellbook] [--intro none|ambush] [--level N]
+    //   dotnet run --project host -- [--weapon Sword|Bow|Dagger|Hammer|Spellbook] [--intro none|ambush] [--level N] [--quest none|single|chained]
     //                                [--max-seconds N] [play-script-file]   (the script is read from stdin without a file)
     public static class Program
     {
@@ -20,6 +20,7 @@ namespace Host
                     case "--intro": options.intro = args[++i]; break;
                     case "--max-seconds": options.maxSeconds = float.Parse(args[++i]); break;
                     case "--level": options.level = int.Parse(args[++i]); break;
+                    case "--quest": options.quest = args[++i]; break;
                     default: scriptPath = args[i]; break;
                 }
             }
@@ -35,5 +36,6 @@ namespace Host
         public string intro = "none";
         public float maxSeconds = 600f;
         public int level = 1;
+        public string quest = "none";
     }
 }

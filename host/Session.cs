@@ -53,6 +53,17 @@ namespace Host
             }
         }
 
+        private QuestData Quest(string name)
+        {
+            QuestData quest = ScriptableObject.CreateInstance<QuestData>();
+            quest.name = name;
+            quest.locationName = prefabs.biome.name;
+            quest.biome = prefabs.biome;
+            quest.beastIdentity = prefabs.beastIdentity;
+            quest.beastLevel = options.level;
+            return quest;
+        }
+
         // The framework's pause menu with the game's part: the Abandon button.
         private static PauseMenuController BuildPauseMenu()
         {
@@ -93,6 +104,17 @@ namespace Host
                 biome = prefabs.biome,
                 beast = new ExpeditionBeast { identity = prefabs.beastIdentity, level = options.level },
             };
+            if (options.quest != "none")
+            {
+                // A quest names its own biome and beast; a chained quest goes on to a second hunt straight away.
+                QuestData quest = Quest("Hunt");
+                if (options.quest == "chained")
+                {
+                    quest.chainedQuest = Quest("Second Hunt");
+                    quest.chainedQuest.skipTracking = true;
+                }
+                globalData.selectedExpedition = new ExpeditionData { quest = quest, locationName = quest.locationName };
+            }
 
             var tracking = new TrackingData
             {

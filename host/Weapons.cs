@@ -14,10 +14,6 @@ namespace Host
     // its data, and child event relays with their effects.
     public static class Weapons
     {
-        // The spellbook's fixed pages (Run and Shuffle), which its view controller equips ahead of the book.
-        public static SpellbookComponent spellbookRun;
-        public static SpellbookComponent spellbookShuffle;
-
         public static IEnumerable<AbilityData> Abilities(Prefabs prefabs, WeaponType type)
         {
             switch (type)
@@ -85,13 +81,13 @@ namespace Host
         // Hammer: the avatar swings itself into the beast; each use builds the swung ability's combo (more steps).
         private static IEnumerable<AbilityData> Hammer(Prefabs prefabs)
         {
-            HammerAbility smash = Ability<HammerAbility>(prefabs, "Smash", damage: 1, steps: 12, chargeCost: 0);
+            HammerAbility smash = Ability<HammerAbility>(prefabs, "Smash", damage: 1, steps: 16, chargeCost: 0);
             smash.movementType = AbilityMovementType.Player;
             smash.projectileData = new PlayerAbilityProjectile { doesBounce = true };
             smash.extraStepsMultiplier = 4;
             OnImpact(smash).AddComponent<DamageEffect>();
 
-            HammerAbility slam = Ability<HammerAbility>(prefabs, "Slam", damage: 2, steps: 8, chargeCost: 0);
+            HammerAbility slam = Ability<HammerAbility>(prefabs, "Slam", damage: 2, steps: 14, chargeCost: 0);
             slam.movementType = AbilityMovementType.Player;
             slam.projectileData = new PlayerAbilityProjectile { doesBounce = false };
             slam.extraStepsMultiplier = 4;
@@ -100,14 +96,14 @@ namespace Host
             return new[] { smash.abilityData, slam.abilityData };
         }
 
-        // Spellbook: Run and Shuffle are fixed pages; the book's own pages come in pairs (spreads) and two are shown.
+        // Spellbook: Run and Shuffle are fixed pages (equipped ahead of the book by the view controller); the book's own pages come in pairs (spreads) and two are shown.
         private static IEnumerable<AbilityData> Spellbook(Prefabs prefabs)
         {
             SpellbookAbility run = Ability<SpellbookAbility>(prefabs, "Run", damage: 1, steps: 15, chargeCost: 0);
             run.movementType = AbilityMovementType.Player;
             run.projectileData = new PlayerAbilityProjectile { doesBounce = true };
             OnImpact(run).AddComponent<DamageEffect>();
-            spellbookRun = Page("Run", run.abilityData);
+            prefabs.spellbookRun = Page("Run", run.abilityData);
 
             SpellbookAbility shuffle = Ability<SpellbookAbility>(prefabs, "Shuffle", damage: 0, steps: 0, chargeCost: 10);
             // No movement: the avatar's own projectile with 0 steps stays put.
@@ -116,7 +112,7 @@ namespace Host
             GameObject onStart = shuffle.gameObject.Child("On Start");
             onStart.AddComponent<AbilityStartEvent>();
             onStart.AddComponent<ShuffleSpellbookEffect>();
-            spellbookShuffle = Page("Shuffle", shuffle.abilityData);
+            prefabs.spellbookShuffle = Page("Shuffle", shuffle.abilityData);
 
             Projectile bolt = ShotPrefab(prefabs, "Bolt");
             bolt.gameObject.AddComponent<Arrow>();
