@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace Host
@@ -21,8 +22,19 @@ namespace Host
                     case "--max-seconds": options.maxSeconds = float.Parse(args[++i]); break;
                     case "--level": options.level = int.Parse(args[++i]); break;
                     case "--quest": options.quest = args[++i]; break;
+                    case "--beast": options.beast = args[++i]; break;
+                    case "--companion": options.companions.Add(args[++i]); break;
+                    case "--consumable": options.consumables.Add(args[++i]); break;
+                    case "--essence": options.essence = args[++i]; break;
+                    case "--armor": options.armor = args[++i]; break;
+                    case "--tutorial": options.tutorial = args[++i]; break;
+                    case "--pattern": options.pattern = args[++i]; break;
                     default: scriptPath = args[i]; break;
                 }
+            }
+            if (options.pattern != null)
+            {
+                return PatternPreview.Run(options, Console.Out);
             }
             TextReader script = scriptPath != null ? new StreamReader(scriptPath) : Console.In;
             Session.Result result = new Session(options, script, Console.Out).Run();
@@ -37,5 +49,12 @@ namespace Host
         public float maxSeconds = 600f;
         public int level = 1;
         public string quest = "none";
+        public string beast = "starter";
+        public List<string> companions = new List<string>();
+        public List<string> consumables = new List<string>();
+        public string essence;
+        public string armor;
+        public string tutorial;
+        public string pattern;
     }
 }

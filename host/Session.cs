@@ -125,6 +125,9 @@ namespace Host
                 stats = new StatData[0],
             };
 
+            Loadout.Apply(prefabs, options, globalData, tracking);
+            Tutorials.Apply(prefabs, options, globalData);
+
             var scene = new BattleScene(prefabs, output);
             toolbox.sceneTransitioner.sceneBuilders[SceneID.Battle] = data => scene.Build();
             AsyncUtils.FireAndForget(() => toolbox.sceneTransitioner.TransitionToScene(SceneID.Battle, globalData.selectedExpedition, tracking));
