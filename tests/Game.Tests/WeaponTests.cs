@@ -50,15 +50,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpellbookHasNoActionsUntilTheDebugToolGivesSomeThenSparkBreaksTheScale()
+        public void SpellbookActionsRefillEachTurnAndSparkBreaksTheScale()
         {
-            string giveActions = "wait 2\npress Debug/Open\nset 4 Debug/Choose Tool\npress Debug/Choose Tool\nset 2 Debug/Submit\npress Debug/Submit\n";
-            var (_, log) = Play.Run(giveActions + "ability 1\naim 0 0\nfire\nwait 0.5", maxSeconds: 15f, weapon: "Spellbook");
+            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nwait 0.5", maxSeconds: 15f, weapon: "Spellbook");
 
-            // Round 1 ends without a choice; the first ability is chosen in round 2.
-            int firstChoice = log.IndexOf("Selected ability \"Spark\"");
-            Assert.True(log.IndexOf("End turn") < firstChoice && log.IndexOf("== Round 2") < firstChoice);
             Assert.Contains("Scale -1,0: health 1 -> 0", log);
+            Assert.DoesNotContain("== Round 2", log);
             Assert.Equal(2, (int)avatar.actions);
             Assert.Equal(40, (int)avatar.charge);
         }

@@ -34,6 +34,8 @@ namespace BeastBreaker.Player.Weapons {
 
 		public override async Task ResolveTurn () {
 
+			// Its abilities need an action (CanAffordAbility), so actions refill as for the sword.
+			await avatar.actions.Gain (avatar.actions.max);
 			await avatar.charge.FillToMax();
 			await ShuffleSpread(false);
 
