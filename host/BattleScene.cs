@@ -63,7 +63,10 @@ namespace Host
             setup.Set("bowViewController", WeaponView<BowViewController>(root));
             setup.Set("daggerViewController", WeaponView<DaggerViewController>(root));
             setup.Set("hammerViewController", WeaponView<HammerViewController>(root));
-            setup.Set("spellbookViewController", WeaponView<SpellbookViewController>(root));
+            SpellbookViewController spellbook = WeaponView<SpellbookViewController>(root);
+            spellbook.runComponent = prefabs.spellbookRun;
+            spellbook.shuffleComponent = prefabs.spellbookShuffle;
+            setup.Set("spellbookViewController", spellbook);
 
             DebugScene.Build(root, prefabs);
             Wire.Fill(root);

@@ -52,7 +52,7 @@ namespace Game.Tests
         [Fact]
         public void SpellbookActionsRefillEachTurnAndSparkBreaksTheScale()
         {
-            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nwait 0.5", maxSeconds: 15f, weapon: "Spellbook");
+            var (_, log) = Play.Run("ability 3\naim 0 0\nfire\nwait 0.5", maxSeconds: 15f, weapon: "Spellbook");
 
             Assert.Contains("Scale -1,0: health 1 -> 0", log);
             Assert.DoesNotContain("== Round 2", log);
