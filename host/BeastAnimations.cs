@@ -10,11 +10,18 @@ namespace Host
 
         public static RuntimeAnimatorController Build()
         {
+            RuntimeAnimatorController controller = Common();
+            // An attack: the setup pose is held at 1s until the player's turn is over, then the attack lands.
+            controller.animationClips.Add(Attack("AttackLeft", "Left"));
+            return controller;
+        }
+
+        // The clips every beast has: idle, the two intros, the rampage and the stun.
+        public static RuntimeAnimatorController Common()
+        {
             var controller = new RuntimeAnimatorController();
             controller.parameters.Add(new AnimatorControllerParameter { name = Speed, type = AnimatorControllerParameterType.Float, defaultFloat = 1f });
             controller.animationClips.Add(new AnimationClip { name = "Idle", length = 1f, isLooping = true });
-            // An attack: the setup pose is held at 1s until the player's turn is over, then the attack lands.
-            controller.animationClips.Add(Attack("AttackLeft", "Left"));
             controller.animationClips.Add(Clip("IntroAmbush", 2.5f, Event(1f, "Signal_TurnSetUp"), Event(2f, "Signal_TurnResolved")));
             controller.animationClips.Add(Clip("IntroUnaware", 2.5f, Event(1f, "Signal_TurnSetUp"), Event(2f, "Signal_TurnResolved")));
             controller.animationClips.Add(Clip("Rampage", 1.5f, Event(1f, "Signal_RampageFinished")));
@@ -30,12 +37,12 @@ namespace Host
                 Event(2.5f, "Signal_TurnResolved"));
         }
 
-        private static AnimationEvent Event(float time, string function)
+        public static AnimationEvent Event(float time, string function, string parameter = null)
         {
-            return new AnimationEvent { time = time, functionName = function };
+            return new AnimationEvent { time = time, functionName = function, stringParameter = parameter };
         }
 
-        private static AnimationClip Clip(string trigger, float length, params AnimationEvent[] events)
+        public static AnimationClip Clip(string trigger, float length, params AnimationEvent[] events)
         {
             var clip = new AnimationClip { name = trigger, trigger = trigger, length = length, next = "Idle", speedParameter = Speed };
             clip.events.AddRange(events);

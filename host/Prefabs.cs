@@ -79,7 +79,7 @@ namespace Host
             return component;
         }
 
-        private static List<Vector2> Square(float half)
+        public static List<Vector2> Square(float half)
         {
             return new List<Vector2> { new Vector2(-half, -half), new Vector2(-half, half), new Vector2(half, half), new Vector2(half, -half) };
         }
@@ -143,7 +143,7 @@ namespace Host
             return beastObj;
         }
 
-        private Tile BuildTile(GameObject parent, string name, Vector2 position, float half, bool isCore)
+        public Tile BuildTile(GameObject parent, string name, Vector2 position, float half, bool isCore)
         {
             GameObject go = parent.Child(name);
             go.transform.localPosition = position;

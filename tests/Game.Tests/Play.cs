@@ -9,10 +9,10 @@ namespace Game.Tests
     // Runs the start with a play script, as `dotnet run --project host` does.
     public static class Play
     {
-        public static (Session.Result result, string log) Run(string script, float maxSeconds = 120f, string weapon = "Sword", int level = 1, string intro = "none", string quest = "none")
+        public static (Session.Result result, string log) Run(string script, float maxSeconds = 120f, string weapon = "Sword", int level = 1, string intro = "none", string quest = "none", string tutorial = null, string beast = "starter")
         {
             var output = new StringWriter();
-            var options = new Options { weapon = weapon, level = level, maxSeconds = maxSeconds, intro = intro, quest = quest };
+            var options = new Options { weapon = weapon, level = level, maxSeconds = maxSeconds, intro = intro, quest = quest, tutorial = tutorial, beast = beast };
             Session.Result result = new Session(options, new StringReader(script), output).Run();
             return (result, output.ToString());
         }

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using BeastBreaker;
+using BeastBreaker.Data;
+using BeastBreaker.Resources;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The rules of the game's own core classes that the fight rests on.
+    public class RuleTests
+    {
+        [Fact]
+        public async Task ResourceStopsAtZeroAndMaxAndTellsWhenPushedPastZero()
+        {
+            var resource = new Resource(2, 3);
+            int becameZero = 0, pushedZero = 0;
+            resource.onBecomeZero += record => { becameZero++; };
+            resource.onPushedZero += record => { pushedZero++; };
+
+            await resource.Gain(5);
+            Assert.Equal(3, resource.amount);
+            Assert.True(resource.isAtMax);
+
+            await resource.Lose(3);
+            Assert.Equal((1, 0), (becameZero, pushedZero));
+            await resource.Lose(1);
+            Assert.Equal(0, resource.amount);
+            Assert.Equal(1, pushedZero);
+        }
+
+        [Fact]
+        public async Task AsyncCallbackAwaitsEveryHandlerInTurn()
+        {
+            var callback = new AsyncCallback<int>();
+            var order = new List<string>();
+            var gate = new TaskCompletionSource<bool>();
+            callback += async value => { order.Add("first " + value); await gate.Task; order.Add("first done"); };
+            callback += value => order.Add("second " + value);
+
+            Task invoke = callback.Invoke(7);
+            Assert.Equal(new[] { "first 7" }, order);
+            gate.SetResult(true);
+            await invoke;
+            Assert.Equal(new[] { "first 7", "first done", "second 7" }, order);
+        }
+
+        [Fact]
+        public void LevelUpValuesWalkTheTableAndItsLastStep()
+        {
+            LinearTable table = ScriptableObject.CreateInstance<LinearTable>();
+            table.values = new List<int> { 100, 150 };
+
+            // 100 and 150 take two levels; the table then goes on in steps of 50 (200 for the third).
+            LevelUpValues values = LevelUpValues.Calculate(430, table);
+            Assert.Equal(2, values.level);
+            Assert.Equal((180, 200), (values.current.xp, values.current.threshold));
+            Assert.Equal(1, LevelUpValues.Calculate(430, table, maxLevel: 1).level);
+        }
+    }
+}
