@@ -15,6 +15,7 @@ namespace Host
         private int round = -1;
         private string plan;
         private int rampage = -1;
+        private bool shooting;
 
         public FightWatcher(TextWriter output)
         {
@@ -42,6 +43,12 @@ namespace Host
             {
                 rampage = fight.flee.amount;
                 output.WriteLine($"Rampage counter: {rampage}/{fight.flee.max}");
+            }
+            if (fight.avatar != null && fight.avatar.projectile.isBeingShot != shooting)
+            {
+                shooting = fight.avatar.projectile.isBeingShot;
+                UnityEngine.Vector3 at = fight.avatar.transform.position;
+                output.WriteLine(shooting ? $"Avatar sets off from ({at.x:0}, {at.y:0})" : $"Avatar stops at ({at.x:0}, {at.y:0})");
             }
             foreach (Entity entity in Entity.allEntities.ToArray())
             {

@@ -78,6 +78,8 @@ namespace Host
         private Result Play()
         {
             EngineLoop.ResetWorld();
+            UnityEngine.InputSystem.Mouse.current = new UnityEngine.InputSystem.Mouse();
+            Time.timeScale = 1f;
             EngineLoop.Install();
             Debug.echoToConsole = false;
             LogCallback log = (message, stackTrace, type) => output.WriteLine(type == LogType.Log ? message : type == LogType.Exception ? $"[{type}] {message}\n{stackTrace}" : $"[{type}] {message}");

@@ -75,5 +75,26 @@ namespace Game.Tests
             Assert.Contains("Beast plan: IntroAmbush", log);
             Assert.Contains("Banner: AMBUSHED - by a Shard Starter Beast", log);
         }
+
+        [Fact]
+        public void ShotAimedAwayFromTheBeastOnlyMeetsTheWall()
+        {
+            var (_, log) = Play.Run("ability 1\naim -1800 500\nfire\nwait 2", maxSeconds: 12f);
+
+            // Straight up to the top wall (the arena's top edge is at 2000), and back a little from it.
+            var stop = System.Text.RegularExpressions.Regex.Match(log, @"Avatar stops at \((-?\d+), (-?\d+)\)");
+            Assert.Equal("-1800", stop.Groups[1].Value);
+            Assert.InRange(int.Parse(stop.Groups[2].Value), 1500, 1950);
+            Assert.DoesNotContain("Scale", log.Substring(log.IndexOf("> fire")));
+        }
+
+        [Fact]
+        public void AimingOffTheScreenCancelsTheShot()
+        {
+            var (_, log) = Play.Run("ability 1\naim -1800 3000\nfire\nwait 2", maxSeconds: 12f);
+
+            Assert.Contains("Canceled ability \"Slash\"", log);
+            Assert.DoesNotContain("Avatar sets off", log);
+        }
     }
 }
