@@ -56,6 +56,9 @@ namespace Host
 
             root.Add<global::Battle.BattlePauseController>("Battle Pause Controller");
             root.Add<BattleMusicController>("Battle Music Controller");
+            GameObject overlay = prefabs.Prefab("Dialogue Overlay");
+            overlay.AddComponent<BeastBreaker.Dialogue.DialogueOverlayController>();
+            root.Add<BattleDialogueTriggers>("Battle Dialogue Triggers").Set("dialogueOverlay", Prefabs.Register("dialogue-overlay", overlay));
 
             BattleSetup setup = root.Add<BattleSetup>("Battle Setup");
             setup.Set("avatarPrefab", new BeastBreaker.AssetManagement.AssetReferenceAvatar("avatar"));
@@ -70,6 +73,8 @@ namespace Host
 
             DebugScene.Build(root, prefabs);
             Wire.Fill(root);
+            // The bow's ammo display also shows its tooltip (the bow tutorial's end-turn prompt waits behind it).
+            root.GetComponentInChildren<BowViewController>(true).ammoDisplay.gameObject.AddComponent<ShowTooltipWhenSelected>();
             CachedAttribute.FillIn(root);
             root.SetActive(true);
             return new[] { root };

@@ -1,12 +1,109 @@
+using System;
+using System.Collections.Generic;
 using BeastBreaker;
+using BeastBreaker.AssetManagement;
+using BeastBreaker.Battle.Tutorial;
+using BeastBreaker.Data;
+using BeastBreaker.Shared.Tutorial;
+using UnityEngine;
 
 namespace Host
 {
-    // The quests with a battle tutorial, and their tutorial prefabs.
+    // The quests with a battle tutorial, and their tutorial prefabs: the controller, its phases and the prompts and
+    // conversations they use, as the game's tutorial prefabs hold them. `--tutorial NAME` picks one.
     public static class Tutorials
     {
+        private static readonly Dictionary<string, Func<Prefabs, GameObject>> builders = new Dictionary<string, Func<Prefabs, GameObject>>
+        {
+            { "knives", Knives },
+            { "hammer", Hammer },
+            { "bow", Bow },
+        };
+
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data)
         {
+            if (options.tutorial == null)
+            {
+                return;
+            }
+            if (!builders.TryGetValue(options.tutorial, out Func<Prefabs, GameObject> build))
+            {
+                throw new ArgumentException($"Unknown tutorial \"{options.tutorial}\"; known: {string.Join(", ", builders.Keys)}");
+            }
+            QuestData quest = ScriptableObject.CreateInstance<QuestData>();
+            quest.name = "Tutorial " + options.tutorial;
+            quest.locationName = prefabs.biome.name;
+            quest.biome = prefabs.biome;
+            quest.beastIdentity = prefabs.beastIdentity;
+            quest.beastLevel = options.level;
+            quest.battleTutorial = Prefabs.Register("tutorial-" + options.tutorial, build(prefabs));
+            data.selectedExpedition = new ExpeditionData { quest = quest, locationName = quest.locationName };
+        }
+
+        // A conversation: its data in the catalog under "dialogue-<name>", each line "actor: text".
+        private static AssetReferenceDialogueData Convo(string name, params string[] lines)
+        {
+            DialogueDataObj dialogue = ScriptableObject.CreateInstance<DialogueDataObj>();
+            dialogue.name = name;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                dialogue.data.lines.Add(new DialogueLineData { actor = line.Substring(0, colon), text = line.Substring(colon + 1).Trim() });
+            }
+            string key = "dialogue-" + name;
+            UnityEngine.AddressableAssets.Addressables.catalog[key] = dialogue;
+            return new AssetReferenceDialogueData(key);
+        }
+
+        private static T Prompt<T>(GameObject tutorial, string name, string text) where T : TutorialPrompt
+        {
+            T prompt = tutorial.Add<T>(name);
+            prompt.text = text;
+            return prompt;
+        }
+
+        // Knives: an intro on the first turn, a line after the first throw and one after the first pickup.
+        private static GameObject Knives(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Knives Tutorial");
+            go.AddComponent<KnivesTutorialController>()
+                .Set("introDialogue", Convo("knives-intro", "Mentor: Knives fly where you aim and stay where they land.", "Mentor: Throw one at the beast."))
+                .Set("throwDialogue", Convo("knives-throw", "Mentor: A thrown knife is gone until you pick it up again."))
+                .Set("pickupDialogue", Convo("knives-pickup", "Mentor: Dash through your knives to gather them back."));
+            return go;
+        }
+    
+        // Hammer: an intro on the first turn; after the first Smash, its momentum (inertia) is pointed out; the first
+        // time a combo is lost (another ability used), that is pointed out too.
+        private static GameObject Hammer(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Hammer Tutorial");
+            HammerTutorialController controller = go.AddComponent<HammerTutorialController>();
+            controller
+                .Set("momentumAbilityId", "Smash")
+                .Set("introDialogue", Convo("hammer-intro", "Mentor: The hammer swings you into the beast.", "Mentor: Give it a Smash."))
+                .Set("momentumDialogue", Convo("hammer-momentum", "Mentor: Each Smash builds inertia: the next one flies further."))
+                .Set("loseInertiaDialogue", Convo("hammer-lose-inertia", "Mentor: Swinging something else costs the other abilities their inertia."))
+                .Set("gainInertiaPrompt", Prompt<TutorialPrompt>(go, "Gain Inertia Prompt", "Inertia builds with each use."))
+                .Set("loseInertiaPrompt", Prompt<TutorialPrompt>(go, "Lose Inertia Prompt", "Inertia drops when you switch."));
+            return go;
+        }
+    
+        // Bow: the intro and a prompt to roll; after the roll, a prompt to shoot; a shot that leaves an arrow brings
+        // the lesson on ending the turn early. A turn that starts with charge, and running out of it, have lines too.
+        private static GameObject Bow(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Bow Tutorial");
+            go.AddComponent<BowTutorialController>()
+                .Set("introDialogue", Convo("bow-intro", "Mentor: Spare arrows turn into charge when your turn starts.", "Mentor: Roll to nock another."))
+                .Set("afterRollDialogue", Convo("bow-after-roll", "Mentor: The roll moved you and nocked an arrow."))
+                .Set("afterUseAbilityDialogue", Convo("bow-after-use", "Mentor: You still hold an arrow: end the turn early to keep it as charge."))
+                .Set("startWithChargeDialogue", Convo("bow-start-with-charge", "Mentor: The arrows you kept became charge."))
+                .Set("remainingAmmoDialogue", Convo("bow-remaining-ammo", "Mentor: Out of charge: arrows still in hand can be shot on their own."))
+                .Set("useRechargeRollPrompt", Prompt<TutorialPrompt>(go, "Use Recharge Roll Prompt", "Use the recharge roll."))
+                .Set("afterRechargeRollPrompt", Prompt<TutorialPrompt>(go, "After Recharge Roll Prompt", "Now shoot."))
+                .Set("endTurnEarlyPrompt", Prompt<TutorialPrompt>(go, "End Turn Early Prompt", "End your turn early."));
+            return go;
         }
     }
 }

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using BeastBreaker;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The battle tutorials (host/Tutorials.cs), each played through by its script in host/plays/tutorial-*.txt: the
+    // phases, prompts and conversations come in order and the fight ends.
+    public class TutorialTests
+    {
+        // The scripts live beside the host, found from this source file's own path (the build output is elsewhere).
+        private static string Script(string name, [CallerFilePath] string here = "")
+        {
+            string path = Path.Combine(Path.GetDirectoryName(here), "..", "..", "host", "plays", "tutorial-" + name + ".txt");
+            return File.ReadAllText(path);
+        }
+
+        private static void InOrder(string log, params string[] parts)
+        {
+            int at = 0;
+            foreach (string part in parts)
+            {
+                int found = log.IndexOf(part, at, StringComparison.Ordinal);
+                Assert.True(found >= 0, $"\"{part}\" not found after position {at} in the log:\n{log}");
+                at = found + part.Length;
+            }
+        }
+
+        [Fact]
+        public void KnivesTutorialTalksThroughTheThrowAndThePickup()
+        {
+            var (result, log) = Play.Run(Script("knives"), weapon: "Dagger", tutorial: "knives");
+
+            InOrder(log,
+                "Dialogue: Mentor: Knives fly where you aim",
+                "Dialogue: Mentor: Throw one at the beast.",
+                "Firing ability \"Toss\"",
+                "Dialogue: Mentor: A thrown knife is gone",
+                "Firing ability \"Dash\"",
+                "Dialogue: Mentor: Dash through your knives",
+                "Quest \"Tutorial knives\" completed");
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void HammerTutorialPointsOutLostInertiaAfterTheFirstSmash()
+        {
+            var (result, log) = Play.Run(Script("hammer"), weapon: "Hammer", tutorial: "hammer");
+
+            // Paying for the Smash makes the Slam lose inertia at 0 (a loss of 0 is still a loss), so the lost-inertia
+            // line comes first and the momentum line never does.
+            InOrder(log,
+                "Dialogue: Mentor: The hammer swings you into the beast.",
+                "Dialogue: Mentor: Give it a Smash.",
+                "Firing ability \"Smash\"",
+                "Dialogue: Mentor: Swinging something else costs",
+                "Tutorial prompt \"Lose Inertia Prompt\" shown",
+                "Tutorial prompt \"Lose Inertia Prompt\" hidden",
+                "Firing ability \"Slam\"",
+                "Quest \"Tutorial hammer\" completed");
+            Assert.DoesNotContain("Each Smash builds inertia", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void BowTutorialTeachesTheRollThenEndingTheTurnEarly()
+        {
+            var (result, log) = Play.Run(Script("bow"), weapon: "Bow", tutorial: "bow");
+
+            InOrder(log,
+                "Dialogue: Mentor: Spare arrows turn into charge",
+                "Tutorial prompt \"Use Recharge Roll Prompt\" shown",
+                "Tutorial prompt \"Use Recharge Roll Prompt\" hidden",
+                "Firing ability \"RechargeRoll\"",
+                "Dialogue: Mentor: The roll moved you",
+                "Tutorial prompt \"After Recharge Roll Prompt\" shown",
+                "Tutorial prompt \"After Recharge Roll Prompt\" hidden",
+                "Firing ability \"Shot\"",
+                "Dialogue: Mentor: You still hold an arrow",
+                "Tutorial prompt \"End Turn Early Prompt\" shown",
+                "Tutorial prompt \"End Turn Early Prompt\" hidden",
+                "== Round 2",
+                "Dialogue: Mentor: The arrows you kept became charge.",
+                "Dialogue: Mentor: Out of charge",
+                "Quest \"Tutorial bow\" completed");
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+    }
+}
