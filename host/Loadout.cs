@@ -1,12 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using BeastBreaker;
+using BeastBreaker.Battle.Companions;
+using BeastBreaker.Battle.Consumables;
+using BeastBreaker.Battle.Essences;
+using BeastBreaker.Data;
+using BeastBreaker.Data.Equipment;
+using BeastBreaker.Player.Ability;
+using BeastBreaker.Player.Ability.Effects;
+using BeastBreaker.Player.Ability.Events;
+using BeastBreaker.Player.Armor;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
 
 namespace Host
 {
     // What the avatar brings to the fight besides its weapon: companions, consumables, essence, armor and snails.
+    // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
+    // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
+    // equipped armor set and snails.
+    //   --consumable HealthPotion|ChargePotion|BlockPotion   --companion Bowscout|Poppy
+    //   --essence Explosive|Fire   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
     public static class Loadout
     {
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data, TrackingData tracking)
         {
+            tracking.consumables = options.consumables.Select(name => Consumable(prefabs, name)).ToArray();
+            foreach (string name in options.companions)
+            {
+                data.avatarData.selectedCompanions.Add(Companion(prefabs, name));
+            }
+            if (options.essence != null)
+            {
+                tracking.essenceData = Essence(prefabs, options.essence);
+                // The weapon's abilities apply the essence where they hit.
+                foreach (ProjectileImpactEvent onImpact in prefabs.root.GetComponentsInChildren<ProjectileImpactEvent>(true))
+                {
+                    onImpact.gameObject.AddComponent<ApplyEssenceEffect>();
+                }
+            }
+            if (options.armor != null)
+            {
+                string[] names = options.armor.Split('+');
+                data.avatarData.equipment.equippedArmorSet = Armor(prefabs, names[0]);
+                foreach (string snail in names.Skip(1))
+                {
+                    data.avatarData.equipment.equippedSnails.Add(Snail(prefabs, snail));
+                }
+            }
+        }
+
+        private static Exception Unknown(string family, string name)
+        {
+            return new InvalidDataException($"Unknown {family} \"{name}\"");
+        }
+
+        // A consumable: its data, and a prefab holding the Consumable with its ability on a child; the ability does
+        // not move (no steps) and its effects run when it starts.
+        private static ConsumableData Consumable(Prefabs prefabs, string name)
+        {
+            ConsumableData data = ScriptableObject.CreateInstance<ConsumableData>();
+            data.name = name;
+            data.displayName = name;
+            data.shortName = name;
+            data.icon = new AssetReferenceSprite(Prefabs.Blank);
+            GameObject go = prefabs.Prefab(name);
+            go.AddComponent<Consumable>().data = data;
+            ConsumableAbility ability = go.Add<ConsumableAbility>(name);
+            ability.movementType = AbilityMovementType.Player;
+            ability.projectileData = new PlayerAbilityProjectile();
+            go.GetComponent<Consumable>().ability = ability;
+            GameObject onStart = ability.gameObject.Child("On Start");
+            onStart.AddComponent<AbilityStartEvent>();
+            switch (name)
+            {
+                case "HealthPotion":
+                    data.effectDescription = "Restore {Healing} health.";
+                    data.uses = 2;
+                    data.variables.Add(new AbilityVariable { id = "Healing", baseValue = 3, upgradedValue = 3 });
+                    onStart.AddComponent<GainHealthEffect>().healthGain = new VariableReference("Healing");
+                    break;
+                case "ChargePotion":
+                    data.effectDescription = "Gain {Charge} charge.";
+                    data.uses = 1;
+                    data.variables.Add(new AbilityVariable { id = "Charge", baseValue = 10, upgradedValue = 10 });
+                    onStart.AddComponent<GainChargeEffect>().amount = new VariableReference("Charge");
+                    break;
+                case "BlockPotion":
+                    data.effectDescription = "Gain {Block} block.";
+                    data.uses = 1;
+                    data.variables.Add(new AbilityVariable { id = "Block", baseValue = 3, upgradedValue = 3 });
+                    onStart.AddComponent<GainBlockEffect>().amount = new VariableReference("Block");
+                    break;
+                default:
+                    throw Unknown("consumable", name);
+            }
+            data.battlePrefab = Prefabs.Register("consumable-" + name, go);
+            return data;
+        }
+
+        // A companion: its data and battle prefab. Bowscout shoots arrows in from the arena's edges, each doing 1
+        // damage where it lands; Poppy throws bouncing seeds from the edges.
+        private static CompanionData Companion(Prefabs prefabs, string name)
+        {
+            CompanionData data = ScriptableObject.CreateInstance<CompanionData>();
+            data.name = name;
+            data.id = name;
+            data.displayName = name;
+            data.icon = new AssetReferenceSprite(Prefabs.Blank);
+            data.splashImage = new AssetReferenceSprite(Prefabs.Blank);
+            GameObject go = prefabs.Prefab(name);
+            switch (name)
+            {
+                case "Bowscout":
+                    BowscoutBattleCompanion bowscout = go.AddComponent<BowscoutBattleCompanion>();
+                    bowscout.Set("projectileData", new PlayerAbilityProjectile { prefab = Shot(prefabs, "Bowscout Arrow"), doesBounce = false });
+                    bowscout.Set("hitParticles", prefabs.Prefab("Bowscout Hit Particles"));
+                    break;
+                case "Poppy":
+                    PoppyBattleCompanion poppy = go.AddComponent<PoppyBattleCompanion>();
+                    poppy.Set("projectileData", new PlayerAbilityProjectile { prefab = Shot(prefabs, "Poppy Seed"), doesBounce = true });
+                    poppy.Set("landParticles", prefabs.Prefab("Poppy Land Particles"));
+                    break;
+                default:
+                    throw Unknown("companion", name);
+            }
+            go.GetComponent<BattleCompanion>().Set("companion", data);
+            data.battlePrefab = Prefabs.Register("companion-" + name, go);
+            data.upgradedBattlePrefab = data.battlePrefab;
+            return data;
+        }
+
+        // A projectile shot by something other than the avatar's ability.
+        private static Projectile Shot(Prefabs prefabs, string name)
+        {
+            GameObject go = prefabs.Prefab(name);
+            go.AddComponent<Entity>().team = EntityTeam.PLAYERS;
+            Projectile projectile = go.AddComponent<Projectile>();
+            projectile.aimViewPrefab = prefabs.avatarPrefab.GetComponent<Projectile>().aimViewPrefab;
+            projectile.startRadius = 20;
+            return projectile;
+        }
+
+        // An essence: its data and battle prefab. Explosive bursts at the first impact of an ability and damages
+        // the scales around it; Fire scorches the parts it splashes so their neighbours cannot regrow.
+        private static EssenceData Essence(Prefabs prefabs, string name)
+        {
+            EssenceData data = ScriptableObject.CreateInstance<EssenceData>();
+            data.name = name;
+            data.displayName = name;
+            data.icon = new AssetReferenceSprite(Prefabs.Blank);
+            GameObject go = prefabs.Prefab(name + " Essence");
+            switch (name)
+            {
+                case "Explosive":
+                    data.description = "Bursts on impact, damaging nearby scales.";
+                    ExplosiveEssence explosive = go.AddComponent<ExplosiveEssence>();
+                    explosive.Set("damage", 1).Set("hitPause", 0.05f);
+                    explosive.aoePrefab = Burst(prefabs, "Explosive Burst", 450f);
+                    break;
+                case "Fire":
+                    data.description = "Scorches the parts it splashes.";
+                    FireEssence fire = go.AddComponent<FireEssence>();
+                    fire.aoePrefab = Burst(prefabs, "Fire Splash", 450f);
+                    fire.Set("modifierPrefab", Scorched(prefabs));
+                    break;
+                default:
+                    throw Unknown("essence", name);
+            }
+            go.GetComponent<Essence>().data = data;
+            data.battlePrefab = Prefabs.Register("essence-" + name, go);
+            return data;
+        }
+
+        // Fire's tile modifier: an overlay drawn over the part and a pool of burn particles.
+        private static ScorchedEssenceEffect Scorched(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Scorched");
+            ScorchedEssenceEffect scorched = go.AddComponent<ScorchedEssenceEffect>();
+            MeshGenerator overlay = go.Add<MeshGenerator>("Overlay");
+            overlay.gameObject.AddComponent<MeshFilter>();
+            overlay.gameObject.AddComponent<MeshRenderer>();
+            GameObject burn = prefabs.Prefab("Burn Particles");
+            burn.AddComponent<ParticleEffect>();
+            ParticleSystem.MainModule main = burn.AddComponent<ParticleSystem>().main;
+            main.duration = 0.5f;
+            PrefabPool pool = go.Add<PrefabPool>("Burn Particles");
+            pool.prefab = burn;
+            scorched.Set("meshGenerator", overlay).Set("burnParticlesPool", pool);
+            Wire.Fill(go);
+            return scorched;
+        }
+
+        // A one-shot area of effect: a circle on the damage-zone layer.
+        private static AreaOfEffect Burst(Prefabs prefabs, string name, float radius)
+        {
+            GameObject go = prefabs.Prefab(name);
+            AreaOfEffect aoe = Prefabs.AddInEditor<AreaOfEffect>(go);
+            CircleCollider2D circle = go.AddComponent<CircleCollider2D>();
+            circle.radius = radius;
+            circle.isTrigger = true;
+            aoe.collider = circle;
+            aoe.preview = go.Child("Preview");
+            aoe.effects = go.Child("Effects");
+            return aoe;
+        }
+
+        // An armor set: its data and a battle prefab carrying its effects.
+        private static ArmorSetData Armor(Prefabs prefabs, string name)
+        {
+            ArmorSetData data = ScriptableObject.CreateInstance<ArmorSetData>();
+            data.name = name;
+            data.displayName = name;
+            data.icon = new AssetReferenceSprite(Prefabs.Blank);
+            GameObject go = prefabs.Prefab(name + " Armor");
+            switch (name)
+            {
+                case "Vital":
+                    data.description = "+5 max health.";
+                    go.AddComponent<IncreaseMaxHealthEffect>();
+                    break;
+                case "Bulwark":
+                    data.description = "Start the fight with 5 block.";
+                    go.AddComponent<IncreaseStartingBlockEffect>();
+                    break;
+                default:
+                    throw Unknown("armor set", name);
+            }
+            go.AddComponent<ArmorSet>().data = data;
+            data.battlePrefab = Prefabs.Register("armor-" + name, go);
+            return data;
+        }
+
+        // A snail charm: its data and a battle prefab carrying its effects, hung under the armor set.
+        private static SnailCharmData Snail(Prefabs prefabs, string name)
+        {
+            SnailCharmData data = ScriptableObject.CreateInstance<SnailCharmData>();
+            data.name = name;
+            data.displayName = name;
+            data.icon = new AssetReferenceSprite(Prefabs.Blank);
+            GameObject go = prefabs.Prefab(name + " Snail");
+            switch (name)
+            {
+                case "Swift":
+                    data.description = "More steps for the avatar.";
+                    go.AddComponent<IncreaseAvatarStepsEffect>();
+                    break;
+                case "Sturdy":
+                    data.description = "Start the fight with block.";
+                    go.AddComponent<IncreaseStartingBlockEffect>();
+                    break;
+                default:
+                    throw Unknown("snail charm", name);
+            }
+            go.AddComponent<SnailCharm>().data = data;
+            data.battlePrefab = Prefabs.Register("snail-" + name, go);
+            return data;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Galnefen framework's toggle button (framework not available here). Nothing is drawn; the button
 // keeps its state and raises its events: setting isOn to a new value raises onToggle, focus from its group raises
-// onSelect/onDeselect, and the host presses it with Confirm().
+// onSelect/onDeselect, and the host presses it with Confirm(), which also flips it.
 using System;
 using UnityEngine;
 
@@ -41,12 +41,13 @@ namespace Galnefen
             }
         }
 
-        // Host feeding: a click or confirm press on the button.
+        // Host feeding: a click or confirm press on the button; a click also flips the toggle (raising onToggle).
         public void Confirm()
         {
             if (interactable)
             {
                 onConfirm?.Invoke();
+                isOn = !isOn;
             }
         }
 

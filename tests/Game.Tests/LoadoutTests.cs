@@ -1,0 +1,76 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using BeastBreaker;
+using BeastBreaker.Battle.Companions;
+using BeastBreaker.Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    // What the avatar brings besides its weapon (host/Loadout.cs), against the starter beast with the sword. The beast
+    // hits the avatar for its level at the end of each round; its rampage counter starts at its level.
+    public class LoadoutTests
+    {
+        private static Avatar avatar => FightManager.I.avatar;
+
+        [Fact]
+        public void HealthPotionRestoresHealthWithoutAnActionAndIsRemovedWhenItsUsesRunOut()
+        {
+            // Level 2: 2 damage a round, three rounds. The potion (2 uses, 3 health) is clicked in rounds 2 and 3.
+            const string use = "wait 4\nclick ConsumableSlotView(Clone)\nfire\nwait 1\n";
+            var (_, log) = Play.Run("end\n" + use + "end\n" + use, maxSeconds: 25f, level: 2, consumables: new[] { "HealthPotion" });
+
+            Assert.Equal(2, Regex.Matches(log, "Avatar\\(Clone\\): health 8 -> 10").Count);
+            Assert.Empty(avatar.consumables);
+            // The turn goes on with every action left.
+            Assert.Equal(avatar.actions.max, (int)avatar.actions);
+            Assert.Contains("[Battle] Phase: Resolve Avatar Turn", log.Substring(log.LastIndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void BowscoutCountersTheRampageAndRefillsTheCounter()
+        {
+            // Two quiet rounds empty the counter (1); Bowscout then shoots arrows in from the arena's edges.
+            var (result, log) = Play.Run("end\nend\nwait 2", maxSeconds: 15f, companions: new[] { "Bowscout" });
+
+            Assert.Null(result.scene);
+            Assert.Contains("Shooting projectile \"Bowscout Arrow", log);
+            Assert.Contains("Core: health 2 -> 1", log);
+            Assert.Contains("Scale 1,0: health 1 -> 0", log);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+            Assert.True(avatar.companions.Single().isUsed);
+        }
+
+        [Fact]
+        public void ExplosiveEssenceBurstsAtTheFirstImpactAndBreaksTheScalesAround()
+        {
+            // Without essence this slash breaks only "Scale -1,0".
+            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nwait 1", maxSeconds: 8f, essence: "Explosive");
+
+            Assert.Contains("Scale -1,0: health 1 -> 0", log);
+            Assert.Contains("Scale -1,1: health 1 -> 0", log);
+            Assert.Contains("Scale -1,-1: health 1 -> 0", log);
+            Assert.DoesNotContain("Core: health", log);
+        }
+
+        [Fact]
+        public void FireEssenceScorchesTheSplashedPartsSoTheBrokenScaleCannotRegrow()
+        {
+            // Without essence "Scale -1,0" regrows when the beast sets up round 2.
+            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nwait 1\nend\nwait 4", maxSeconds: 12f, essence: "Fire");
+
+            Assert.Contains("Scale -1,0: health 1 -> 0", log);
+            Assert.Contains("== Round 2", log);
+            Assert.DoesNotContain("Scale -1,0: health 0 -> 1", log);
+        }
+
+        [Fact]
+        public void VitalArmorRaisesMaxHealth()
+        {
+            var (_, log) = Play.Run("end\nwait 3", maxSeconds: 8f, armor: "Vital");
+
+            Assert.Equal(15, avatar.entity.health.max);
+            Assert.Contains("Avatar(Clone): health 15 -> 14", log);
+        }
+    }
+}
