@@ -3,12 +3,14 @@ using System.IO;
 using BeastBreaker;
 using BeastBreaker.Arenas;
 using BeastBreaker.Battle;
+using BeastBreaker.Battle.Companions;
 using BeastBreaker.Data;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Weapons;
 using BeastBreaker.Scoring;
 using BeastBreaker.UI;
 using Galnefen;
+using Galnefen.Localization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -71,6 +73,7 @@ namespace Host
             spellbook.shuffleComponent = prefabs.spellbookShuffle;
             setup.Set("spellbookViewController", spellbook);
 
+            BuildCompanionSplash(root);
             DebugScene.Build(root, prefabs);
             Wire.Fill(root);
             // The bow's ammo display also shows its tooltip (the bow tutorial's end-turn prompt waits behind it).
@@ -78,6 +81,64 @@ namespace Host
             CachedAttribute.FillIn(root);
             root.SetActive(true);
             return new[] { root };
+        }
+
+        // The companion's full-screen splash: active in the scene (its Start subscribes to FightManager and switches
+        // it off), with its animator on the same object so the clips' Signal_AnimationFinished reaches the view.
+        private void BuildCompanionSplash(GameObject root)
+        {
+            CompanionSplashView splash = root.Add<CompanionSplashView>("Companion Splash");
+            Animator animator = splash.gameObject.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController
+            {
+                animationClips =
+                {
+                    SplashClip("ShowSplash", 1.5f),
+                    SplashClip("ShowOutro", 1f),
+                },
+            };
+            splash.Set("canvasGroup", splash.gameObject.AddComponent<CanvasGroup>());
+            splash.Set("animator", animator);
+            splash.gameObject.AddComponent<SplashPrinter>().output = output;
+        }
+
+        private static AnimationClip SplashClip(string trigger, float length)
+        {
+            AnimationClip clip = BeastAnimations.Clip(trigger, length, BeastAnimations.Event(length - 0.1f, "Signal_AnimationFinished"));
+            clip.next = null;
+            clip.speedParameter = null;
+            return clip;
+        }
+
+        // Prints the splash's and the outro's line as they appear on screen.
+        private class SplashPrinter : MonoBehaviour
+        {
+            public TextWriter output;
+            private string splash;
+            private string outro;
+
+            private void Update()
+            {
+                CompanionSplashView view = GetComponent<CompanionSplashView>();
+                string splashNow = ((TextView)view.Get("splashText")).text;
+                string outroNow = ((TextView)view.Get("outroText")).text;
+                if (splashNow != splash)
+                {
+                    splash = splashNow;
+                    output.WriteLine($"Companion splash: \"{splash}\"");
+                }
+                if (outroNow != outro)
+                {
+                    outro = outroNow;
+                    output.WriteLine($"Companion outro: \"{outro}\"");
+                }
+            }
+
+            private void OnDisable()
+            {
+                splash = null;
+                outro = null;
+            }
         }
 
         private Arena BuildArena(GameObject root)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BeastBreaker;
+using BeastBreaker.AssetManagement;
 using BeastBreaker.Battle.Companions;
 using BeastBreaker.Battle.Consumables;
 using BeastBreaker.Battle.Essences;
@@ -59,7 +60,7 @@ namespace Host
 
         // A consumable: its data, and a prefab holding the Consumable with its ability on a child; the ability does
         // not move (no steps) and its effects run when it starts.
-        private static ConsumableData Consumable(Prefabs prefabs, string name)
+        internal static ConsumableData Consumable(Prefabs prefabs, string name)
         {
             ConsumableData data = ScriptableObject.CreateInstance<ConsumableData>();
             data.name = name;
@@ -111,6 +112,13 @@ namespace Host
             data.displayName = name;
             data.icon = new AssetReferenceSprite(Prefabs.Blank);
             data.splashImage = new AssetReferenceSprite(Prefabs.Blank);
+            // The splash and its outro each say one line; the portrait shown after the splash is a sprite collection.
+            data.splashDialogue = new[] { Line(name + "-splash", name + ": Leave this one to me!") };
+            data.splashOutroDialogue = new[] { Line(name + "-outro", name + ": That should slow it down.") };
+            data.postSplashExpression = "Happy";
+            GameObject sprites = prefabs.Prefab(name + " Sprites");
+            sprites.AddComponent<BeastBreaker.Characters.CharacterSpriteCollection>();
+            data.spritesPrefab = Prefabs.Register("companion-sprites-" + name, sprites);
             GameObject go = prefabs.Prefab(name);
             switch (name)
             {
@@ -131,6 +139,17 @@ namespace Host
             data.battlePrefab = Prefabs.Register("companion-" + name, go);
             data.upgradedBattlePrefab = data.battlePrefab;
             return data;
+        }
+
+        // A one-line dialogue "actor: text", in the catalog under "dialogue-<key>".
+        private static AssetReferenceDialogueData Line(string key, string line)
+        {
+            DialogueDataObj dialogue = ScriptableObject.CreateInstance<DialogueDataObj>();
+            dialogue.name = key;
+            int colon = line.IndexOf(':');
+            dialogue.data.lines.Add(new DialogueLineData { actor = line.Substring(0, colon), expression = "Happy", text = line.Substring(colon + 1).Trim() });
+            Addressables.catalog["dialogue-" + key] = dialogue;
+            return new AssetReferenceDialogueData("dialogue-" + key);
         }
 
         // A projectile shot by something other than the avatar's ability.

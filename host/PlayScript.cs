@@ -7,6 +7,7 @@ using BeastBreaker;
 using BeastBreaker.Player.Weapons;
 using Galnefen;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using Object = UnityEngine.Object;
 
@@ -19,6 +20,7 @@ namespace Host
     //   end            press "Battle/End Turn" once the player can choose
     //   press ACTION   press any named action (the rest of the line);   confirm / cancel   press that button
     //   click BUTTON   the EventSystem delivers a click to the shown button of that name
+    //   hover NAME     the EventSystem delivers a pointer-enter to the shown object of that name (e.g. a tooltip)
     //   set VALUE ACTION   give a named action a value (the rest of the line), e.g. a popup's answer
     //   confirm-all    press confirm every second from now on (through the scoring screen)
     //   wait SECONDS   let game time pass;   wait-end   wait until the fight is over
@@ -98,6 +100,15 @@ namespace Host
                     ToggleButton button = Object.FindObjectsOfType<ToggleButton>().FirstOrDefault(b => b.name == words[1] && b.isActiveAndEnabled);
                     if (button == null) return false;
                     button.Confirm();
+                    return true;
+                case "hover":
+                    GameObject hovered = Object.FindObjectsOfType<GameObject>()
+                        .FirstOrDefault(g => g.name == words[1] && g.GetComponent<IPointerEnterHandler>() != null);
+                    if (hovered == null) return false;
+                    foreach (IPointerEnterHandler handler in hovered.GetComponents<IPointerEnterHandler>())
+                    {
+                        handler.OnPointerEnter(new PointerEventData(EventSystem.current));
+                    }
                     return true;
                 case "set":
                     input.SetValue(string.Join(" ", words, 2, words.Length - 2), Number(words[1]));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BeastBreaker;
 using BeastBreaker.AssetManagement;
+using System.Reflection;
 using BeastBreaker.Battle.Tutorial;
 using BeastBreaker.Data;
 using BeastBreaker.Shared.Tutorial;
@@ -18,6 +19,7 @@ namespace Host
             { "knives", Knives },
             { "hammer", Hammer },
             { "bow", Bow },
+            { "four", Four },
         };
 
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data)
@@ -103,6 +105,28 @@ namespace Host
                 .Set("useRechargeRollPrompt", Prompt<TutorialPrompt>(go, "Use Recharge Roll Prompt", "Use the recharge roll."))
                 .Set("afterRechargeRollPrompt", Prompt<TutorialPrompt>(go, "After Recharge Roll Prompt", "Now shoot."))
                 .Set("endTurnEarlyPrompt", Prompt<TutorialPrompt>(go, "End Turn Early Prompt", "End your turn early."));
+            return go;
+        }
+    
+        // Four: the beast is set up apart while the avatar arrives, then regrows slowly. On the first player turn, the
+        // intro, then a charge potion is handed over and a prompt waits until its slot's tooltip is opened (end turn
+        // and the abilities stay locked until then). After the first core falls, the next ability brings a line and
+        // a health potion. A dead avatar is revived behind a fade to black.
+        private static GameObject Four(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Tutorial 4");
+            // The phase is serialized inside the controller (its class is internal to the game).
+            FieldInfo field = typeof(BattleTutorial4Controller).GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic);
+            object phase = Activator.CreateInstance(field.FieldType, true);
+            phase
+                .Set("introDialogue", Convo("four-intro", "Mentor: Potions help when the fight turns.", "Mentor: Here, take this one."))
+                .Set("destroyCoresDialogue", Convo("four-destroy-cores", "Mentor: A core down! Have a health potion for the rest."))
+                .Set("prompt", Prompt<TutorialPrompt>(go, "Consumable Prompt", "Look at the potion to learn what it does."))
+                .Set("chargePotion", Loadout.Consumable(prefabs, "ChargePotion"))
+                .Set("healthPotion", Loadout.Consumable(prefabs, "HealthPotion"));
+            go.AddComponent<BattleTutorial4Controller>()
+                .Set("phase1", phase)
+                .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"));
             return go;
         }
     }

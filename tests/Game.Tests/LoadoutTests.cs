@@ -30,8 +30,9 @@ namespace Game.Tests
         [Fact]
         public void BowscoutCountersTheRampageAndRefillsTheCounter()
         {
-            // Two quiet rounds empty the counter (1); Bowscout then shoots arrows in from the arena's edges.
-            var (result, log) = Play.Run("end\nend\nwait 2", maxSeconds: 15f, companions: new[] { "Bowscout" });
+            // Two quiet rounds empty the counter (1); Bowscout's splash waits for a confirm, then it shoots arrows in
+            // from the arena's edges.
+            var (result, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 2", maxSeconds: 20f, companions: new[] { "Bowscout" });
 
             Assert.Null(result.scene);
             Assert.Contains("Shooting projectile \"Bowscout Arrow", log);
@@ -39,6 +40,7 @@ namespace Game.Tests
             Assert.Contains("Scale 1,0: health 1 -> 0", log);
             Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
             Assert.True(avatar.companions.Single().isUsed);
+            Assert.Matches("(?s)Companion splash: \"Leave this one to me!\".*Shooting projectile \"Bowscout Arrow.*Companion outro: ", log);
         }
 
         [Fact]

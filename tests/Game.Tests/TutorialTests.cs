@@ -91,5 +91,27 @@ namespace Game.Tests
             Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
+
+        [Fact]
+        public void TutorialFourHandsOverPotionsAndWaitsForTheTooltip()
+        {
+            var (result, log) = Play.Run(Script("four"), weapon: "Sword", tutorial: "four");
+
+            InOrder(log,
+                "Tutorial: phase 1 of 1 (Tutorial4Phase1)",
+                "Dialogue: Mentor: Potions help when the fight turns.",
+                "Dialogue: Mentor: Here, take this one.",
+                "Tutorial prompt \"Consumable Prompt\" shown",
+                "Tooltip \"ConsumableSlotView(Clone)\" shown: ChargePotion - Gain 10 charge.",
+                "Tutorial prompt \"Consumable Prompt\" hidden",
+                "Firing ability \"Slash\"",
+                "== Round 2",
+                "Core: health 1 -> 0",
+                "Dialogue: Mentor: A core down! Have a health potion",
+                "Quest \"Tutorial four\" completed");
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
     }
 }
