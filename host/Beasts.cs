@@ -14,6 +14,9 @@ namespace Host
     // The beasts the start offers besides the starter beast, built as the game's prefabs.
     //   tiger   TigerBrain: a vital Heart core and a Pelvis core; plans CenterAttack (CenterAttack2 once the
     //           pelvis is dead), SideRush or BottomBat by the avatar's area, turned around in the East/North.
+    //   turtle  TurtleBrain: a vital Head core and two shell cores; plans AttackCenter, AttackLeft or AttackUp_L/_R
+    //           by the avatar's area (turned around in the East/South), and HeadRetract every other turn from
+    //           its third while both shell cores live.
     public static class Beasts
     {
         private const float Size = 300f;
@@ -23,6 +26,7 @@ namespace Host
             switch (name)
             {
                 case "tiger": return BuildTiger(prefabs);
+                case "turtle": return BuildTurtle(prefabs);
                 default: throw new System.ArgumentException("Unknown beast: " + name);
             }
         }
@@ -58,6 +62,44 @@ namespace Host
             controller.animationClips.Add(PosedAttack("BottomBat", "Bat"));
             beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
             beastObj.AddComponent<BeastPose>().turnParameter = "Turned Around";
+            return beastObj;
+        }
+
+        private static GameObject BuildTurtle(Prefabs prefabs)
+        {
+            prefabs.beastIdentity.name = "Turtle";
+            prefabs.beastIdentity.displayName = "Turtle";
+            GameObject beastObj = prefabs.Prefab("Turtle");
+            TurtleBrain brain = beastObj.AddComponent<TurtleBrain>();
+            Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
+
+            // The head two tiles west of the shell's middle, a shell core north and south of it.
+            var cores = new Dictionary<Vector2Int, string> { { new Vector2Int(-2, 0), "Head" }, { new Vector2Int(0, 1), "Shell L" }, { new Vector2Int(0, -1), "Shell R" } };
+            var scales = new[] { new Vector2Int(-1, 0), new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(-1, 1), new Vector2Int(-1, -1),
+                new Vector2Int(1, 1), new Vector2Int(1, -1) };
+            Dictionary<Vector2Int, Tile> tiles = Tiles(prefabs, beastObj, cores, scales);
+            brain.headCore = tiles[new Vector2Int(-2, 0)].GetComponent<TileData>();
+            brain.shellLCore = tiles[new Vector2Int(0, 1)].GetComponent<TileData>();
+            brain.shellRCore = tiles[new Vector2Int(0, -1)].GetComponent<TileData>();
+            beast.vitals.Add(brain.headCore);
+
+            // The head bites west or across the center; each shell half slams its northern corner.
+            Zone(beastObj, "Center", Vector2.zero, new Vector2(2000f, 1600f), brain.headCore);
+            Zone(beastObj, "Left", new Vector2(-1875f, 0f), new Vector2(1250f, 4000f), brain.headCore);
+            Zone(beastObj, "Up_L", new Vector2(-1000f, 1300f), new Vector2(2000f, 1000f), brain.shellLCore);
+            Zone(beastObj, "Up_R", new Vector2(1000f, 1300f), new Vector2(2000f, 1000f), brain.shellRCore);
+
+            RuntimeAnimatorController controller = BeastAnimations.Common();
+            controller.parameters.Add(new AnimatorControllerParameter { name = "TurnAround", type = AnimatorControllerParameterType.Bool });
+            controller.animationClips.Add(PosedAttack("AttackCenter", "Center"));
+            controller.animationClips.Add(PosedAttack("AttackLeft", "Left"));
+            controller.animationClips.Add(PosedAttack("AttackUp_L", "Up_L"));
+            controller.animationClips.Add(PosedAttack("AttackUp_R", "Up_R"));
+            // The head pulled into the shell: no zone held out, nothing lands.
+            controller.animationClips.Add(BeastAnimations.Clip("HeadRetract", 3f, BeastAnimations.Event(0f, nameof(BeastPose.Pose), ""),
+                BeastAnimations.Event(1f, "Signal_TurnSetUp"), BeastAnimations.Event(2.5f, "Signal_TurnResolved")));
+            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
+            beastObj.AddComponent<BeastPose>().turnParameter = "TurnAround";
             return beastObj;
         }
 

@@ -13,6 +13,7 @@ using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Ability.Effects;
 using BeastBreaker.Player.Ability.Events;
 using BeastBreaker.Player.Armor;
+using BeastBreaker.Player.StatusEffects;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 
@@ -22,7 +23,7 @@ namespace Host
     // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
     // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
     // equipped armor set and snails.
-    //   --consumable HealthPotion|ChargePotion|BlockPotion   --companion Bowscout|Poppy
+    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy
     //   --essence Explosive|Fire   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
     public static class Loadout
     {
@@ -95,11 +96,29 @@ namespace Host
                     data.variables.Add(new AbilityVariable { id = "Block", baseValue = 3, upgradedValue = 3 });
                     onStart.AddComponent<GainBlockEffect>().amount = new VariableReference("Block");
                     break;
+                case "HardenedTonic":
+                    data.effectDescription = "Become Hardened for {Turns} turns.";
+                    data.uses = 1;
+                    data.variables.Add(new AbilityVariable { id = "Turns", baseValue = 2, upgradedValue = 2 });
+                    ApplyPlayerStatusEffect apply = onStart.AddComponent<ApplyPlayerStatusEffect>();
+                    apply.statusEffectPrefab = Hardened(prefabs);
+                    apply.amount = new VariableReference("Turns");
+                    break;
                 default:
                     throw Unknown("consumable", name);
             }
             data.battlePrefab = Prefabs.Register("consumable-" + name, go);
             return data;
+        }
+
+        // The Hardened status effect: while it lasts, each hit gives the avatar as much block as the damage it did.
+        private static HardenedStatus Hardened(Prefabs prefabs)
+        {
+            HardenedStatus hardened = prefabs.Prefab("Hardened").AddComponent<HardenedStatus>();
+            hardened.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
+            hardened.tooltipData.shortName = "Hardened";
+            hardened.icon = new AssetReferenceSprite(Prefabs.Blank);
+            return hardened;
         }
 
         // A companion: its data and battle prefab. Bowscout shoots arrows in from the arena's edges, each doing 1

@@ -5,7 +5,10 @@ using BeastBreaker.AssetManagement;
 using System.Reflection;
 using BeastBreaker.Battle.Tutorial;
 using BeastBreaker.Data;
+using BeastBreaker.Player.Ability.Effects;
+using BeastBreaker.Player.Ability.Events;
 using BeastBreaker.Shared.Tutorial;
+using BeastBreaker.UI;
 using UnityEngine;
 
 namespace Host
@@ -20,6 +23,7 @@ namespace Host
             { "hammer", Hammer },
             { "bow", Bow },
             { "four", Four },
+            { "conditions", Conditions },
         };
 
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data)
@@ -128,6 +132,59 @@ namespace Host
                 .Set("phase1", phase)
                 .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"));
             return go;
+        }
+
+        // Conditions (--weapon Sword): the beast is set apart while the avatar arrives; on the first player turn, the
+        // intro. Each Slash builds up Scar (half the beast's level); cores cannot fall and the darts never run out
+        // meanwhile. Once scarred, the Scar condition's tooltip is waited for, then the fight is finished.
+        private static GameObject Conditions(Prefabs prefabs)
+        {
+            GameObject slash = (GameObject)UnityEngine.AddressableAssets.Addressables.catalog["ability-Slash"];
+            GameObject onStart = slash.Child("Scar Buildup");
+            onStart.AddComponent<AbilityStartEvent>();
+            BuildupConditionEffect buildup = onStart.AddComponent<BuildupConditionEffect>();
+            buildup.conditionType = BeastConditionType.Scar;
+            buildup.amountMode = BuildupConditionEffect.AmountMode.LevelRelative;
+            buildup.buildupAmountRelative = 0.5f;
+
+            GameObject go = prefabs.Prefab("Conditions Tutorial");
+            go.AddComponent<ScarConditionSlot>();
+            Type type = typeof(ConditionsTutorialBattleController);
+            object phase1 = Activator.CreateInstance(type.GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase2 = Activator.CreateInstance(type.GetField("phase2", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase2
+                .Set("introDialogue", Convo("conditions-intro", "Mentor: Some blows leave a mark.", "Mentor: Slash the beast to build up Scar."))
+                .Set("outOfDartsDialogue", Convo("conditions-out-of-darts", "Mentor: Here, more darts."))
+                .Set("killCoreDialogue", Convo("conditions-kill-core", "Mentor: Woah there, not yet!"))
+                .Set("applyScarDialogue", Convo("conditions-apply-scar", "Mentor: The Scar is building up. Keep going."))
+                .Set("triggerDialogue", Convo("conditions-trigger", "Mentor: The beast is scarred!"));
+            object phase3 = Activator.CreateInstance(type.GetField("phase3", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase3
+                .Set("finishIt", Convo("conditions-finish-it", "Mentor: Now finish it."))
+                .Set("prompt", Prompt<TutorialPrompt>(go, "Scar Prompt", "Look at the Scar to learn what it does."));
+            go.AddComponent<ConditionsTutorialBattleController>()
+                .Set("canvas", go.AddComponent<Canvas>())
+                .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"))
+                .Set("phase1", phase1)
+                .Set("phase2", phase2)
+                .Set("phase3", phase3);
+            return go;
+        }
+
+        // The Scar condition's view in the fight's condition list (the tutorial looks it up by name): only its tooltip.
+        private class ScarConditionSlot : MonoBehaviour
+        {
+            private void Awake()
+            {
+                Transform parent = FightViewController.I.beastConditionViewParent;
+                if (parent.Find("Scar") != null)
+                {
+                    return;
+                }
+                TooltipData tooltip = ScriptableObject.CreateInstance<TooltipData>();
+                tooltip.details = new TooltipDetail { title = "Scar", description = "A scarred beast takes more damage." };
+                parent.gameObject.Add<ShowTooltipWhenSelected>("Scar").defaultTooltip = tooltip;
+            }
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     // The beast's side of the fight: its brain's plan, its attacks, its regrowth and its conditions. The starter beast
-    // (3x3 tiles around the origin, the avatar at (-1800, 0) in its "Left" zone) unless the test names the tiger
+    // (3x3 tiles around the origin, the avatar at (-1800, 0) in its "Left" zone) unless the test names the tiger or turtle
     // (host/Beasts.cs). The debug tools stand in for the player where aiming would be long-winded.
     public class BeastTests
     {
@@ -47,6 +47,20 @@ namespace Game.Tests
                 "== Round 3", "Beast plan: CenterAttack\n", "Pelvis: health 2 -> 0", "== Round 4", "Beast plan: CenterAttack2");
             // Each move left the zone of the attack planned, and the center attack died with the pelvis.
             Assert.DoesNotContain("Avatar(Clone): health", log);
+        }
+
+        [Fact]
+        public void TheTurtlePlansByTheAvatarsAreaAndRetractsOnItsThirdTurn()
+        {
+            // Moved into the North triangle's west half during the first turn, then left standing there.
+            string script = Open + $"set {MoveAvatar} Debug/Choose Tool\npress Debug/Choose Tool\naim -300 1500\npress UI/Click\nwait 0.5\npress Debug/Choose Tool\n"
+                + EndTurn + EndTurn + EndTurn;
+            var (_, log) = Play.Run(script, maxSeconds: 30f, level: 3, beast: "turtle");
+
+            // West edge: AttackLeft (dodged); North-West: AttackUp_L, which lands; third turn: HeadRetract.
+            AssertInOrder(log, "== Round 1", "Beast plan: AttackLeft", "== Round 2", "Beast plan: AttackUp_L",
+                "Avatar(Clone): health 10 -> 7", "== Round 3", "Beast plan: HeadRetract");
+            Assert.Equal(1, Regex.Matches(log, "Avatar\\(Clone\\): health").Count);
         }
 
         [Fact]

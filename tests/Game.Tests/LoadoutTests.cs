@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using BeastBreaker;
 using BeastBreaker.Battle.Companions;
 using BeastBreaker.Player;
+using BeastBreaker.Player.StatusEffects;
 using Xunit;
 
 namespace Game.Tests
@@ -73,6 +74,27 @@ namespace Game.Tests
 
             Assert.Equal(15, avatar.entity.health.max);
             Assert.Contains("Avatar(Clone): health 15 -> 14", log);
+        }
+
+        [Fact]
+        public void HardenedTonicGivesBlockOnEachHitUntilItTicksDownAndIsRemoved()
+        {
+            // Level 2: the beast hits for 2 at the end of each round. The tonic makes the avatar Hardened for 2 turns.
+            const string drink = "wait 2\nclick ConsumableSlotView(Clone)\nfire\nwait 1\nend\nwait 4\n";
+            var (_, log) = Play.Run(drink, maxSeconds: 15f, level: 2, consumables: new[] { "HardenedTonic" });
+
+            // Round 2 has begun: one turn ticked off, the effect stays.
+            Assert.Contains("Initializing Hardened(Clone) with value 2", log);
+            Assert.Contains("Avatar(Clone): health 10 -> 8, block 0 -> 2", log);
+            Assert.Contains("== Round 2", log);
+            Assert.Equal(1, (int)avatar.GetStatusEffectOfType(typeof(HardenedStatus)).value.amount);
+
+            (_, log) = Play.Run(drink + "end\nwait 4\nend\nwait 4", maxSeconds: 30f, level: 2, consumables: new[] { "HardenedTonic" });
+
+            // Round 2's hit still gives block; round 3 begins with the effect run out and removed.
+            Assert.Contains("Avatar(Clone): health 8 -> 6, block 0 -> 2", log);
+            Assert.Contains("Avatar(Clone): health 6 -> 4, block 0 -> 0", log);
+            Assert.Null(avatar.GetStatusEffectOfType(typeof(HardenedStatus)));
         }
     }
 }

@@ -113,5 +113,30 @@ namespace Game.Tests
             Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
+
+        [Fact]
+        public void ConditionsTutorialBuildsUpScarThenWaitsForItsTooltip()
+        {
+            var (result, log) = Play.Run(Script("conditions"), weapon: "Sword", level: 2, tutorial: "conditions");
+
+            InOrder(log,
+                "Tutorial: phase 1 of 3 (ConditionsTutorialPhase1)",
+                "Tutorial: phase 2 of 3 (ConditionsTutorialPhase2)",
+                "Dialogue: Mentor: Slash the beast to build up Scar.",
+                "Firing ability \"Slash\"",
+                "Dialogue: Mentor: The Scar is building up.",
+                "Firing ability \"Slash\"",
+                "Dialogue: Mentor: The beast is scarred!",
+                "Tutorial: phase 3 of 3 (ConditionsTutorialPhase3)",
+                "Tutorial prompt \"Scar Prompt\" shown",
+                "Tooltip \"Scar\" shown: Scar",
+                "Tutorial prompt \"Scar Prompt\" hidden",
+                "Dialogue: Mentor: Now finish it.",
+                "Core: health 1 -> 0",
+                "Quest \"Tutorial conditions\" completed");
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
     }
 }
