@@ -143,12 +143,12 @@ namespace Host
             {
                 case "Bowscout":
                     BowscoutBattleCompanion bowscout = go.AddComponent<BowscoutBattleCompanion>();
-                    bowscout.Set("projectileData", new PlayerAbilityProjectile { prefab = Shot(prefabs, "Bowscout Arrow"), doesBounce = false });
+                    bowscout.Set("projectileData", new PlayerAbilityProjectile { prefab = Weapons.ShotPrefab(prefabs, "Bowscout Arrow"), doesBounce = false });
                     bowscout.Set("hitParticles", prefabs.Prefab("Bowscout Hit Particles"));
                     break;
                 case "Poppy":
                     PoppyBattleCompanion poppy = go.AddComponent<PoppyBattleCompanion>();
-                    poppy.Set("projectileData", new PlayerAbilityProjectile { prefab = Shot(prefabs, "Poppy Seed"), doesBounce = true });
+                    poppy.Set("projectileData", new PlayerAbilityProjectile { prefab = Weapons.ShotPrefab(prefabs, "Poppy Seed"), doesBounce = true });
                     poppy.Set("landParticles", prefabs.Prefab("Poppy Land Particles"));
                     break;
                 default:
@@ -169,17 +169,6 @@ namespace Host
             dialogue.data.lines.Add(new DialogueLineData { actor = line.Substring(0, colon), expression = "Happy", text = line.Substring(colon + 1).Trim() });
             Addressables.catalog["dialogue-" + key] = dialogue;
             return new AssetReferenceDialogueData("dialogue-" + key);
-        }
-
-        // A projectile shot by something other than the avatar's ability.
-        private static Projectile Shot(Prefabs prefabs, string name)
-        {
-            GameObject go = prefabs.Prefab(name);
-            go.AddComponent<Entity>().team = EntityTeam.PLAYERS;
-            Projectile projectile = go.AddComponent<Projectile>();
-            projectile.aimViewPrefab = prefabs.avatarPrefab.GetComponent<Projectile>().aimViewPrefab;
-            projectile.startRadius = 20;
-            return projectile;
         }
 
         // An essence: its data and battle prefab. Explosive bursts at the first impact of an ability and damages

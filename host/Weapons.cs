@@ -165,7 +165,7 @@ namespace Host
         }
 
         // A thrown or shot projectile: an entity of the player's team that aims with the avatar's aim view.
-        private static Projectile ShotPrefab(Prefabs prefabs, string name)
+        public static Projectile ShotPrefab(Prefabs prefabs, string name)
         {
             GameObject go = prefabs.Prefab(name);
             go.AddComponent<Entity>().team = EntityTeam.PLAYERS;
