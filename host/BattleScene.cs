@@ -46,7 +46,25 @@ namespace Host
             fightManager.arena = BuildArena(root);
             fightManager.battleStatTracker = root.Add<BattleStatTracker>("Battle Stat Tracker");
             fightManager.effects = BuildEffects(root);
+            // The beast's element drops Earth motes: two per beast level, shared among the cores' droppers. A mote is a
+            // pickup on the Pickup layer, its collider covering the spot it scatters from.
             fightManager.moteData = ScriptableObject.CreateInstance<MoteDataLookup>();
+            SparkData earth = ScriptableObject.CreateInstance<SparkData>();
+            earth.iconFull = new UnityEngine.AddressableAssets.AssetReferenceSprite(Prefabs.Blank);
+            earth.iconEmpty = earth.iconFull;
+            earth.type = Mote.Earth;
+            earth.displayName = "Earth";
+            GameObject mote = prefabs.Prefab("Earth Mote");
+            mote.layer = Layers.Pickup;
+            mote.AddComponent<CircleCollider2D>().radius = 1000f;
+            BeastBreaker.Pickups.MotePickup motePickup = mote.AddComponent<BeastBreaker.Pickups.MotePickup>();
+            motePickup.data = earth;
+            motePickup.spriteTransform = mote.Add<SpriteRenderer>("Sprite").transform;
+            earth.battleMotePrefab = Prefabs.Register("mote-earth", mote);
+            fightManager.moteData.sparks.Add(earth);
+            fightManager.moteData.elementMotes.Add(new MoteDataLookup.ElementMotes { element = prefabs.beastIdentity.element.type, motes = { Mote.Earth } });
+            fightManager.moteData.moteDropAmounts = ScriptableObject.CreateInstance<LinearTable>();
+            fightManager.moteData.moteDropAmounts.values.AddRange(new[] { 0, 2 });
             // The scoring screen's view sits on the UI canvas, apart from its controller, which FightManager.Awake
             // switches off.
             fightManager.scoringController = root.Add<ScoringScreenController>("Scoring Screen Controller");

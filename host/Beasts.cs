@@ -47,6 +47,9 @@ namespace Host
             TileData heart = tiles[new Vector2Int(0, 0)].GetComponent<TileData>();
             brain.corePelvis = tiles[new Vector2Int(2, 0)].GetComponent<TileData>();
             beast.vitals.Add(heart);
+            // Each core scatters an equal share of the beast's motes when it dies.
+            heart.gameObject.AddComponent<BeastBreaker.Pickups.MoteDropper>();
+            brain.corePelvis.gameObject.AddComponent<BeastBreaker.Pickups.MoteDropper>();
 
             // The attack zones, named as the clips trigger them; the Pose event holds out one of them.
             Zone(beastObj, "Center", Vector2.zero, new Vector2(2500f, 2000f), brain.corePelvis);

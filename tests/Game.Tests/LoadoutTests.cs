@@ -96,5 +96,29 @@ namespace Game.Tests
             Assert.Contains("Avatar(Clone): health 6 -> 4, block 0 -> 0", log);
             Assert.Null(avatar.GetStatusEffectOfType(typeof(HardenedStatus)));
         }
+
+        [Fact]
+        public void MotesDroppedByADeadCoreAreCollectedByTheNextShotAndTransferredAtTheEnd()
+        {
+            // As host/plays/motes.txt: the tiger (level 5) drops 10 Earth motes, 5 from each core. The pelvis is killed
+            // in round 1; in round 2 the avatar slashes from below it toward it, then Instant Win ends the fight.
+            const string tool = "press Debug/Choose Tool\n";
+            const string slash = "wait 2\npress Debug/Open\nset 14 Debug/Choose Tool\n" + tool + "aim 600 0\npress UI/Click\nwait 0.5\n" + tool
+                + "end\nwait 6\nset 15 Debug/Choose Tool\n" + tool + "aim 600 -800\npress UI/Click\nwait 0.5\n" + tool
+                + "ability 1\naim 600 0\nfire\nwait 3\n";
+            var (_, log) = Play.Run(slash, maxSeconds: 25f, level: 5, beast: "tiger");
+
+            Assert.Contains("MOTES > Beast mote counts: 10x Earth", log);
+            Assert.Contains("Pelvis: health 2 -> 0", log);
+            Assert.Contains("Done firing ability \"Slash\"", log);
+            // The slash's steps pass within reach of the motes it gathers (where they scattered is random).
+            int collected = FightManager.I.collectedMotes.Values.Sum();
+            Assert.InRange(collected, 1, 5);
+
+            (_, log) = Play.Run(slash + "set 0 Debug/Choose Tool\n" + tool + "wait-end\nconfirm-all\n", maxSeconds: 60f, level: 5, beast: "tiger");
+
+            Assert.Contains($"MOTES > Gained {FightManager.I.collectedMotes.Values.Sum()} Earth motes", log);
+            Assert.True(FightManager.I.collectedMotes.Values.Sum() >= collected);
+        }
     }
 }
