@@ -19,7 +19,7 @@ namespace Host
     //   fire           press "Battle/Use Ability" once an ability is selected
     //   end            press "Battle/End Turn" once the player can choose
     //   press ACTION   press any named action (the rest of the line);   confirm / cancel   press that button
-    //   click BUTTON   the EventSystem delivers a click to the shown button of that name
+    //   click BUTTON   the EventSystem delivers a click to the shown button of that name (the rest of the line)
     //   hover NAME     the EventSystem delivers a pointer-enter to the shown object of that name (e.g. a tooltip)
     //   set VALUE ACTION   give a named action a value (the rest of the line), e.g. a popup's answer
     //   confirm-all    press confirm every second from now on (through the scoring screen)
@@ -97,7 +97,8 @@ namespace Host
                     input.TriggerForOneFrame(string.Join(" ", words, 1, words.Length - 1));
                     return true;
                 case "click":
-                    ToggleButton button = Object.FindObjectsOfType<ToggleButton>().FirstOrDefault(b => b.name == words[1] && b.isActiveAndEnabled);
+                    string name = string.Join(" ", words, 1, words.Length - 1);
+                    ToggleButton button = Object.FindObjectsOfType<ToggleButton>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
                     if (button == null) return false;
                     button.Confirm();
                     return true;

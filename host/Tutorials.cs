@@ -6,6 +6,7 @@ using System.Reflection;
 using BeastBreaker.Battle.Tutorial;
 using BeastBreaker.Data;
 using BeastBreaker.Player.Ability.Effects;
+using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Ability.Events;
 using BeastBreaker.Shared.Tutorial;
 using BeastBreaker.UI;
@@ -24,6 +25,7 @@ namespace Host
             { "bow", Bow },
             { "four", Four },
             { "conditions", Conditions },
+            { "three", Three },
         };
 
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data)
@@ -169,6 +171,59 @@ namespace Host
                 .Set("phase2", phase2)
                 .Set("phase3", phase3);
             return go;
+        }
+
+        // Three (--weapon Sword --beast tiger: a second core, so the fight outlives the first to fall; the hotkeys are
+        // off, abilities are clicked): the beast is set apart while the avatar arrives. On the first player turn, the intro, then a prompt
+        // waits until the beast's tile modifiers tooltip is opened (end turn stays locked until then); the second
+        // turn has a line of its own. After the first core falls, the next ability brings a line; then a prompt
+        // waits for an ability to be readied; the next two player turns bring a line each. The rampage meter at
+        // zero does not end the fight: it is refilled behind a fade to black.
+        private static GameObject Three(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Tutorial 3");
+            go.AddComponent<ModifiersSlot>();
+            Type type = typeof(BattleTutorial3Controller);
+            object phase1 = Activator.CreateInstance(type.GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase1
+                .Set("grannyDialogue", Convo("three-intro", "Granny: The beast's tiles hold modifiers.", "Granny: Look at them before you strike."))
+                .Set("grannySecondTurnDialogue", Convo("three-second-turn", "Granny: Now go for a core."))
+                .Set("modifiersPrompt", Prompt<TutorialPrompt>(go, "Modifiers Prompt", "Look at the modifiers to learn what they do."));
+            object phase2 = Activator.CreateInstance(type.GetField("phase2", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase2.Set("grannyDialogue", Convo("three-core-down", "Granny: A core down! Mind your motes."));
+            object phase3 = Activator.CreateInstance(type.GetField("phase3", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase3.Set("motesPrompt", Prompt<TutorialPrompt>(go, "Motes Prompt", "Ready an ability."));
+            object phase4 = Activator.CreateInstance(type.GetField("phase4", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase4
+                .Set("grannyDialogueShieldBash", Convo("three-shield-bash", "Granny: A shield bash stops the beast short."))
+                .Set("grannyDialogueSpotFlaw", Convo("three-spot-flaw", "Granny: Spot the flaw and strike it."));
+            BattleTutorial3Controller controller = go.AddComponent<BattleTutorial3Controller>();
+            // An empty rampage meter does not end this fight: the controller refills it behind a fade instead.
+            controller.allowBeastRampage = false;
+            controller
+                .Set("canvas", go.AddComponent<Canvas>())
+                .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"))
+                .Set("phase1", phase1)
+                .Set("phase2", phase2)
+                .Set("phase3", phase3)
+                .Set("phase4", phase4);
+            return go;
+        }
+
+        // An entry in the beast's tile modifiers list (tutorial 3 waits for the first one's tooltip): only its tooltip.
+        private class ModifiersSlot : MonoBehaviour
+        {
+            private void Awake()
+            {
+                Transform parent = FightViewController.I.beastTileModifiersView.transform;
+                if (parent.Find("Modifiers") != null)
+                {
+                    return;
+                }
+                TooltipData tooltip = ScriptableObject.CreateInstance<TooltipData>();
+                tooltip.details = new TooltipDetail { title = "Modifiers", description = "Marked tiles change what lands on them." };
+                parent.gameObject.Add<ShowTooltipWhenSelected>("Modifiers").defaultTooltip = tooltip;
+            }
         }
 
         // The Scar condition's view in the fight's condition list (the tutorial looks it up by name): only its tooltip.

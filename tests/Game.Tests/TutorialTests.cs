@@ -138,5 +138,38 @@ namespace Game.Tests
             Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
+
+        [Fact]
+        public void TutorialThreeRunsItsFourPhasesThroughToTheEnd()
+        {
+            var (result, log) = Play.Run(Script("three"), weapon: "Sword", beast: "tiger", tutorial: "three");
+
+            InOrder(log,
+                "Tutorial: phase 1 of 4 (Tutorial3Phase1)",
+                "Dialogue: Granny: The beast's tiles hold modifiers.",
+                "Tutorial prompt \"Modifiers Prompt\" shown",
+                "Tooltip \"Modifiers\" shown: Modifiers",
+                "Tutorial prompt \"Modifiers Prompt\" hidden",
+                "Firing ability \"Slash\"",
+                "== Round 2",
+                "Dialogue: Granny: Now go for a core.",
+                "Tutorial: phase 2 of 4 (Tutorial3Phase2)",
+                "Pelvis: health 2 -> 0",
+                "Firing ability \"Slash\"",
+                "Dialogue: Granny: A core down!",
+                "Tutorial: phase 3 of 4 (Tutorial3Phase3)",
+                "Tutorial prompt \"Motes Prompt\" shown",
+                "Tutorial prompt \"Motes Prompt\" hidden",
+                "Tutorial: phase 4 of 4 (Tutorial3Phase4)",
+                "== Round 3",
+                "Dialogue: Granny: A shield bash stops the beast short.",
+                "== Round 4",
+                "Dialogue: Granny: Spot the flaw and strike it.",
+                "Heart: health 1 -> 0",
+                "Quest \"Tutorial three\" completed");
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
     }
 }
