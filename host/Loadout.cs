@@ -7,6 +7,7 @@ using BeastBreaker.AssetManagement;
 using BeastBreaker.Battle.Companions;
 using BeastBreaker.Battle.Consumables;
 using BeastBreaker.Battle.Essences;
+using BeastBreaker.Battle.TileModifiers;
 using BeastBreaker.Data;
 using BeastBreaker.Data.Equipment;
 using BeastBreaker.Player.Ability;
@@ -23,8 +24,8 @@ namespace Host
     // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
     // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
     // equipped armor set and snails.
-    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy
-    //   --essence Explosive|Fire   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
+    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar
+    //   --essence Explosive|Fire|Acid   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
     public static class Loadout
     {
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data, TrackingData tracking)
@@ -114,15 +115,22 @@ namespace Host
         // The Hardened status effect: while it lasts, each hit gives the avatar as much block as the damage it did.
         private static HardenedStatus Hardened(Prefabs prefabs)
         {
-            HardenedStatus hardened = prefabs.Prefab("Hardened").AddComponent<HardenedStatus>();
-            hardened.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
-            hardened.tooltipData.shortName = "Hardened";
-            hardened.icon = new AssetReferenceSprite(Prefabs.Blank);
-            return hardened;
+            return Status<HardenedStatus>(prefabs, "Hardened");
+        }
+
+        // A status effect prefab with its tooltip name and icon.
+        private static T Status<T>(Prefabs prefabs, string name) where T : StatusEffect
+        {
+            T status = prefabs.Prefab(name).AddComponent<T>();
+            status.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
+            status.tooltipData.shortName = name;
+            status.icon = new AssetReferenceSprite(Prefabs.Blank);
+            return status;
         }
 
         // A companion: its data and battle prefab. Bowscout shoots arrows in from the arena's edges, each doing 1
-        // damage where it lands; Poppy throws bouncing seeds from the edges.
+        // damage where it lands; Poppy throws bouncing seeds from the edges; Cinnabar swarms the avatar, which gains
+        // 1 strength and is Hardened for 2 turns.
         private static CompanionData Companion(Prefabs prefabs, string name)
         {
             CompanionData data = ScriptableObject.CreateInstance<CompanionData>();
@@ -151,6 +159,12 @@ namespace Host
                     poppy.Set("projectileData", new PlayerAbilityProjectile { prefab = Weapons.ShotPrefab(prefabs, "Poppy Seed"), doesBounce = true });
                     poppy.Set("landParticles", prefabs.Prefab("Poppy Land Particles"));
                     break;
+                case "Cinnabar":
+                    // After its swarm, the avatar gains 1 strength and is Hardened for 2 turns.
+                    go.AddComponent<CinnabarBattleCompanion>().Set("swarmEffect", prefabs.Prefab("Cinnabar Swarm"))
+                        .Set("statusEffectPrefab1", Status<IncreaseStrengthStatus>(prefabs, "Strength")).Set("statusEffectValue1", 1)
+                        .Set("statusEffectPrefab2", Hardened(prefabs)).Set("statusEffectValue2", 2);
+                    break;
                 default:
                     throw Unknown("companion", name);
             }
@@ -172,7 +186,8 @@ namespace Host
         }
 
         // An essence: its data and battle prefab. Explosive bursts at the first impact of an ability and damages
-        // the scales around it; Fire scorches the parts it splashes so their neighbours cannot regrow.
+        // the scales around it; Fire scorches the parts it splashes so their neighbours cannot regrow; Acid marks
+        // the parts it splashes, which take 1 damage each time the beast regrows.
         private static EssenceData Essence(Prefabs prefabs, string name)
         {
             EssenceData data = ScriptableObject.CreateInstance<EssenceData>();
@@ -193,6 +208,12 @@ namespace Host
                     FireEssence fire = go.AddComponent<FireEssence>();
                     fire.aoePrefab = Burst(prefabs, "Fire Splash", 450f);
                     fire.Set("modifierPrefab", Scorched(prefabs));
+                    break;
+                case "Acid":
+                    data.description = "Splashed parts take damage each time the beast regrows.";
+                    AcidEssence acid = go.AddComponent<AcidEssence>();
+                    acid.aoePrefab = Burst(prefabs, "Acid Splash", 450f);
+                    acid.Set("modifierPrefab", Acid(prefabs));
                     break;
                 default:
                     throw Unknown("essence", name);
@@ -219,6 +240,19 @@ namespace Host
             scorched.Set("meshGenerator", overlay).Set("burnParticlesPool", pool);
             Wire.Fill(go);
             return scorched;
+        }
+
+        // Acid's tile modifier: an overlay drawn over the part; the part takes 1 damage after each regrow.
+        private static AcidEssenceModifier Acid(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Acid");
+            AcidEssenceModifier acid = go.AddComponent<AcidEssenceModifier>();
+            MeshGenerator overlay = go.Add<MeshGenerator>("Overlay");
+            overlay.gameObject.AddComponent<MeshFilter>();
+            overlay.gameObject.AddComponent<MeshRenderer>();
+            acid.Set("damage", 1).Set("meshGenerator", overlay);
+            Wire.Fill(go);
+            return acid;
         }
 
         // A one-shot area of effect: a circle on the damage-zone layer.

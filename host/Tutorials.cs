@@ -10,6 +10,7 @@ using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Ability.Events;
 using BeastBreaker.Shared.Tutorial;
 using BeastBreaker.UI;
+using Galnefen;
 using UnityEngine;
 
 namespace Host
@@ -26,6 +27,7 @@ namespace Host
             { "four", Four },
             { "conditions", Conditions },
             { "three", Three },
+            { "two", Two },
         };
 
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data)
@@ -208,6 +210,87 @@ namespace Host
                 .Set("phase3", phase3)
                 .Set("phase4", phase4);
             return go;
+        }
+
+        // Two (--weapon Sword --beast tiger: a second core, so the fight outlives the first to fall; the hotkeys are
+        // off, abilities are clicked): the avatar ambushes the beast. On the first player turn, the intro and a prompt
+        // to build charge; once the Heavy Slash can be paid, a line and a prompt to spend it; the turn that ends then
+        // starts phase 3. Its first player turn brings a line, then a prompt waits until the rampage counter's tooltip
+        // is opened. After the first core falls, the next ability brings a line, a prompt waiting for the rampage
+        // stat's tooltip and a closing line. A lethal hit on the vital core is cancelled until then. The rampage meter
+        // at zero does not end the fight: it is refilled behind a fade to black.
+        private static GameObject Two(Prefabs prefabs)
+        {
+            // The Slash builds the charge the Heavy Slash costs.
+            GameObject slash = (GameObject)UnityEngine.AddressableAssets.Addressables.catalog["ability-Slash"];
+            GameObject onStart = slash.Child("Charge Gain");
+            onStart.AddComponent<AbilityStartEvent>();
+            onStart.AddComponent<GainChargeEffect>().amount = new VariableReference(10);
+
+            GameObject go = prefabs.Prefab("Tutorial 2");
+            go.AddComponent<RampageSlots>();
+            Type type = typeof(BattleTutorial2Controller);
+            object phase1 = Activator.CreateInstance(type.GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase2 = Activator.CreateInstance(type.GetField("phase2", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase2
+                .Set("introDialogue", Convo("two-intro", "Granny: Your strongest blows cost charge.", "Granny: Slash the beast to build some."))
+                .Set("chargedDialogue", Convo("two-charged", "Granny: Charged! Spend it on a Heavy Slash."))
+                .Set("generatesChargePrompt", Prompt<TutorialPrompt>(go, "Generate Charge Prompt", "Slash to build charge."))
+                .Set("spendChargePrompt", Prompt<TutorialPrompt>(go, "Spend Charge Prompt", "Spend the charge."));
+            object phase3 = Activator.CreateInstance(type.GetField("phase3", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            phase3
+                .Set("startDialogue", Convo("two-start", "Granny: The beast will not wait forever."))
+                .Set("coreDialogue", Convo("two-core", "Granny: A core down! That slows its rampage."))
+                .Set("finalDialogue", Convo("two-final", "Granny: Now finish it."))
+                .Set("vitalCoreDialogue", Convo("two-vital-core", "Granny: Not the heart yet!"))
+                .Set("rampageCounterPrompt", Prompt<TutorialPrompt>(go, "Rampage Counter Prompt", "Look at the rampage counter."))
+                .Set("rampageStatPrompt", Prompt<TutorialPrompt>(go, "Rampage Stat Prompt", "Look at the rampage stat."));
+            go.AddComponent<BattleTutorial2Controller>()
+                .Set("canvas", go.AddComponent<Canvas>())
+                .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"))
+                .Set("rampageDialogue", Convo("two-rampage", "Granny: Its rampage ran out; we got lucky this time."))
+                .Set("phase1", phase1)
+                .Set("phase2", phase2)
+                .Set("phase3", phase3);
+            return go;
+        }
+
+        // The rampage counter and the beast's rampage stat (tutorial 2 waits for their tooltips): only their
+        // tooltips, and the beast view's focus group the stat belongs to.
+        private class RampageSlots : MonoBehaviour
+        {
+            private void Awake()
+            {
+                BeastStatsView beastView = FightViewController.I.beastView;
+                ToggleButtonGroup group = beastView.GetComponent<ToggleButtonGroup>();
+                if (group == null)
+                {
+                    group = beastView.gameObject.AddComponent<ToggleButtonGroup>();
+                }
+                // The counter slides in on the UI canvas.
+                FightViewController.I.ramCountView.gameObject.AddComponent<RectTransform>();
+                Tooltip(FightViewController.I.ramCountView.gameObject, "RampageCounter", "Turns left before the beast rampages.");
+                GameObject stat = beastView.aggView.gameObject;
+                Tooltip(stat, "RampageStat", "How far the counter refills.");
+                ToggleButton button = stat.GetComponent<ToggleButton>();
+                if (button == null)
+                {
+                    button = stat.AddComponent<ToggleButton>();
+                }
+                button.group = group;
+            }
+
+            private static void Tooltip(GameObject view, string name, string description)
+            {
+                if (view.GetComponent<ShowTooltipWhenSelected>() != null)
+                {
+                    return;
+                }
+                view.name = name;
+                TooltipData tooltip = ScriptableObject.CreateInstance<TooltipData>();
+                tooltip.details = new TooltipDetail { title = name, description = description };
+                view.AddComponent<ShowTooltipWhenSelected>().defaultTooltip = tooltip;
+            }
         }
 
         // An entry in the beast's tile modifiers list (tutorial 3 waits for the first one's tooltip): only its tooltip.

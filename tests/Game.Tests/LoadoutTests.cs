@@ -45,6 +45,46 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PoppyThrowsBouncingSeedsFromTheEdgesAndRefillsTheCounter()
+        {
+            // Poppy's seeds only bounce: its impact handler plays a sound and the seeds carry no ability, so no part
+            // is damaged by them.
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 3", maxSeconds: 20f, companions: new[] { "Poppy" });
+
+            Assert.Equal(10, Regex.Matches(log, "Done shooting projectile \"Poppy Seed").Count);
+            string counter = log.Substring(log.IndexOf("Companion splash"), log.IndexOf("Companion outro") - log.IndexOf("Companion splash"));
+            Assert.DoesNotContain("Scale", counter);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+            Assert.True(avatar.companions.Single().isUsed);
+        }
+
+        [Fact]
+        public void CinnabarGivesTheAvatarStrengthAndHardened()
+        {
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 5", maxSeconds: 20f, companions: new[] { "Cinnabar" });
+
+            Assert.Matches("(?s)Companion splash: .*Initializing Strength\\(Clone\\) with value 1.*Initializing Hardened\\(Clone\\) with value 2.*Companion outro: ", log);
+            // Round 3 has begun: one turn ticked off each, so the strength has run out and the avatar stays Hardened.
+            Assert.Null(avatar.GetStatusEffectOfType(typeof(IncreaseStrengthStatus)));
+            Assert.Equal(1, (int)avatar.GetStatusEffectOfType(typeof(HardenedStatus)).value.amount);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void AcidEssenceDamagesTheSplashedPartsWhenTheBeastRegrows()
+        {
+            // As host/plays/loadout-acid.txt. The broken scale loses its acid when it dies, so it regrows unharmed.
+            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nwait 1\nend\nwait 4", maxSeconds: 12f, essence: "Acid");
+
+            string round2 = log.Substring(log.IndexOf("== Round 2"));
+            Assert.Contains("Scale -1,0: health 0 -> 1", round2);
+            Assert.Contains("Scale -1,1: health 1 -> 0", round2);
+            Assert.Contains("Scale -1,-1: health 1 -> 0", round2);
+            Assert.DoesNotContain("Scale -1,0: health 1 -> 0", round2);
+            Assert.DoesNotContain("Core: health", log);
+        }
+
+        [Fact]
         public void ExplosiveEssenceBurstsAtTheFirstImpactAndBreaksTheScalesAround()
         {
             // Without essence this slash breaks only "Scale -1,0".

@@ -171,5 +171,40 @@ namespace Game.Tests
             Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
+
+        [Fact]
+        public void TutorialTwoRunsItsThreePhasesThroughToTheEnd()
+        {
+            var (result, log) = Play.Run(Script("two"), weapon: "Sword", beast: "tiger", tutorial: "two");
+
+            InOrder(log,
+                "Tutorial: phase 1 of 3 (Tutorial2Phase1)",
+                "Banner: AMBUSHED",
+                "Tutorial: phase 2 of 3 (Tutorial2Phase2)",
+                "Dialogue: Granny: Your strongest blows cost charge.",
+                "Tutorial prompt \"Generate Charge Prompt\" shown",
+                "Firing ability \"Slash\"",
+                "Dialogue: Granny: Charged! Spend it on a Heavy Slash.",
+                "Tutorial prompt \"Spend Charge Prompt\" shown",
+                "Tutorial: phase 3 of 3 (Tutorial2Phase3)",
+                "== Round 2",
+                "Dialogue: Granny: The beast will not wait forever.",
+                "Tutorial prompt \"Rampage Counter Prompt\" shown",
+                "Tooltip \"RampageCounter\" shown",
+                "Tutorial prompt \"Rampage Counter Prompt\" hidden",
+                "Pelvis: health 2 -> 0",
+                "Firing ability \"Slash\"",
+                "Dialogue: Granny: A core down!",
+                "Tutorial prompt \"Rampage Stat Prompt\" shown",
+                "Tooltip \"RampageStat\" shown",
+                "Tutorial prompt \"Rampage Stat Prompt\" hidden",
+                "Dialogue: Granny: Now finish it.",
+                "Firing ability \"Heavy Slash\"",
+                "Heart: health 2 -> 0",
+                "Quest \"Tutorial two\" completed");
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
+        }
     }
 }
