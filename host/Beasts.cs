@@ -16,7 +16,7 @@ namespace Host
     //           pelvis is dead), SideRush or BottomBat by the avatar's area, turned around in the East/North.
     //   turtle  TurtleBrain: a vital Head core and two shell cores; plans AttackCenter, AttackLeft or AttackUp_L/_R
     //           by the avatar's area (turned around in the East/South), and HeadRetract every other turn from
-    //           its third while both shell cores live.
+    //           its third while both shell cores live. Its two northern shell scales are grindable.
     public static class Beasts
     {
         private const float Size = 300f;
@@ -85,6 +85,9 @@ namespace Host
             brain.shellLCore = tiles[new Vector2Int(0, 1)].GetComponent<TileData>();
             brain.shellRCore = tiles[new Vector2Int(0, -1)].GetComponent<TileData>();
             beast.vitals.Add(brain.headCore);
+            // The shell's smooth northern scales: a slash meeting them at a shallow angle grinds along them.
+            tiles[new Vector2Int(-1, 1)].GetComponent<TileData>().isGrindable = true;
+            tiles[new Vector2Int(1, 1)].GetComponent<TileData>().isGrindable = true;
 
             // The head bites west or across the center; each shell half slams its northern corner.
             Zone(beastObj, "Center", Vector2.zero, new Vector2(2000f, 1600f), brain.headCore);

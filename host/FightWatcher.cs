@@ -16,6 +16,7 @@ namespace Host
         private string plan;
         private int rampage = -1;
         private bool shooting;
+        private bool grinding;
 
         public FightWatcher(TextWriter output)
         {
@@ -49,6 +50,12 @@ namespace Host
                 shooting = fight.avatar.projectile.isBeingShot;
                 UnityEngine.Vector3 at = fight.avatar.transform.position;
                 output.WriteLine(shooting ? $"Avatar sets off from ({at.x:0}, {at.y:0})" : $"Avatar stops at ({at.x:0}, {at.y:0})");
+            }
+            if (fight.avatar != null && fight.avatar.projectile.isGrinding != grinding)
+            {
+                grinding = fight.avatar.projectile.isGrinding;
+                UnityEngine.Vector3 at = fight.avatar.transform.position;
+                output.WriteLine(grinding ? $"Avatar starts grinding at ({at.x:0}, {at.y:0})" : $"Avatar stops grinding at ({at.x:0}, {at.y:0})");
             }
             foreach (Entity entity in Entity.allEntities.ToArray())
             {

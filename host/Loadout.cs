@@ -24,7 +24,7 @@ namespace Host
     // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
     // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
     // equipped armor set and snails.
-    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar
+    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra
     //   --essence Explosive|Fire|Acid   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
     public static class Loadout
     {
@@ -130,7 +130,8 @@ namespace Host
 
         // A companion: its data and battle prefab. Bowscout shoots arrows in from the arena's edges, each doing 1
         // damage where it lands; Poppy throws bouncing seeds from the edges; Cinnabar swarms the avatar, which gains
-        // 1 strength and is Hardened for 2 turns.
+        // 1 strength and is Hardened for 2 turns; Alchemilla marks every core as a weak point (+1 damage on its next
+        // hit); Umbra cracks a third of the living scales (+1 damage on each hit).
         private static CompanionData Companion(Prefabs prefabs, string name)
         {
             CompanionData data = ScriptableObject.CreateInstance<CompanionData>();
@@ -165,6 +166,16 @@ namespace Host
                         .Set("statusEffectPrefab1", Status<IncreaseStrengthStatus>(prefabs, "Strength")).Set("statusEffectValue1", 1)
                         .Set("statusEffectPrefab2", Hardened(prefabs)).Set("statusEffectValue2", 2);
                     break;
+                case "Alchemilla":
+                    // Scans the beast and marks every core as a weak point: the next hit on it does 1 more damage.
+                    go.AddComponent<AlchemillaBattleCompanion>().Set("tileModifierPrefab", WeakPoint(prefabs))
+                        .Set("scanEffectPrefab", prefabs.Prefab("Alchemilla Scan"));
+                    break;
+                case "Umbra":
+                    // Cracks a third of the living scales: each hit on them does 1 more damage.
+                    go.AddComponent<UmbraBattleCompanion>().Set("tileModifierPrefab", Cracked(prefabs))
+                        .Set("castEffectPrefab", prefabs.Prefab("Umbra Cast"));
+                    break;
                 default:
                     throw Unknown("companion", name);
             }
@@ -172,6 +183,27 @@ namespace Host
             data.battlePrefab = Prefabs.Register("companion-" + name, go);
             data.upgradedBattlePrefab = data.battlePrefab;
             return data;
+        }
+
+        // Alchemilla's tile modifier: a crosshair over the core; the next hit does 1 more damage, then it goes.
+        private static WeakPointModifier WeakPoint(Prefabs prefabs)
+        {
+            WeakPointModifier weakPoint = prefabs.Prefab("Weak Point").AddComponent<WeakPointModifier>();
+            weakPoint.Set("bonusDamage", 1).Set("crosshairPrefab", prefabs.Prefab("Crosshair"));
+            return weakPoint;
+        }
+
+        // Umbra's tile modifier: an overlay drawn over the scale; each hit does 1 more damage.
+        private static CrackedModifier Cracked(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Cracked");
+            CrackedModifier cracked = go.AddComponent<CrackedModifier>();
+            MeshGenerator overlay = go.Add<MeshGenerator>("Overlay");
+            overlay.gameObject.AddComponent<MeshFilter>();
+            overlay.gameObject.AddComponent<MeshRenderer>();
+            cracked.Set("bonusDamage", 1).Set("meshGenerator", overlay);
+            Wire.Fill(go);
+            return cracked;
         }
 
         // A one-line dialogue "actor: text", in the catalog under "dialogue-<key>".

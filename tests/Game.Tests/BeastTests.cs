@@ -122,5 +122,19 @@ namespace Game.Tests
             Assert.Null(beast.GetComponent<StunCondition>());
             Assert.False(beast.isStunned);
         }
+
+        [Fact]
+        public void ASlashMeetingTheTurtlesShellAtAShallowAngleGrindsAlongIt()
+        {
+            // Placed north-west of the shell, then a slash aimed about 13 degrees down onto its grindable north-west scale.
+            string script = Open + Click(MoveAvatar, -1500, 800) + "wait 1\nability 1\naim 0 450\nfire\nwait 3\n";
+            var (_, log) = Play.Run(script, maxSeconds: 10f, level: 3, beast: "turtle");
+
+            // It slides east along the shell's top (y 450 plus the avatar's radius) instead of bouncing off, over the
+            // Shell L core without hurting it, and keeps the rest of its distance.
+            AssertInOrder(log, "Avatar sets off from (-1500, 800)", "Avatar starts grinding at (103, 501)", "Avatar stops at (466, 501)");
+            Assert.DoesNotContain("Shell L: health", log);
+            Assert.DoesNotContain("Scale -1,1: health", log);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using BeastBreaker;
 using BeastBreaker.Battle.Companions;
+using BeastBreaker.Battle.TileModifiers;
 using BeastBreaker.Player;
 using BeastBreaker.Player.StatusEffects;
 using Xunit;
@@ -67,6 +68,34 @@ namespace Game.Tests
             // Round 3 has begun: one turn ticked off each, so the strength has run out and the avatar stays Hardened.
             Assert.Null(avatar.GetStatusEffectOfType(typeof(IncreaseStrengthStatus)));
             Assert.Equal(1, (int)avatar.GetStatusEffectOfType(typeof(HardenedStatus)).value.amount);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void AlchemillaMarksEveryCoreAsAWeakPointAndRefillsTheCounter()
+        {
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 5", maxSeconds: 20f, companions: new[] { "Alchemilla" });
+
+            // Each core holds a weak point whose crosshair was placed over it when it took hold.
+            foreach (var core in FightManager.I.beast.allCores)
+            {
+                var weakPoint = core.GetComponentInChildren<WeakPointModifier>();
+                Assert.NotNull(weakPoint);
+                Assert.Equal(1, core.tileModifierCount);
+                Assert.True(weakPoint.transform.childCount > 0);
+            }
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void UmbraCracksAThirdOfTheLivingScalesAndRefillsTheCounter()
+        {
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 11", maxSeconds: 25f, companions: new[] { "Umbra" });
+
+            var scales = FightManager.I.beast.allScales;
+            int cracked = scales.Count(s => s.GetComponentInChildren<CrackedModifier>() != null);
+            Assert.Equal(scales.Count() / 3, cracked);
+            Assert.True(cracked > 0);
             Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
         }
 
