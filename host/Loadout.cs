@@ -24,7 +24,7 @@ namespace Host
     // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
     // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
     // equipped armor set and snails.
-    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra
+    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra|Mallow|Noble
     //   --essence Explosive|Fire|Acid   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
     public static class Loadout
     {
@@ -175,6 +175,18 @@ namespace Host
                     // Cracks a third of the living scales: each hit on them does 1 more damage.
                     go.AddComponent<UmbraBattleCompanion>().Set("tileModifierPrefab", Cracked(prefabs))
                         .Set("castEffectPrefab", prefabs.Prefab("Umbra Cast"));
+                    break;
+                case "Mallow":
+                    // Throws 3 bouncing items in from the edges, each travelling 10 steps.
+                    go.AddComponent<MallowBattleCompanion>().Set("projectileData", new[]
+                    {
+                        new PlayerAbilityProjectile { prefab = Weapons.ShotPrefab(prefabs, "Mallow Puff"), doesBounce = true }
+                    });
+                    break;
+                case "Noble":
+                    // Five blasts on a ring around the arena's centre, 4 damage to each part they cover (a vital core
+                    // is left on 1 health).
+                    go.AddComponent<NobleBattleCompanion>().Set("aoePrefab", Burst(prefabs, "Noble Blast", 450f));
                     break;
                 default:
                     throw Unknown("companion", name);

@@ -100,6 +100,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MallowThrowsBouncingItemsFromTheEdgesAndRefillsTheCounter()
+        {
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 4", maxSeconds: 20f, companions: new[] { "Mallow" });
+
+            Assert.Equal(3, Regex.Matches(log, "Done shooting projectile \"Mallow Puff").Count);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+            Assert.True(avatar.companions.Single().isUsed);
+        }
+
+        [Fact]
+        public void NobleBlastsARingAroundTheCentreAndRefillsTheCounter()
+        {
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 10", maxSeconds: 30f, companions: new[] { "Noble" });
+
+            string counter = log.Substring(log.IndexOf("Companion splash"), log.IndexOf("Companion outro") - log.IndexOf("Companion splash"));
+            Assert.Matches("(Scale|Core)[^:]*: health \\d+ -> \\d+", counter);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
         public void AcidEssenceDamagesTheSplashedPartsWhenTheBeastRegrows()
         {
             // As host/plays/loadout-acid.txt. The broken scale loses its acid when it dies, so it regrows unharmed.
