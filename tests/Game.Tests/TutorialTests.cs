@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using BeastBreaker;
+using Host;
 using Xunit;
 
 namespace Game.Tests
@@ -15,6 +16,14 @@ namespace Game.Tests
         {
             string path = Path.Combine(Path.GetDirectoryName(here), "..", "..", "host", "plays", "tutorial-" + name + ".txt");
             return File.ReadAllText(path);
+        }
+
+        // The tutorial ended with the beast dead and the game in Town, and nothing threw on the way.
+        private static void WonCleanly(Session.Result result, string log)
+        {
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(SceneID.Town, result.scene);
         }
 
         private static void InOrder(string log, params string[] parts)
@@ -87,9 +96,7 @@ namespace Game.Tests
                 "Dialogue: Mentor: The arrows you kept became charge.",
                 "Dialogue: Mentor: Out of charge",
                 "Quest \"Tutorial bow\" completed");
-            Assert.DoesNotContain("[Exception]", log);
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
 
         [Fact]
@@ -109,9 +116,7 @@ namespace Game.Tests
                 "Core: health 1 -> 0",
                 "Dialogue: Mentor: A core down! Have a health potion",
                 "Quest \"Tutorial four\" completed");
-            Assert.DoesNotContain("[Exception]", log);
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
 
         [Fact]
@@ -134,9 +139,7 @@ namespace Game.Tests
                 "Dialogue: Mentor: Now finish it.",
                 "Core: health 1 -> 0",
                 "Quest \"Tutorial conditions\" completed");
-            Assert.DoesNotContain("[Exception]", log);
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
 
         [Fact]
@@ -167,9 +170,7 @@ namespace Game.Tests
                 "Dialogue: Granny: Spot the flaw and strike it.",
                 "Heart: health 1 -> 0",
                 "Quest \"Tutorial three\" completed");
-            Assert.DoesNotContain("[Exception]", log);
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
 
         [Fact]
@@ -202,9 +203,7 @@ namespace Game.Tests
                 "Firing ability \"Heavy Slash\"",
                 "Heart: health 2 -> 0",
                 "Quest \"Tutorial two\" completed");
-            Assert.DoesNotContain("[Exception]", log);
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
     }
 }
