@@ -17,7 +17,7 @@ namespace Host
     //   turtle  TurtleBrain: a vital Head core and two shell cores; plans AttackCenter, AttackLeft or AttackUp_L/_R
     //           by the avatar's area (turned around in the East/South), and HeadRetract every other turn from
     //           its third while both shell cores live. Its two northern shell scales are grindable.
-    public static class Beasts
+    public static partial class Beasts
     {
         private const float Size = 300f;
 

@@ -26,7 +26,7 @@ namespace Host
     // equipped armor set and snails.
     //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra|Mallow|Noble
     //   --essence Explosive|Fire|Acid   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
-    public static class Loadout
+    public static partial class Loadout
     {
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data, TrackingData tracking)
         {
