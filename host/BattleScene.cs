@@ -36,6 +36,7 @@ namespace Host
             root.AddComponent<EventSystem>();
 
             Camera camera = root.Add<Camera>("World Camera");
+            camera.gameObject.tag = "MainCamera";
             camera.orthographicSize = 3000f;
             WorldCamera worldCamera = camera.gameObject.AddComponent<WorldCamera>();
             worldCamera.camera = camera;
@@ -75,7 +76,7 @@ namespace Host
             fightView.worldCamera = worldCamera;
 
             root.Add<global::Battle.BattlePauseController>("Battle Pause Controller");
-            root.Add<BattleMusicController>("Battle Music Controller");
+            root.Add<BattleMusicController>("Battle Music Controller").gameObject.AddComponent<Dialogue.MusicPrinter>().output = output;
             GameObject overlay = prefabs.Prefab("Dialogue Overlay");
             overlay.AddComponent<BeastBreaker.Dialogue.DialogueOverlayController>();
             root.Add<BattleDialogueTriggers>("Battle Dialogue Triggers").Set("dialogueOverlay", Prefabs.Register("dialogue-overlay", overlay));

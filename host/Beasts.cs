@@ -27,6 +27,13 @@ namespace Host
             {
                 case "tiger": return BuildTiger(prefabs);
                 case "turtle": return BuildTurtle(prefabs);
+                case "boar": return BuildBoar(prefabs);
+                case "shark": return BuildShark(prefabs);
+                case "riggedfrog": return BuildRiggedFrog(prefabs);
+                case "frog": return BuildFrog(prefabs);
+                case "octopus": return BuildOctopus(prefabs);
+                case "test": return BuildTest(prefabs);
+                case "tutorial": return BuildTutorial(prefabs);
                 default: throw new System.ArgumentException("Unknown beast: " + name);
             }
         }

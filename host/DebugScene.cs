@@ -18,12 +18,21 @@ namespace Host
             tools.Set("viewControllerPrefab", prefabs.Prefab("Debug Tool View").AddComponent<DebugToolViewController>());
             tools.Set("debugKey", new InputAction(OpenAction));
 
-            // The one player status effect asset that Add Avatar Status Effect can load here (choice 1).
+            // The player status effect assets that Add Avatar Status Effect can load here: Hardened (choice 1).
             HardenedStatus hardened = prefabs.Prefab("Hardened").AddComponent<HardenedStatus>();
             hardened.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
             hardened.tooltipData.shortName = "Hardened";
             hardened.icon = new AssetReferenceSprite(Prefabs.Blank);
             Prefabs.Register("Assets/Battle/PlayerStatusEffects/Hardened.prefab", hardened.gameObject);
+            // Sluggish (choice 12), a negative effect: half steps for the avatar's own moves.
+            SluggishStatus sluggish = prefabs.Prefab("Sluggish").AddComponent<SluggishStatus>();
+            sluggish.effectType = StatusEffect.EffectType.Negative;
+            sluggish.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
+            sluggish.tooltipData.shortName = "Sluggish";
+            sluggish.icon = new AssetReferenceSprite(Prefabs.Blank);
+            Prefabs.Register("Assets/Battle/PlayerStatusEffects/Sluggish.prefab", sluggish.gameObject);
+            // And every other status effect (host/Statuses.cs).
+            Loadout.RegisterStatuses(prefabs);
         }
     }
 }

@@ -17,6 +17,12 @@ namespace Host
         private int rampage = -1;
         private bool shooting;
         private bool grinding;
+        private int actions = -1;
+        private readonly Dictionary<Entity, bool> alive = new Dictionary<Entity, bool>();
+        private string stats;
+        private string tiles = "";
+        private string conditions = "";
+        private readonly Loadout.StatusWatcher statuses = new Loadout.StatusWatcher();
 
         public FightWatcher(TextWriter output)
         {
@@ -57,6 +63,42 @@ namespace Host
                 UnityEngine.Vector3 at = fight.avatar.transform.position;
                 output.WriteLine(grinding ? $"Avatar starts grinding at ({at.x:0}, {at.y:0})" : $"Avatar stops grinding at ({at.x:0}, {at.y:0})");
             }
+            // The beast's condition buildups, and the conditions in force with the turns they have left.
+            string held = string.Join(", ", fight.beast.GetComponents<BeastBreaker.Beasts.Conditions.BeastCondition>().Select(c => $"{c.conditionType} ({(int)c.duration} left)")
+                .Concat(System.Enum.GetValues<BeastBreaker.Data.BeastConditionType>().Where(t => fight.beast.GetConditionBuildup(t)?.amount > 0).Select(t => $"{t} buildup {fight.beast.GetConditionBuildup(t)}")));
+            if (held != conditions)
+            {
+                conditions = held;
+                output.WriteLine($"Beast conditions: {(held.Length > 0 ? held : "none")}");
+            }
+            // The avatar's stats as the fight uses them (armor and statuses change them): steps are for 100 base steps,
+            // essence bounces is the cap on essence activations per ability.
+            if (fight.avatar != null && round >= 0)
+            {
+                Avatar avatar = fight.avatar;
+                string now = $"Avatar stats: max actions {avatar.actions.max}, charge {avatar.charge.amount}/{avatar.charge.max}, steps {avatar.avatarSteps.Calculate(100)}%, "
+                    + $"projectile steps {avatar.projectileSteps.Calculate(100)}%, pickup radius {avatar.GetComponent<BeastBreaker.Pickups.PickupCollector>().pickupRadius}, "
+                    + $"essence bounces {avatar.essenceActivations.Calculate(avatar.essence != null ? avatar.essence.numBounces : 3)}";
+                if (now != stats)
+                {
+                    stats = now;
+                    output.WriteLine(now);
+                }
+            }
+            // The modifiers on the beast's tiles (bonus tiles, weak points, cracks, essences), by the part they sit on.
+            string onTiles = string.Join(", ", fight.beast.GetComponentsInChildren<BeastBreaker.Battle.TileModifiers.TileModifier>().Select(m => $"{m.transform.parent.name} {m.GetType().Name}"));
+            if (onTiles != tiles)
+            {
+                tiles = onTiles;
+                output.WriteLine($"Tile modifiers: {(onTiles.Length > 0 ? onTiles : "none")}");
+            }
+            statuses.Update(fight.avatar, output);
+            // The avatar's actions left (a trigger on the shark gives one back).
+            if (fight.avatar != null && round >= 0 && fight.avatar.actions.amount != actions)
+            {
+                actions = fight.avatar.actions.amount;
+                output.WriteLine($"Avatar actions: {actions}");
+            }
             foreach (Entity entity in Entity.allEntities.ToArray())
             {
                 (int health, int block) now = (entity.health.amount, entity.block.amount);
@@ -64,6 +106,12 @@ namespace Host
                 {
                     output.WriteLine($"{entity.name}: health {before.health} -> {now.health}, block {before.block} -> {now.block}");
                 }
+                // A death that no health change shows: a part without health (an invulnerable barrier) falling.
+                else if (alive.TryGetValue(entity, out bool was) && was && !entity.isAlive)
+                {
+                    output.WriteLine($"{entity.name} falls");
+                }
+                alive[entity] = entity.isAlive;
                 seen[entity] = now;
             }
         }

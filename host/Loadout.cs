@@ -10,6 +10,7 @@ using BeastBreaker.Battle.Essences;
 using BeastBreaker.Battle.TileModifiers;
 using BeastBreaker.Data;
 using BeastBreaker.Data.Equipment;
+using BeastBreaker.Pickups;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Ability.Effects;
 using BeastBreaker.Player.Ability.Events;
@@ -24,8 +25,8 @@ namespace Host
     // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
     // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
     // equipped armor set and snails.
-    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra|Mallow|Noble
-    //   --essence Explosive|Fire|Acid   --armor Vital|Bulwark (a name may add snails: Vital+Swift)
+    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic|<Status>Tonic (host/Statuses.cs)   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra|Mallow|Noble|Tempest|Echo
+    //   --essence Explosive|Fire|Acid|Arcane   --armor Set+Snail+... (host/Loadout.Armor.cs)
     public static partial class Loadout
     {
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data, TrackingData tracking)
@@ -106,7 +107,8 @@ namespace Host
                     apply.amount = new VariableReference("Turns");
                     break;
                 default:
-                    throw Unknown("consumable", name);
+                    Tonic(prefabs, name, data, onStart);
+                    break;
             }
             data.battlePrefab = Prefabs.Register("consumable-" + name, go);
             return data;
@@ -131,7 +133,8 @@ namespace Host
         // A companion: its data and battle prefab. Bowscout shoots arrows in from the arena's edges, each doing 1
         // damage where it lands; Poppy throws bouncing seeds from the edges; Cinnabar swarms the avatar, which gains
         // 1 strength and is Hardened for 2 turns; Alchemilla marks every core as a weak point (+1 damage on its next
-        // hit); Umbra cracks a third of the living scales (+1 damage on each hit).
+        // hit); Umbra cracks a third of the living scales (+1 damage on each hit); Tempest and Echo shoot in from the
+        // arena's edges and break scales.
         private static CompanionData Companion(Prefabs prefabs, string name)
         {
             CompanionData data = ScriptableObject.CreateInstance<CompanionData>();
@@ -188,6 +191,23 @@ namespace Host
                     // is left on 1 health).
                     go.AddComponent<NobleBattleCompanion>().Set("aoePrefab", Burst(prefabs, "Noble Blast", 450f));
                     break;
+                case "Tempest":
+                    // Two cannons spring in at the top corners and each fires a bouncing ball; about half its
+                    // impacts break the scales they hit.
+                    go.AddComponent<TempestBattleCompanion>().Set("projectileData", Shots(prefabs, "Tempest Ball", true))
+                        .Set("hitParticles", prefabs.Prefab("Tempest Hit Particles")).Set("shootParticles", prefabs.Prefab("Tempest Shoot Particles"))
+                        .Set("cannonPrefab", prefabs.Prefab("Tempest Cannon"));
+                    break;
+                case "Echo":
+                    // Ten daggers thrown in from the edges: they break every scale they meet and stick in the first
+                    // living other part.
+                    PlayerAbilityProjectile daggers = Shots(prefabs, "Echo Dagger", false);
+                    daggers.prefab.gameObject.layer = Layers.Pickup;
+                    daggers.prefab.gameObject.AddComponent<CircleCollider2D>().radius = 50f;
+                    daggers.prefab.gameObject.AddComponent<DaggerItem>();
+                    go.AddComponent<EchoBattleCompanion>().Set("projectileData", daggers)
+                        .Set("hitParticles", prefabs.Prefab("Echo Hit Particles"));
+                    break;
                 default:
                     throw Unknown("companion", name);
             }
@@ -195,6 +215,13 @@ namespace Host
             data.battlePrefab = Prefabs.Register("companion-" + name, go);
             data.upgradedBattlePrefab = data.battlePrefab;
             return data;
+        }
+
+        // A companion's shots; the editor serializes the collision modifier as an empty one (it changes no layer).
+        private static PlayerAbilityProjectile Shots(Prefabs prefabs, string name, bool doesBounce)
+        {
+            var modifier = new BeastBreaker.CollisionModifier { layers = new List<GameLayer>() };
+            return new PlayerAbilityProjectile { prefab = Weapons.ShotPrefab(prefabs, name), doesBounce = doesBounce, collisionModifier = modifier };
         }
 
         // Alchemilla's tile modifier: a crosshair over the core; the next hit does 1 more damage, then it goes.
@@ -231,7 +258,8 @@ namespace Host
 
         // An essence: its data and battle prefab. Explosive bursts at the first impact of an ability and damages
         // the scales around it; Fire scorches the parts it splashes so their neighbours cannot regrow; Acid marks
-        // the parts it splashes, which take 1 damage each time the beast regrows.
+        // the parts it splashes, which take 1 damage each time the beast regrows; Arcane dispels (kills) the glyph
+        // scales it splashes (see --beast arcane).
         private static EssenceData Essence(Prefabs prefabs, string name)
         {
             EssenceData data = ScriptableObject.CreateInstance<EssenceData>();
@@ -258,6 +286,14 @@ namespace Host
                     AcidEssence acid = go.AddComponent<AcidEssence>();
                     acid.aoePrefab = Burst(prefabs, "Acid Splash", 450f);
                     acid.Set("modifierPrefab", Acid(prefabs));
+                    break;
+                case "Arcane":
+                    data.description = "Dispels the glyph scales it splashes.";
+                    GameObject particles = prefabs.Prefab("Dispel Particles");
+                    particles.AddComponent<ParticleSystem>();
+                    ArcaneEssence arcane = go.AddComponent<ArcaneEssence>().Set("particlesPrefab", particles)
+                        .Set("shake", ScriptableObject.CreateInstance<ShakeDefinition>());
+                    arcane.aoePrefab = Burst(prefabs, "Arcane Splash", 450f);
                     break;
                 default:
                     throw Unknown("essence", name);
@@ -311,58 +347,6 @@ namespace Host
             aoe.preview = go.Child("Preview");
             aoe.effects = go.Child("Effects");
             return aoe;
-        }
-
-        // An armor set: its data and a battle prefab carrying its effects.
-        private static ArmorSetData Armor(Prefabs prefabs, string name)
-        {
-            ArmorSetData data = ScriptableObject.CreateInstance<ArmorSetData>();
-            data.name = name;
-            data.displayName = name;
-            data.icon = new AssetReferenceSprite(Prefabs.Blank);
-            GameObject go = prefabs.Prefab(name + " Armor");
-            switch (name)
-            {
-                case "Vital":
-                    data.description = "+5 max health.";
-                    go.AddComponent<IncreaseMaxHealthEffect>();
-                    break;
-                case "Bulwark":
-                    data.description = "Start the fight with 5 block.";
-                    go.AddComponent<IncreaseStartingBlockEffect>();
-                    break;
-                default:
-                    throw Unknown("armor set", name);
-            }
-            go.AddComponent<ArmorSet>().data = data;
-            data.battlePrefab = Prefabs.Register("armor-" + name, go);
-            return data;
-        }
-
-        // A snail charm: its data and a battle prefab carrying its effects, hung under the armor set.
-        private static SnailCharmData Snail(Prefabs prefabs, string name)
-        {
-            SnailCharmData data = ScriptableObject.CreateInstance<SnailCharmData>();
-            data.name = name;
-            data.displayName = name;
-            data.icon = new AssetReferenceSprite(Prefabs.Blank);
-            GameObject go = prefabs.Prefab(name + " Snail");
-            switch (name)
-            {
-                case "Swift":
-                    data.description = "More steps for the avatar.";
-                    go.AddComponent<IncreaseAvatarStepsEffect>();
-                    break;
-                case "Sturdy":
-                    data.description = "Start the fight with block.";
-                    go.AddComponent<IncreaseStartingBlockEffect>();
-                    break;
-                default:
-                    throw Unknown("snail charm", name);
-            }
-            go.AddComponent<SnailCharm>().data = data;
-            data.battlePrefab = Prefabs.Register("snail-" + name, go);
-            return data;
         }
     }
 }

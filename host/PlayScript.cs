@@ -21,6 +21,7 @@ namespace Host
     //   press ACTION   press any named action (the rest of the line);   confirm / cancel   press that button
     //   click BUTTON   the EventSystem delivers a click to the shown button of that name (the rest of the line)
     //   hover NAME     the EventSystem delivers a pointer-enter to the shown object of that name (e.g. a tooltip)
+    //   unhover NAME   the EventSystem delivers a pointer-exit to it (the tooltip closes)
     //   set VALUE ACTION   give a named action a value (the rest of the line), e.g. a popup's answer
     //   confirm-all    press confirm every second from now on (through the scoring screen)
     //   wait SECONDS   let game time pass;   wait-end   wait until the fight is over
@@ -109,6 +110,14 @@ namespace Host
                     foreach (IPointerEnterHandler handler in hovered.GetComponents<IPointerEnterHandler>())
                     {
                         handler.OnPointerEnter(new PointerEventData(EventSystem.current));
+                    }
+                    return true;
+                case "unhover":
+                    GameObject left = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == words[1] && g.GetComponent<IPointerExitHandler>() != null);
+                    if (left == null) return false;
+                    foreach (IPointerExitHandler handler in left.GetComponents<IPointerExitHandler>())
+                    {
+                        handler.OnPointerExit(new PointerEventData(EventSystem.current));
                     }
                     return true;
                 case "set":

@@ -47,7 +47,7 @@ namespace Host
             beastIdentity.displayName = "Starter Beast";
             beastIdentity.element.displayName = "Shard";
             beastIdentity.par = 5;
-            beastPrefab = options.beast == "starter" ? BuildBeast() : Beasts.Build(this, options.beast);
+            beastPrefab = options.beast == "starter" ? BuildBeast() : options.beast == "arcane" ? Beasts.Arcane(BuildBeast()) : Beasts.Build(this, options.beast);
             beastIdentity.battlePrefab = Register("beast", beastPrefab);
 
             biome = ScriptableObject.CreateInstance<BiomeData>();

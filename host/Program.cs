@@ -26,9 +26,12 @@ namespace Host
                     case "--companion": options.companions.Add(args[++i]); break;
                     case "--consumable": options.consumables.Add(args[++i]); break;
                     case "--essence": options.essence = args[++i]; break;
+                    case "--modifier": options.modifier = args[++i]; break;
+                    case "--loot": options.loot = args[++i]; break;
                     case "--armor": options.armor = args[++i]; break;
                     case "--tutorial": options.tutorial = args[++i]; break;
                     case "--pattern": options.pattern = args[++i]; break;
+                    case "--dialogue": options.dialogue = true; break;
                     default: scriptPath = args[i]; break;
                 }
             }
@@ -53,8 +56,11 @@ namespace Host
         public List<string> companions = new List<string>();
         public List<string> consumables = new List<string>();
         public string essence;
+        public string modifier;
+        public string loot;
         public string armor;
         public string tutorial;
         public string pattern;
+        public bool dialogue;
     }
 }

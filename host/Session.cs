@@ -128,7 +128,10 @@ namespace Host
             };
 
             Loadout.Apply(prefabs, options, globalData, tracking);
+            Loadout.ApplyLoot(prefabs, options);
+            Loadout.ApplyModifier(prefabs, options);
             Tutorials.Apply(prefabs, options, globalData);
+            Dialogue.Apply(prefabs, options, globalData);
 
             var scene = new BattleScene(prefabs, output);
             toolbox.sceneTransitioner.sceneBuilders[SceneID.Battle] = data => scene.Build();

@@ -28,6 +28,7 @@ namespace Host
             { "conditions", Conditions },
             { "three", Three },
             { "two", Two },
+            { "one", One },
         };
 
         public static void Apply(Prefabs prefabs, Options options, GlobalGameData data)
@@ -133,6 +134,7 @@ namespace Host
                 .Set("chargePotion", Loadout.Consumable(prefabs, "ChargePotion"))
                 .Set("healthPotion", Loadout.Consumable(prefabs, "HealthPotion"));
             go.AddComponent<BattleTutorial4Controller>()
+                .Set("canLoseFight", false)
                 .Set("phase1", phase)
                 .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"));
             return go;
@@ -141,6 +143,7 @@ namespace Host
         // Conditions (--weapon Sword): the beast is set apart while the avatar arrives; on the first player turn, the
         // intro. Each Slash builds up Scar (half the beast's level); cores cannot fall and the darts never run out
         // meanwhile. Once scarred, the Scar condition's tooltip is waited for, then the fight is finished.
+        // A dead avatar is revived behind a fade to black.
         private static GameObject Conditions(Prefabs prefabs)
         {
             GameObject slash = (GameObject)UnityEngine.AddressableAssets.Addressables.catalog["ability-Slash"];
@@ -167,6 +170,7 @@ namespace Host
                 .Set("finishIt", Convo("conditions-finish-it", "Mentor: Now finish it."))
                 .Set("prompt", Prompt<TutorialPrompt>(go, "Scar Prompt", "Look at the Scar to learn what it does."));
             go.AddComponent<ConditionsTutorialBattleController>()
+                .Set("canLoseFight", false)
                 .Set("canvas", go.AddComponent<Canvas>())
                 .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"))
                 .Set("phase1", phase1)
@@ -212,6 +216,60 @@ namespace Host
             return go;
         }
 
+        // One (--weapon Sword --beast tutorial): the avatar walks in unaware while the beast waits off screen; the
+        // first player turn reveals the beast's name and the first ability, then prompts to select and use it. The
+        // first ability spotlights the head's core and a scale (each point prompt waits for confirm); the turn's
+        // last action brings the end turn button. The first regrow with a popped scale waits for the defense
+        // stat's tooltip (open, then closed after a second or more); each player turn then prompts an attack
+        // until a core falls, which brings a line and ends the turn. The next turn waits for the strength stat's
+        // tooltip likewise, then a line and a prompt. No core can fall on the first turn; a dead avatar is revived
+        // behind a fade to black, and the rampage meter never drops.
+        private static GameObject One(Prefabs prefabs)
+        {
+            GameObject go = prefabs.Prefab("Tutorial 1");
+            go.AddComponent<OneSlots>();
+            Type type = typeof(BattleTutorial1Controller);
+            object[] phases = new object[10];
+            for (int i = 0; i < phases.Length; i++)
+            {
+                phases[i] = Activator.CreateInstance(type.GetField("phase" + (i + 1), BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            }
+            TutorialPrompt useAbility = Prompt<TutorialPrompt>(go, "Use Ability Prompt", "Aim and use it.");
+            phases[2]
+                .Set("selectAbilityPrompt", Prompt<TutorialPrompt>(go, "Select Ability Prompt", "Select an ability."))
+                .Set("useAbilityPrompt", useAbility);
+            Camera spotlight = go.Add<Camera>("Spotlight Camera");
+            spotlight.gameObject.SetActive(false);
+            phases[3]
+                .Set("camera", spotlight)
+                .Set("coreLayer", (LayerMask)(1 << (int)GameLayer.BeastCore))
+                .Set("scaleLayer", (LayerMask)(1 << (int)GameLayer.BeastScale))
+                .Set("corePrompt", Prompt<TutorialPointPrompt>(go, "Core Prompt", "Break the cores to win."))
+                .Set("scalePrompt", Prompt<TutorialPointPrompt>(go, "Scale Prompt", "Scales shield the cores."))
+                .Set("darkenOverlay", go.Add<UnityEngine.UI.Image>("Darken Overlay"));
+            phases[4]
+                .Set("prompt", Prompt<TutorialPrompt>(go, "End Turn Prompt", "Out of actions: end your turn."))
+                .Set("useAbilityPrompt", useAbility);
+            phases[5].Set("prompt", Prompt<TutorialPrompt>(go, "Defense Prompt", "Look at the beast's defense."));
+            phases[6].Set("prompt", Prompt<TutorialPrompt>(go, "Attack Prompt", "Break through to a core."));
+            phases[7].Set("dialogueData", Convo("one-core", "Granny: A core down! The beast is angry now."));
+            phases[8].Set("prompt", Prompt<TutorialPrompt>(go, "Strength Prompt", "Look at the beast's strength."));
+            phases[9]
+                .Set("dialogueData", Convo("one-final", "Granny: Its heart is all that is left.", "Granny: Finish it."))
+                .Set("prompt", Prompt<TutorialPrompt>(go, "Finish Prompt", "Break the heart."));
+            BattleTutorial1Controller controller = go.AddComponent<BattleTutorial1Controller>();
+            // A dead avatar does not lose this fight: the controller revives it behind a fade instead.
+            controller.canLoseFight = false;
+            controller
+                .Set("canvas", go.AddComponent<Canvas>())
+                .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"));
+            for (int i = 0; i < phases.Length; i++)
+            {
+                controller.Set("phase" + (i + 1), phases[i]);
+            }
+            return go;
+        }
+
         // Two (--weapon Sword --beast tiger: a second core, so the fight outlives the first to fall; the hotkeys are
         // off, abilities are clicked): the avatar ambushes the beast. On the first player turn, the intro and a prompt
         // to build charge; once the Heavy Slash can be paid, a line and a prompt to spend it; the turn that ends then
@@ -245,7 +303,12 @@ namespace Host
                 .Set("vitalCoreDialogue", Convo("two-vital-core", "Granny: Not the heart yet!"))
                 .Set("rampageCounterPrompt", Prompt<TutorialPrompt>(go, "Rampage Counter Prompt", "Look at the rampage counter."))
                 .Set("rampageStatPrompt", Prompt<TutorialPrompt>(go, "Rampage Stat Prompt", "Look at the rampage stat."));
-            go.AddComponent<BattleTutorial2Controller>()
+            BattleTutorial2Controller controller = go.AddComponent<BattleTutorial2Controller>();
+            // An empty rampage meter and a dead avatar do not end this fight: the controller refills the meter and
+            // revives the avatar behind a fade instead.
+            controller.allowBeastRampage = false;
+            controller.canLoseFight = false;
+            controller
                 .Set("canvas", go.AddComponent<Canvas>())
                 .Set("fadeToBlack", go.Add<CanvasGroup>("Fade To Black"))
                 .Set("rampageDialogue", Convo("two-rampage", "Granny: Its rampage ran out; we got lucky this time."))
@@ -256,41 +319,65 @@ namespace Host
         }
 
         // The rampage counter and the beast's rampage stat (tutorial 2 waits for their tooltips): only their
-        // tooltips, and the beast view's focus group the stat belongs to.
+        // tooltips.
         private class RampageSlots : MonoBehaviour
         {
             private void Awake()
             {
-                BeastStatsView beastView = FightViewController.I.beastView;
-                ToggleButtonGroup group = beastView.GetComponent<ToggleButtonGroup>();
-                if (group == null)
-                {
-                    group = beastView.gameObject.AddComponent<ToggleButtonGroup>();
-                }
                 // The counter slides in on the UI canvas.
                 FightViewController.I.ramCountView.gameObject.AddComponent<RectTransform>();
                 Tooltip(FightViewController.I.ramCountView.gameObject, "RampageCounter", "Turns left before the beast rampages.");
-                GameObject stat = beastView.aggView.gameObject;
-                Tooltip(stat, "RampageStat", "How far the counter refills.");
-                ToggleButton button = stat.GetComponent<ToggleButton>();
-                if (button == null)
-                {
-                    button = stat.AddComponent<ToggleButton>();
-                }
-                button.group = group;
+                StatTooltip(FightViewController.I.beastView.aggView, "RampageStat", "How far the counter refills.");
             }
+        }
 
-            private static void Tooltip(GameObject view, string name, string description)
+        // The beast's defense and strength stats (tutorial 1 waits for their tooltips), the UI canvas's group that
+        // the spotlight stops from taking clicks, and the views on that canvas that the tutorial moves or lays out.
+        private class OneSlots : MonoBehaviour
+        {
+            private void Awake()
             {
-                if (view.GetComponent<ShowTooltipWhenSelected>() != null)
+                BeastBreaker.Player.Weapons.WeaponViewController weapon = FightManager.I.avatar.weapon;
+                weapon.abilityViews[0].transform.GetChild(0).gameObject.AddComponent<RectTransform>();
+                weapon.endTurnButton.gameObject.AddComponent<RectTransform>();
+                FightViewController.I.beastView.gameObject.AddComponent<RectTransform>();
+                StatTooltip(FightViewController.I.beastView.defView, "DefenseStat", "Scales regrown each turn.");
+                StatTooltip(FightViewController.I.beastView.strView, "StrengthStat", "Damage of the beast's attacks.");
+                if (FightViewController.I.canvasTransform.GetComponent<CanvasGroup>() == null)
                 {
-                    return;
+                    FightViewController.I.canvasTransform.gameObject.AddComponent<CanvasGroup>();
                 }
-                view.name = name;
-                TooltipData tooltip = ScriptableObject.CreateInstance<TooltipData>();
-                tooltip.details = new TooltipDetail { title = name, description = description };
-                view.AddComponent<ShowTooltipWhenSelected>().defaultTooltip = tooltip;
             }
+        }
+
+        // A stat of the beast view: its tooltip, and a button in the view's focus group.
+        private static void StatTooltip(Component stat, string name, string description)
+        {
+            BeastStatsView beastView = FightViewController.I.beastView;
+            ToggleButtonGroup group = beastView.GetComponent<ToggleButtonGroup>();
+            if (group == null)
+            {
+                group = beastView.gameObject.AddComponent<ToggleButtonGroup>();
+            }
+            Tooltip(stat.gameObject, name, description);
+            ToggleButton button = stat.GetComponent<ToggleButton>();
+            if (button == null)
+            {
+                button = stat.gameObject.AddComponent<ToggleButton>();
+            }
+            button.group = group;
+        }
+
+        private static void Tooltip(GameObject view, string name, string description)
+        {
+            if (view.GetComponent<ShowTooltipWhenSelected>() != null)
+            {
+                return;
+            }
+            view.name = name;
+            TooltipData tooltip = ScriptableObject.CreateInstance<TooltipData>();
+            tooltip.details = new TooltipDetail { title = name, description = description };
+            view.AddComponent<ShowTooltipWhenSelected>().defaultTooltip = tooltip;
         }
 
         // An entry in the beast's tile modifiers list (tutorial 3 waits for the first one's tooltip): only its tooltip.

@@ -3,6 +3,7 @@ using BeastBreaker;
 using BeastBreaker.Beasts;
 using BeastBreaker.Beasts.Conditions;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -11,31 +12,14 @@ namespace Game.Tests
     // (host/Beasts.cs). The debug tools stand in for the player where aiming would be long-winded.
     public class BeastTests
     {
-        private const string Open = "wait 2\npress Debug/Open\n";
         private const int SetAvatarBlock = 3, SetBeastCondition = 11, KillBeastTile = 14, MoveAvatar = 15;
 
-        private static string Choose(int tool) => $"set {tool} Debug/Choose Tool\npress Debug/Choose Tool\n";
-        private static string Submit(int value) => $"set {value} Debug/Submit\npress Debug/Submit\n";
-        private static string Click(int tool, int x, int y) => Choose(tool) + $"aim {x} {y}\npress UI/Click\nwait 0.5\n" + Choose(tool);
-        // End the player's turn and let the beast's turn pass.
-        private const string EndTurn = "end\nwait 6\n";
 
         // The tiger: moved south after its first plan, to the center after its second, its pelvis killed after its third.
         private const string TigerRounds = Open
             + "set 15 Debug/Choose Tool\npress Debug/Choose Tool\naim 0 -1700\npress UI/Click\nwait 0.5\npress Debug/Choose Tool\n" + EndTurn
             + "set 15 Debug/Choose Tool\npress Debug/Choose Tool\naim -900 0\npress UI/Click\nwait 0.5\npress Debug/Choose Tool\n" + EndTurn
             + "set 14 Debug/Choose Tool\npress Debug/Choose Tool\naim 600 0\npress UI/Click\nwait 0.5\npress Debug/Choose Tool\n" + EndTurn;
-
-        private static void AssertInOrder(string log, params string[] parts)
-        {
-            int at = 0;
-            foreach (string part in parts)
-            {
-                int found = log.IndexOf(part, at);
-                Assert.True(found >= 0, $"\"{part}\" not found after position {at}");
-                at = found + part.Length;
-            }
-        }
 
         [Fact]
         public void TheTigerPlansByTheAvatarsAreaAndItsPelvis()
@@ -127,7 +111,7 @@ namespace Game.Tests
         public void ASlashMeetingTheTurtlesShellAtAShallowAngleGrindsAlongIt()
         {
             // Placed north-west of the shell, then a slash aimed about 13 degrees down onto its grindable north-west scale.
-            string script = Open + Click(MoveAvatar, -1500, 800) + "wait 1\nability 1\naim 0 450\nfire\nwait 3\n";
+            string script = Open + Click(MoveAvatar, (-1500, 800)) + "wait 1\nability 1\naim 0 450\nfire\nwait 3\n";
             var (_, log) = Play.Run(script, maxSeconds: 10f, level: 3, beast: "turtle");
 
             // It slides east along the shell's top (y 450 plus the avatar's radius) instead of bouncing off, over the

@@ -4,6 +4,7 @@ using BeastBreaker.Data;
 using BeastBreaker.UI;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -11,11 +12,7 @@ namespace Game.Tests
     // its index in the list, "Debug/Submit" answers a popup.
     public class DebugToolTests
     {
-        private static string Choose(int tool) => $"set {tool} Debug/Choose Tool\npress Debug/Choose Tool\n";
-        private static string Submit(int value) => $"set {value} Debug/Submit\npress Debug/Submit\n";
 
-        // The player's first turn has begun by then.
-        private const string Open = "wait 2\npress Debug/Open\n";
         private const int InstantWin = 0, ReturnHome = 1, SetAvatarHealth = 2, AddAvatarStatusEffect = 8, SetBeastCondition = 11,
             KillBeastTile = 14, ToggleAttackZoneVisibility = 17;
 

@@ -3,6 +3,8 @@ using System.Text.RegularExpressions;
 using BeastBreaker;
 using BeastBreaker.Battle.Companions;
 using BeastBreaker.Battle.TileModifiers;
+using BeastBreaker.Beasts;
+using BeastBreaker.Pickups;
 using BeastBreaker.Player;
 using BeastBreaker.Player.StatusEffects;
 using Xunit;
@@ -117,6 +119,63 @@ namespace Game.Tests
             string counter = log.Substring(log.IndexOf("Companion splash"), log.IndexOf("Companion outro") - log.IndexOf("Companion splash"));
             Assert.Matches("(Scale|Core)[^:]*: health \\d+ -> \\d+", counter);
             Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void TempestFiresBouncingBallsThatBreakScalesAndRefillsTheCounter()
+        {
+            // As host/plays/loadout-tempest.txt. Whether an impact breaks its scale is drawn from a shuffled deck
+            // (about half do), so only some of the scales break.
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 5", maxSeconds: 20f, companions: new[] { "Tempest" });
+
+            Assert.Equal(2, Regex.Matches(log, "Shooting projectile \"Tempest Ball").Count);
+            string counter = log.Substring(log.IndexOf("Companion splash"), log.IndexOf("Companion outro") - log.IndexOf("Companion splash"));
+            Assert.Matches("Scale [^:]*: health 1 -> 0", counter);
+            Assert.DoesNotContain("Core: health", log);
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void EchoThrowsDaggersThatBreakEveryScaleAndStickInTheCoreAndRefillsTheCounter()
+        {
+            // As host/plays/loadout-echo.txt.
+            var (_, log) = Play.Run("end\nend\nwait 5\nconfirm\nwait 3", maxSeconds: 20f, companions: new[] { "Echo" });
+
+            string counter = log.Substring(log.IndexOf("Companion splash"), log.IndexOf("Companion outro") - log.IndexOf("Companion splash"));
+            Assert.Equal(8, Regex.Matches(counter, "Scale [^:]*: health 1 -> 0").Count);
+            Assert.DoesNotContain("Core: health", log);
+            Assert.NotEmpty(FightManager.I.beast.allCores.Single().GetComponentsInChildren<DaggerItem>());
+            Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public void ArcaneEssenceDispelsTheGlyphScalesItSplashesAndSoLiftsTheCoresShield()
+        {
+            // As host/plays/loadout-arcane.txt: the first slash breaks "Scale -1,0" and splashes the scales beside it.
+            var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nability 1\naim 0 0\nfire\nwait 1", maxSeconds: 10f, beast: "arcane", essence: "Arcane");
+
+            Assert.Contains("Scale -1,1: health 1 -> 0", log);
+            Assert.DoesNotContain("Scale -1,-1: health 1 -> 0", log);
+            Assert.Contains("Core: health 2 -> 1", log);
+            // The dispelled scale has lost its glyph; the core keeps its own.
+            Assert.Single(FightManager.I.beast.GetComponentsInChildren<GlyphTile>());
+        }
+
+        [Fact]
+        public void ArcaneCoreIsInvulnerableUntilItsGlyphScaleDies()
+        {
+            // As host/plays/beast-arcane.txt (level 2: three rounds before the beast flees). Round 1's second slash
+            // reaches the core; round 2 breaks the glyph scale; round 3's second slash reaches the core again.
+            const string slash = "ability 1\naim 0 0\nfire\n";
+            var (_, log) = Play.Run(slash + slash + "ability 1\naim -300 300\nfire\n" + slash + slash + slash + "wait 2", maxSeconds: 40f, level: 2, beast: "arcane");
+
+            string round3 = log.Substring(log.IndexOf("== Round 3"));
+            Assert.DoesNotContain("Core: health", log.Substring(0, log.IndexOf("== Round 3")));
+            Assert.Contains("Scale -1,1: health 1 -> 0", log);
+            // The glyph scale has regrown, but the shield stays lifted.
+            Assert.Contains("Scale -1,1: health 0 -> 1", round3);
+            Assert.Contains("Core: health 2 -> 1", round3);
+            Assert.False(FightManager.I.beast.allCores.Single().entity.isInvulnerable);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
+using System.Linq;
 using BeastBreaker;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -27,6 +29,34 @@ namespace Game.Tests
             Assert.Contains("Quest \"Hunt\" not completed", log);
             Assert.False(GlobalGameData.I.questManager.IsQuestComplete(GlobalGameData.I.selectedExpedition.quest));
             Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        // The lines of the log that start with the prefix, the prefix cut off.
+        private static string[] Lines(string log, string prefix)
+        {
+            return log.Split('\n').Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length)).ToArray();
+        }
+
+        [Fact]
+        public void MusicFollowsTheFight()
+        {
+            var (result, log) = Play.Run(WinInTwoTurns, maxSeconds: 40f);
+
+            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
+            Assert.Equal(new[] { "Overworld", "Expedition, Earth 1", "Win" }, Lines(log, "Music: "));
+        }
+
+        [Fact]
+        public void BattleDialogueTriggersPlayTheirLines()
+        {
+            var (result, log) = Play.Run(Script("dialogue"), maxSeconds: 60f, beast: "tiger", dialogue: true);
+
+            Assert.Equal(SceneID.Town, result.scene);
+            Assert.Equal(new[]
+            {
+                "Hunter: There it is. Mind its claws.", "Hunter: Break the scales, then the core.", "Hunter: Ouch! It hits hard.",
+                "Hunter: That left a mark on it.", "Hunter: One core down!", "Hunter: Let's see how that went.", "Hunter: It's over. Back to town.",
+            }, Lines(log, "Dialogue: "));
         }
     }
 }

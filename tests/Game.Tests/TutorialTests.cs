@@ -1,9 +1,7 @@
-using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using BeastBreaker;
 using Host;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -11,13 +9,6 @@ namespace Game.Tests
     // phases, prompts and conversations come in order and the fight ends.
     public class TutorialTests
     {
-        // The scripts live beside the host, found from this source file's own path (the build output is elsewhere).
-        private static string Script(string name, [CallerFilePath] string here = "")
-        {
-            string path = Path.Combine(Path.GetDirectoryName(here), "..", "..", "host", "plays", "tutorial-" + name + ".txt");
-            return File.ReadAllText(path);
-        }
-
         // The tutorial ended with the beast dead and the game in Town, and nothing threw on the way.
         private static void WonCleanly(Session.Result result, string log)
         {
@@ -26,23 +17,12 @@ namespace Game.Tests
             Assert.Equal(SceneID.Town, result.scene);
         }
 
-        private static void InOrder(string log, params string[] parts)
-        {
-            int at = 0;
-            foreach (string part in parts)
-            {
-                int found = log.IndexOf(part, at, StringComparison.Ordinal);
-                Assert.True(found >= 0, $"\"{part}\" not found after position {at} in the log:\n{log}");
-                at = found + part.Length;
-            }
-        }
-
         [Fact]
         public void KnivesTutorialTalksThroughTheThrowAndThePickup()
         {
-            var (result, log) = Play.Run(Script("knives"), weapon: "Dagger", tutorial: "knives");
+            var (result, log) = Play.Run(Script("tutorial-knives"), weapon: "Dagger", tutorial: "knives");
 
-            InOrder(log,
+            AssertInOrder(log,
                 "Dialogue: Mentor: Knives fly where you aim",
                 "Dialogue: Mentor: Throw one at the beast.",
                 "Firing ability \"Toss\"",
@@ -57,11 +37,11 @@ namespace Game.Tests
         [Fact]
         public void HammerTutorialPointsOutLostInertiaAfterTheFirstSmash()
         {
-            var (result, log) = Play.Run(Script("hammer"), weapon: "Hammer", tutorial: "hammer");
+            var (result, log) = Play.Run(Script("tutorial-hammer"), weapon: "Hammer", tutorial: "hammer");
 
             // Paying for the Smash makes the Slam lose inertia at 0 (a loss of 0 is still a loss), so the lost-inertia
             // line comes first and the momentum line never does.
-            InOrder(log,
+            AssertInOrder(log,
                 "Dialogue: Mentor: The hammer swings you into the beast.",
                 "Dialogue: Mentor: Give it a Smash.",
                 "Firing ability \"Smash\"",
@@ -78,9 +58,9 @@ namespace Game.Tests
         [Fact]
         public void BowTutorialTeachesTheRollThenEndingTheTurnEarly()
         {
-            var (result, log) = Play.Run(Script("bow"), weapon: "Bow", tutorial: "bow");
+            var (result, log) = Play.Run(Script("tutorial-bow"), weapon: "Bow", tutorial: "bow");
 
-            InOrder(log,
+            AssertInOrder(log,
                 "Dialogue: Mentor: Spare arrows turn into charge",
                 "Tutorial prompt \"Use Recharge Roll Prompt\" shown",
                 "Tutorial prompt \"Use Recharge Roll Prompt\" hidden",
@@ -102,9 +82,9 @@ namespace Game.Tests
         [Fact]
         public void TutorialFourHandsOverPotionsAndWaitsForTheTooltip()
         {
-            var (result, log) = Play.Run(Script("four"), weapon: "Sword", tutorial: "four");
+            var (result, log) = Play.Run(Script("tutorial-four"), weapon: "Sword", tutorial: "four");
 
-            InOrder(log,
+            AssertInOrder(log,
                 "Tutorial: phase 1 of 1 (Tutorial4Phase1)",
                 "Dialogue: Mentor: Potions help when the fight turns.",
                 "Dialogue: Mentor: Here, take this one.",
@@ -122,9 +102,9 @@ namespace Game.Tests
         [Fact]
         public void ConditionsTutorialBuildsUpScarThenWaitsForItsTooltip()
         {
-            var (result, log) = Play.Run(Script("conditions"), weapon: "Sword", level: 2, tutorial: "conditions");
+            var (result, log) = Play.Run(Script("tutorial-conditions"), weapon: "Sword", level: 2, tutorial: "conditions");
 
-            InOrder(log,
+            AssertInOrder(log,
                 "Tutorial: phase 1 of 3 (ConditionsTutorialPhase1)",
                 "Tutorial: phase 2 of 3 (ConditionsTutorialPhase2)",
                 "Dialogue: Mentor: Slash the beast to build up Scar.",
@@ -145,9 +125,9 @@ namespace Game.Tests
         [Fact]
         public void TutorialThreeRunsItsFourPhasesThroughToTheEnd()
         {
-            var (result, log) = Play.Run(Script("three"), weapon: "Sword", beast: "tiger", tutorial: "three");
+            var (result, log) = Play.Run(Script("tutorial-three"), weapon: "Sword", beast: "tiger", tutorial: "three");
 
-            InOrder(log,
+            AssertInOrder(log,
                 "Tutorial: phase 1 of 4 (Tutorial3Phase1)",
                 "Dialogue: Granny: The beast's tiles hold modifiers.",
                 "Tutorial prompt \"Modifiers Prompt\" shown",
@@ -174,11 +154,80 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TutorialOneRunsItsTenPhasesThroughToTheEnd()
+        {
+            var (result, log) = Play.Run(Script("tutorial-one"), weapon: "Sword", beast: "tutorial", tutorial: "one");
+
+            // The tutorial beast only poses while its head core lives and attacks once it is broken. A dead avatar
+            // does not lose the fight: it is revived at its spawn point.
+            AssertInOrder(log,
+                "Tutorial: phase 1 of 10 (Tutorial1Phase1)",
+                "Tutorial: phase 2 of 10 (Tutorial1Phase2)",
+                "Tutorial: phase 3 of 10 (Tutorial1Phase3)",
+                "Tutorial prompt \"Select Ability Prompt\" shown",
+                "Tutorial prompt \"Use Ability Prompt\" shown",
+                "Firing ability \"Slash\"",
+                "Tutorial: phase 4 of 10 (Tutorial1Phase4)",
+                "Tutorial prompt \"Core Prompt\" shown",
+                "Tutorial prompt \"Core Prompt\" hidden",
+                "Tutorial prompt \"Scale Prompt\" shown",
+                "Tutorial prompt \"Scale Prompt\" hidden",
+                "Tutorial: phase 5 of 10 (Tutorial1Phase5)",
+                "Head: health 2 -> 1",
+                "Tutorial prompt \"End Turn Prompt\" shown",
+                "Tutorial: phase 6 of 10 (Tutorial1Phase6)",
+                "Beast plan: TutPose",
+                "Tutorial prompt \"Defense Prompt\" shown",
+                "Tooltip \"DefenseStat\" hidden",
+                "Tutorial: phase 7 of 10 (Tutorial1Phase7)",
+                "Tutorial prompt \"Attack Prompt\" shown",
+                "Head: health 1 -> 0",
+                "Tutorial: phase 8 of 10 (Tutorial1Phase8)",
+                "Dialogue: Granny: A core down!",
+                "Tutorial: phase 9 of 10 (Tutorial1Phase9)",
+                "== Round 3",
+                "Beast plan: SideAttack",
+                "Tutorial prompt \"Strength Prompt\" shown",
+                "Tooltip \"StrengthStat\" hidden",
+                "Tutorial: phase 10 of 10 (Tutorial1Phase10)",
+                "Dialogue: Granny: Finish it.",
+                "Tutorial prompt \"Finish Prompt\" shown",
+                "Avatar(Clone): health 1 -> 0",
+                "Avatar(Clone): health 0 -> 10",
+                "== Round 4",
+                "Avatar sets off from (-1800, 0)",
+                "Heart: health 1 -> 0",
+                "Quest \"Tutorial one\" completed");
+            WonCleanly(result, log);
+        }
+
+        [Fact]
+        public void TutorialTwoRefillsAnEmptyRampageAndShieldsTheHeart()
+        {
+            var (result, log) = Play.Run(Script("tutorial-two-rampage"), weapon: "Sword", beast: "tiger", tutorial: "two");
+
+            // Round 2 ends on an empty rampage meter: the fight goes on with the meter refilled. A lethal Slash on the
+            // heart while the pelvis lives deals nothing, so the fight lasts into round 4.
+            AssertInOrder(log,
+                "Tutorial: phase 3 of 3 (Tutorial2Phase3)",
+                "Heart: health 2 -> 1",
+                "Rampage counter: 1/1",
+                "Dialogue: Granny: Its rampage ran out",
+                "== Round 3",
+                "Dialogue: Granny: Not the heart yet!",
+                "== Round 4",
+                "Debug tool: Instant Win",
+                "Heart: health 1 -> 0",
+                "Quest \"Tutorial two\" completed");
+            WonCleanly(result, log);
+        }
+
+        [Fact]
         public void TutorialTwoRunsItsThreePhasesThroughToTheEnd()
         {
-            var (result, log) = Play.Run(Script("two"), weapon: "Sword", beast: "tiger", tutorial: "two");
+            var (result, log) = Play.Run(Script("tutorial-two"), weapon: "Sword", beast: "tiger", tutorial: "two");
 
-            InOrder(log,
+            AssertInOrder(log,
                 "Tutorial: phase 1 of 3 (Tutorial2Phase1)",
                 "Banner: AMBUSHED",
                 "Tutorial: phase 2 of 3 (Tutorial2Phase2)",

@@ -1,0 +1,29 @@
+using System.Linq;
+using BeastBreaker;
+using BeastBreaker.Player;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Loot pickups (host/Pickups.cs): with --loot each slash drops a dagger item near its impact, and the avatar's
+    // move back from the scale it broke passes within its pickup radius and collects it.
+    public class PickupTests
+    {
+        private static Avatar avatar => FightManager.I.avatar;
+        private const string Slash = "ability 1\naim 0 0\nfire\nwait 2\n";
+
+        [Fact]
+        public void ScavengedDaggerItemsGiveTheirRewardWhenCollected()
+        {
+            Play.Run(Slash, maxSeconds: 6f, loot: "Charge");
+            Assert.Equal(5, avatar.charge.amount);
+
+            // Level 2: the beast's hit leaves the avatar on 8; the item heals 2.
+            var (_, log) = Play.Run("end\nwait 6\n" + Slash, maxSeconds: 14f, level: 2, loot: "Health");
+            Assert.Contains("Avatar(Clone): health 8 -> 10", log.Substring(log.IndexOf("== Round 2")));
+
+            Play.Run(Slash, maxSeconds: 6f, loot: "Potion");
+            Assert.Equal("HealthPotion", avatar.consumables.Single().data.name);
+        }
+    }
+}
