@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Player;
+using BeastBreaker.Player.Weapons;
 
 namespace Host
 {
@@ -18,6 +19,7 @@ namespace Host
         private bool shooting;
         private bool grinding;
         private int actions = -1;
+        private int ammo = -1;
         private readonly Dictionary<Entity, bool> alive = new Dictionary<Entity, bool>();
         private string stats;
         private string tiles = "";
@@ -98,6 +100,12 @@ namespace Host
             {
                 actions = fight.avatar.actions.amount;
                 output.WriteLine($"Avatar actions: {actions}");
+            }
+            // The bow's arrows in hand.
+            if (fight.avatar != null && round >= 0 && fight.avatar.weapon is BowViewController && fight.avatar.ammo.amount != ammo)
+            {
+                ammo = fight.avatar.ammo.amount;
+                output.WriteLine($"Avatar ammo: {ammo}");
             }
             foreach (Entity entity in Entity.allEntities.ToArray())
             {

@@ -1,6 +1,7 @@
 using BeastBreaker;
 using BeastBreaker.Battle.TileModifiers;
 using BeastBreaker.Data;
+using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Ability.Effects;
 using BeastBreaker.Player.Ability.Events;
 using UnityEngine;
@@ -10,7 +11,8 @@ namespace Host
     // Tile modifiers as the game's assets, and the ability effect that applies one (ApplyTileModifierEffect):
     //   --modifier BonusAction|BonusAmmo|BonusCharge|BonusInertia|BonusMote|Cracked|Decay|Acid|Explosive|Fragile|Loot|Stunted|Unstable|WeakPoint
     // makes every weapon ability mark the parts it hits with that modifier, ahead of its other impact effects (so the
-    // hit that marks a part also meets the mark).
+    // hit that marks a part also meets the mark). The dagger marks by its knives instead: the part a knife sticks in,
+    // until the knife is pulled out (its dash throws none and marks nothing).
     public static partial class Loadout
     {
         public static void ApplyModifier(Prefabs prefabs, Options options)
@@ -23,6 +25,16 @@ namespace Host
             foreach (ProjectileImpactEvent onImpact in prefabs.root.GetComponentsInChildren<ProjectileImpactEvent>(true))
             {
                 Transform ability = onImpact.transform.parent;
+                if (ability.GetComponent<DaggerAbility>() != null)
+                {
+                    GameObject attach = ability.gameObject.Child("On Dagger Attach: " + options.modifier);
+                    attach.AddComponent<DaggerAttachEvent>();
+                    attach.AddComponent<ApplyTileModifierEffect>().Set("tileModifierPrefab", modifier);
+                    GameObject detach = ability.gameObject.Child("On Dagger Detach: " + options.modifier);
+                    detach.AddComponent<DaggerDetachEvent>();
+                    detach.AddComponent<RemoveTileModifierEffect>().Set("tileModifierPrefab", modifier);
+                    continue;
+                }
                 GameObject mark = ability.gameObject.Child("On Impact: " + options.modifier);
                 mark.AddComponent<ProjectileImpactEvent>();
                 mark.AddComponent<ApplyTileModifierEffect>().Set("tileModifierPrefab", modifier);

@@ -32,6 +32,7 @@ namespace Host
                     case "--tutorial": options.tutorial = args[++i]; break;
                     case "--pattern": options.pattern = args[++i]; break;
                     case "--dialogue": options.dialogue = true; break;
+                    case "--field": options.field = args[++i]; break;
                     default: scriptPath = args[i]; break;
                 }
             }
@@ -62,5 +63,6 @@ namespace Host
         public string tutorial;
         public string pattern;
         public bool dialogue;
+        public string field;
     }
 }

@@ -130,6 +130,7 @@ namespace Host
             Loadout.Apply(prefabs, options, globalData, tracking);
             Loadout.ApplyLoot(prefabs, options);
             Loadout.ApplyModifier(prefabs, options);
+            Beasts.ApplyField(prefabs, options);
             Tutorials.Apply(prefabs, options, globalData);
             Dialogue.Apply(prefabs, options, globalData);
 

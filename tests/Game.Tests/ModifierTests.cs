@@ -3,7 +3,6 @@ using BeastBreaker;
 using BeastBreaker.Pickups;
 using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
-using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -43,15 +42,16 @@ namespace Game.Tests
         public void BonusTilesGiveAmmoInertiaOrAMote()
         {
             // The bow's shot: 3 ammo (none without). The hammer's smash: 2 more combo on each hammer ability (1 and 0
-            // without). A mote tile drops a mote pickup.
+            // without). A mote tile drops a mote: here the core's, from the heavy slash that kills it (the scale in the
+            // way is killed with debug tool 14, the charge set with 6), kept through the beast's death and collected.
             Play.Run(Slash + "wait 2", maxSeconds: 8f, weapon: "Bow", modifier: "BonusAmmo");
             Assert.Equal(3, avatar.ammo.amount);
 
             Play.Run(Slash + "wait 2", maxSeconds: 8f, weapon: "Hammer", modifier: "BonusInertia");
             Assert.Equal(new[] { 3, 2 }, avatar.weapon.playerAbilities.OfType<HammerAbility>().Select(h => h.combo.amount));
 
-            Play.Run(Slash + "wait 0.5", maxSeconds: 8f, modifier: "BonusMote");
-            Assert.Single(Object.FindObjectsOfType<MotePickup>());
+            Play.Run(Play.Open + Play.Click(14, (-300, 0)) + Play.Choose(6) + Play.Submit(10) + "ability 2\naim 0 0\nfire\nwait-end\nconfirm-all", maxSeconds: 40f, modifier: "BonusMote");
+            Assert.Equal(1, FightManager.I.collectedMotes.Values.Sum());
         }
 
         [Fact]
@@ -64,6 +64,19 @@ namespace Game.Tests
 
             Assert.Contains("Tile modifiers: Pelvis LootModifier", log);
             Assert.Equal(9, FightManager.I.beast.allCores.Single(c => c.name == "Pelvis").GetComponent<MoteDropper>().motesToDrop.Count);
+        }
+
+        [Fact]
+        public void ADaggerKnifeMarksThePartItSticksInUntilItIsPulledOut()
+        {
+            // The second knife sticks in the core (Stunted). The core's health is set back to 2 (debug tool 13) so the
+            // dash that pulls the knives out leaves it alive: unmarked, it lets the broken scale regrow in round 2.
+            const string toss = "ability 1\naim 0 0\nfire\n";
+            var (_, log) = Play.Run(toss + toss + "wait 0.5\npress Debug/Open\n" + Play.Choose(13) + Play.Submit(2) + "aim 0 0\npress UI/Click\nwait 0.5\n" + Play.Choose(13)
+                + "ability 2\naim 0 0\nfire\nwait 1\n" + Play.EndTurn, maxSeconds: 16f, weapon: "Dagger", modifier: "Stunted");
+
+            Assert.Contains("Tile modifiers: Core StuntedModifier", log);
+            Assert.Contains("Scale -1,0: health 0 -> 1", log.Substring(log.IndexOf("== Round 2")));
         }
 
         [Fact]

@@ -4,9 +4,9 @@ using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    // The octopus and the test beast (host/Beasts.Octopus.cs, host/Beasts.Test.cs): each brain's plan across the
-    // avatar's arena areas over a sequence of rounds, with its mirrored or turned-around attacks landing where the
-    // avatar stands. The debug tools move the avatar and kill tentacles between plans.
+    // The octopus, the test beast and the tutorial beast (host/Beasts.Octopus.cs, Beasts.Test.cs, Beasts.Tutorial.cs):
+    // each brain's plan across the avatar's arena areas over a sequence of rounds, with its mirrored or turned-around
+    // attacks landing where the avatar stands. The debug tools move the avatar and kill tentacles or the head between plans.
     public class OctopusTests
     {
         private const int KillBeastTile = 14, MoveAvatar = 15;
@@ -41,6 +41,21 @@ namespace Game.Tests
                 "== Round 4", "Beast plan: AttackDown", "== Round 5", "Beast plan: AttackCenter");
             Assert.Single(Regex.Matches(log, "Avatar\\(Clone\\): health"));
             Assert.Single(Regex.Matches(log, "Beast plan: AttackLeft"));
+        }
+    
+        [Fact]
+        public void TheTutorialBeastPosesUpUntilItsHeadBreaksThenAttacksUpTurnedAroundInTheSouth()
+        {
+            // Moved south; the head killed; stays; moved north; stays.
+            string script = Open + Click(MoveAvatar, (0, -1700)) + EndTurn + Click(KillBeastTile, (-600, 0)) + EndTurn + EndTurn
+                + Click(MoveAvatar, (0, 1700)) + EndTurn + EndTurn;
+            var (_, log) = Play.Run(script, maxSeconds: 45f, level: 4, beast: "tutorial");
+
+            // TutPoseUp lands nothing. UpAttack turned onto the South lands, misses the avatar moved north, then faces
+            // north and lands.
+            AssertInOrder(log, "== Round 2", "Beast plan: TutPoseUp", "Head: health 2 -> 0", "== Round 3", "Beast plan: UpAttack",
+                "Avatar(Clone): health 10 -> 6", "== Round 4", "== Round 5", "Avatar(Clone): health 6 -> 2");
+            Assert.Equal(2, Regex.Matches(log, "Avatar\\(Clone\\): health").Count);
         }
     }
 }

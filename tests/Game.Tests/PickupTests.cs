@@ -25,5 +25,16 @@ namespace Game.Tests
             Play.Run(Slash, maxSeconds: 6f, loot: "Potion");
             Assert.Equal("HealthPotion", avatar.consumables.Single().data.name);
         }
+
+        [Fact]
+        public void ABrokenScaleDropsItsItemAndTheNextMoveThroughTheGapCollectsIt()
+        {
+            // --loot Scales:Charge: the first slash breaks the scale (its item drops where it was), the second passes
+            // there on its way to the core.
+            var (_, log) = Play.Run(Slash + Slash, maxSeconds: 8f, loot: "Scales:Charge");
+
+            Assert.Contains("Scale -1,0: health 1 -> 0", log);
+            Assert.Equal(5, avatar.charge.amount);
+        }
     }
 }

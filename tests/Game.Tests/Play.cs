@@ -11,10 +11,10 @@ namespace Game.Tests
     public static class Play
     {
         public static (Session.Result result, string log) Run(string script, float maxSeconds = 120f, string weapon = "Sword", int level = 1, string intro = "none", string quest = "none", string tutorial = null, string beast = "starter",
-            string[] companions = null, string[] consumables = null, string essence = null, string armor = null, string modifier = null, string loot = null, bool dialogue = false)
+            string[] companions = null, string[] consumables = null, string essence = null, string armor = null, string modifier = null, string loot = null, bool dialogue = false, string field = null)
         {
             var output = new StringWriter();
-            var options = new Options { weapon = weapon, level = level, maxSeconds = maxSeconds, intro = intro, quest = quest, tutorial = tutorial, beast = beast, essence = essence, armor = armor, modifier = modifier, loot = loot, dialogue = dialogue };
+            var options = new Options { weapon = weapon, level = level, maxSeconds = maxSeconds, intro = intro, quest = quest, tutorial = tutorial, beast = beast, essence = essence, armor = armor, modifier = modifier, loot = loot, dialogue = dialogue, field = field };
             options.companions.AddRange(companions ?? new string[0]);
             options.consumables.AddRange(consumables ?? new string[0]);
             Session.Result result = new Session(options, new StringReader(script), output).Run();

@@ -21,12 +21,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LostQuestIsLeftUncompleted()
+        public void LostQuestIsLeftUncompletedWithTheQuestFailedLine()
         {
-            var (result, log) = Play.Run("end\nend\nend\nwait-end\nconfirm-all", level: 4, quest: "single");
+            var (result, log) = Play.Run(Script("dialogue-lost"), level: 4, quest: "single", dialogue: true);
 
             Assert.Equal(EndCondition.AVATAR_DIED, result.endCondition);
-            Assert.Contains("Quest \"Hunt\" not completed", log);
+            AssertInOrder(log, "Quest \"Hunt\" not completed", "Dialogue: Hunter: Let's see how that went.", "Dialogue: Hunter: Too strong for now. Back to town.");
             Assert.False(GlobalGameData.I.questManager.IsQuestComplete(GlobalGameData.I.selectedExpedition.quest));
             Assert.Equal(SceneID.Town, result.scene);
         }

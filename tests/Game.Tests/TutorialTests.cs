@@ -100,6 +100,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TutorialFourAwaitsTheResurrectionOfADeadAvatar()
+        {
+            var (result, log) = Play.Run(Script("tutorial-four-revive"), weapon: "Sword", level: 3, tutorial: "four");
+
+            // Unlike tutorial 1's, its revive awaits the resurrection, then moves the avatar back to its spawn point.
+            AssertInOrder(log, "Avatar stops at (-1200, 0)", "Avatar(Clone): health 1 -> 0", "Avatar(Clone): health 0 -> 10",
+                "== Round 3", "Avatar sets off from (-1800, 0)", "Quest \"Tutorial four\" completed");
+            WonCleanly(result, log);
+        }
+
+        [Fact]
         public void ConditionsTutorialBuildsUpScarThenWaitsForItsTooltip()
         {
             var (result, log) = Play.Run(Script("tutorial-conditions"), weapon: "Sword", level: 2, tutorial: "conditions");
