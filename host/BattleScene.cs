@@ -61,6 +61,13 @@ namespace Host
             BeastBreaker.Pickups.MotePickup motePickup = mote.AddComponent<BeastBreaker.Pickups.MotePickup>();
             motePickup.data = earth;
             motePickup.spriteTransform = mote.Add<SpriteRenderer>("Sprite").transform;
+            // An uncollected mote is gone after three of the player's turns, flashing with its ring on the last.
+            mote.AddComponent<SpriteRenderer>();
+            GameObject ring = mote.Child("Outer Ring");
+            ring.AddComponent<ParticleSystem>();
+            ring.SetActive(false);
+            mote.AddComponent<Battle.MoteTurnTimer>().Set("outerRing", ring);
+            CachedAttribute.FillIn(mote);
             earth.battleMotePrefab = Prefabs.Register("mote-earth", mote);
             fightManager.moteData.sparks.Add(earth);
             fightManager.moteData.elementMotes.Add(new MoteDataLookup.ElementMotes { element = prefabs.beastIdentity.element.type, motes = { Mote.Earth } });

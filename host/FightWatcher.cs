@@ -7,8 +7,9 @@ using BeastBreaker.Player.Weapons;
 
 namespace Host
 {
-    // Prints what happens in the fight, as a player watching the screen would see it: rounds, the beast's plan,
-    // the rampage counter, and every change of health or block.
+    // Prints what happens in the fight, as a player watching the screen would see it: rounds, the beast's plan and
+    // conditions, the rampage counter, the avatar's moves, stats, actions, ammo and status effects, the tiles'
+    // modifiers, the motes lying in the arena, and every change of health or block.
     public class FightWatcher
     {
         private readonly TextWriter output;
@@ -20,6 +21,7 @@ namespace Host
         private bool grinding;
         private int actions = -1;
         private int ammo = -1;
+        private int motes;
         private readonly Dictionary<Entity, bool> alive = new Dictionary<Entity, bool>();
         private string stats;
         private string tiles = "";
@@ -106,6 +108,12 @@ namespace Host
             {
                 ammo = fight.avatar.ammo.amount;
                 output.WriteLine($"Avatar ammo: {ammo}");
+            }
+            int lying = UnityEngine.Object.FindObjectsOfType<BeastBreaker.Pickups.MotePickup>().Length;
+            if (lying != motes)
+            {
+                motes = lying;
+                output.WriteLine($"Motes lying: {motes}");
             }
             foreach (Entity entity in Entity.allEntities.ToArray())
             {

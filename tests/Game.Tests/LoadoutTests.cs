@@ -8,6 +8,7 @@ using BeastBreaker.Pickups;
 using BeastBreaker.Player;
 using BeastBreaker.Player.StatusEffects;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -267,6 +268,17 @@ namespace Game.Tests
 
             Assert.Contains($"MOTES > Gained {FightManager.I.collectedMotes.Values.Sum()} Earth motes", log);
             Assert.True(FightManager.I.collectedMotes.Values.Sum() >= collected);
+        }
+
+        [Fact]
+        public void MotesNobodyCollectsAreGoneWhenTheFourthRoundBegins()
+        {
+            // As host/plays/motes-expire.txt: the pelvis's 3 motes scatter in round 1 and lie through rounds 2 and 3.
+            var (_, log) = Play.Run(Script("motes-expire"), maxSeconds: 60f, level: 3, beast: "tiger");
+
+            // They are gone before the player chooses Instant Win, whose death effect would gather them anyway.
+            AssertInOrder(log, "Motes lying: 3", "== Round 2", "== Round 3", "== Round 4", "Phase: Start Player Turn", "Motes lying: 0", "> set 0 Debug/Choose Tool");
+            Assert.DoesNotContain("Motes lying: 0", log.Substring(0, log.IndexOf("== Round 4")));
         }
     }
 }
