@@ -18,9 +18,7 @@ namespace Host
     {
         private static GameObject BuildFrog(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Frog";
-            prefabs.beastIdentity.displayName = "Frog";
-            GameObject beastObj = prefabs.Prefab("Frog");
+            GameObject beastObj = BeastPrefab(prefabs, "Frog");
             FrogBrain brain = beastObj.AddComponent<FrogBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
 

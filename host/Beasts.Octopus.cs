@@ -18,9 +18,7 @@ namespace Host
     {
         private static GameObject BuildOctopus(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Octopus";
-            prefabs.beastIdentity.displayName = "Octopus";
-            GameObject beastObj = prefabs.Prefab("Octopus");
+            GameObject beastObj = BeastPrefab(prefabs, "Octopus");
             OctopusBrain brain = beastObj.AddComponent<OctopusBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
 

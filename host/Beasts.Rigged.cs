@@ -26,9 +26,7 @@ namespace Host
     {
         private static GameObject BuildBoar(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Boar";
-            prefabs.beastIdentity.displayName = "Boar";
-            GameObject beastObj = prefabs.Prefab("Boar");
+            GameObject beastObj = BeastPrefab(prefabs, "Boar");
             beastObj.AddComponent<RiggedBoarBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
             var cores = new Dictionary<Vector2Int, string> { { Vector2Int.zero, "Heart" } };
@@ -41,21 +39,16 @@ namespace Host
             Zone(beastObj, "Swipe", new Vector2(-1875f, 0f), new Vector2(1250f, 4000f), heart);
             Zone(beastObj, "Lunge", new Vector2(0f, 1500f), new Vector2(5000f, 1000f), heart);
 
-            RuntimeAnimatorController controller = BeastAnimations.Common();
-            controller.parameters.Add(new AnimatorControllerParameter { name = "Turned Around", type = AnimatorControllerParameterType.Bool });
+            RuntimeAnimatorController controller = Turning(beastObj, "Turned Around");
             controller.animationClips.Add(PosedAttack("Impale Center", "Impale"));
             controller.animationClips.Add(PosedAttack("Swipe Side", "Swipe"));
             controller.animationClips.Add(PosedAttack("Lunge Top", "Lunge"));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
-            beastObj.AddComponent<BeastPose>().turnParameter = "Turned Around";
             return beastObj;
         }
 
         private static GameObject BuildShark(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Shark";
-            prefabs.beastIdentity.displayName = "Shark";
-            GameObject beastObj = prefabs.Prefab("Shark");
+            GameObject beastObj = BeastPrefab(prefabs, "Shark");
             RiggedSharkBrain brain = beastObj.AddComponent<RiggedSharkBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
             beast.soundEvents = beast.soundEvents.Append(new Beast.SoundEvent { name = "Thorn" }).ToArray();
@@ -120,9 +113,7 @@ namespace Host
 
         private static GameObject BuildRiggedFrog(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Rigged Frog";
-            prefabs.beastIdentity.displayName = "Rigged Frog";
-            GameObject beastObj = prefabs.Prefab("Rigged Frog");
+            GameObject beastObj = BeastPrefab(prefabs, "Rigged Frog");
             beastObj.AddComponent<RiggedFrogBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
             var cores = new Dictionary<Vector2Int, string> { { Vector2Int.zero, "Belly" } };

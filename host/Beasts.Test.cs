@@ -14,9 +14,7 @@ namespace Host
     {
         private static GameObject BuildTest(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Test Beast";
-            prefabs.beastIdentity.displayName = "Test Beast";
-            GameObject beastObj = prefabs.Prefab("Test Beast");
+            GameObject beastObj = BeastPrefab(prefabs, "Test Beast");
             beastObj.AddComponent<TestBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
 
@@ -39,14 +37,11 @@ namespace Host
             Zone(beastObj, "Left", new Vector2(-1875f, 0f), new Vector2(1250f, 4000f), core);
             Zone(beastObj, "Down", new Vector2(0f, -1500f), new Vector2(5000f, 1000f), core);
 
-            RuntimeAnimatorController controller = BeastAnimations.Common();
-            controller.parameters.Add(new AnimatorControllerParameter { name = "Turned Around", type = AnimatorControllerParameterType.Bool });
+            RuntimeAnimatorController controller = Turning(beastObj, "Turned Around");
             foreach (string attack in new[] { "Center", "Left", "Down" })
             {
                 controller.animationClips.Add(PosedAttack("Play Attack" + attack, attack));
             }
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
-            beastObj.AddComponent<BeastPose>().turnParameter = "Turned Around";
             return beastObj;
         }
     }

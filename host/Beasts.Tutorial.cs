@@ -17,9 +17,7 @@ namespace Host
     {
         private static GameObject BuildTutorial(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Tutorial Beast";
-            prefabs.beastIdentity.displayName = "Tutorial Beast";
-            GameObject beastObj = prefabs.Prefab("Tutorial Beast");
+            GameObject beastObj = BeastPrefab(prefabs, "Tutorial Beast");
             TutorialBrain brain = beastObj.AddComponent<TutorialBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
 
@@ -37,14 +35,11 @@ namespace Host
             Zone(beastObj, "Side", new Vector2(-1875f, 0f), new Vector2(1250f, 4000f), heart);
             Zone(beastObj, "Up", new Vector2(0f, 1500f), new Vector2(5000f, 1000f), heart);
 
-            RuntimeAnimatorController controller = BeastAnimations.Common();
-            controller.parameters.Add(new AnimatorControllerParameter { name = "TurnAround", type = AnimatorControllerParameterType.Bool });
+            RuntimeAnimatorController controller = Turning(beastObj, "TurnAround");
             controller.animationClips.Add(Posing("TutPose", "Side"));
             controller.animationClips.Add(Posing("TutPoseUp", "Up"));
             controller.animationClips.Add(PosedAttack("SideAttack", "Side"));
             controller.animationClips.Add(PosedAttack("UpAttack", "Up"));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
-            beastObj.AddComponent<BeastPose>().turnParameter = "TurnAround";
             return beastObj;
         }
 

@@ -40,9 +40,7 @@ namespace Host
 
         private static GameObject BuildTiger(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Tiger";
-            prefabs.beastIdentity.displayName = "Tiger";
-            GameObject beastObj = prefabs.Prefab("Tiger");
+            GameObject beastObj = BeastPrefab(prefabs, "Tiger");
             TigerBrain brain = beastObj.AddComponent<TigerBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
 
@@ -64,22 +62,17 @@ namespace Host
             Zone(beastObj, "Bat", new Vector2(0f, -1500f), new Vector2(5000f, 1000f), heart);
             FieldZone(prefabs, beastObj, "Ember Field", Vector2.zero, 1000f, heart);
 
-            RuntimeAnimatorController controller = BeastAnimations.Common();
-            controller.parameters.Add(new AnimatorControllerParameter { name = "Turned Around", type = AnimatorControllerParameterType.Bool });
+            RuntimeAnimatorController controller = Turning(beastObj, "Turned Around");
             controller.animationClips.Add(PosedAttack("CenterAttack", "Center"));
             controller.animationClips.Add(PosedAttack("CenterAttack2", "Ember Field"));
             controller.animationClips.Add(PosedAttack("SideRush", "Rush"));
             controller.animationClips.Add(PosedAttack("BottomBat", "Bat"));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
-            beastObj.AddComponent<BeastPose>().turnParameter = "Turned Around";
             return beastObj;
         }
 
         private static GameObject BuildTurtle(Prefabs prefabs)
         {
-            prefabs.beastIdentity.name = "Turtle";
-            prefabs.beastIdentity.displayName = "Turtle";
-            GameObject beastObj = prefabs.Prefab("Turtle");
+            GameObject beastObj = BeastPrefab(prefabs, "Turtle");
             TurtleBrain brain = beastObj.AddComponent<TurtleBrain>();
             Beast beast = Body(prefabs, beastObj, new Vector2(-1800f, 0f));
 
@@ -102,8 +95,7 @@ namespace Host
             Zone(beastObj, "Up_L", new Vector2(-1000f, 1300f), new Vector2(2000f, 1000f), brain.shellLCore);
             Zone(beastObj, "Up_R", new Vector2(1000f, 1300f), new Vector2(2000f, 1000f), brain.shellRCore);
 
-            RuntimeAnimatorController controller = BeastAnimations.Common();
-            controller.parameters.Add(new AnimatorControllerParameter { name = "TurnAround", type = AnimatorControllerParameterType.Bool });
+            RuntimeAnimatorController controller = Turning(beastObj, "TurnAround");
             controller.animationClips.Add(PosedAttack("AttackCenter", "Center"));
             controller.animationClips.Add(PosedAttack("AttackLeft", "Left"));
             controller.animationClips.Add(PosedAttack("AttackUp_L", "Up_L"));
@@ -111,9 +103,26 @@ namespace Host
             // The head pulled into the shell: no zone held out, nothing lands.
             controller.animationClips.Add(BeastAnimations.Clip("HeadRetract", 3f, BeastAnimations.Event(0f, nameof(BeastPose.Pose), ""),
                 BeastAnimations.Event(1f, "Signal_TurnSetUp"), BeastAnimations.Event(2.5f, "Signal_TurnResolved")));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
-            beastObj.AddComponent<BeastPose>().turnParameter = "TurnAround";
             return beastObj;
+        }
+
+        // The beast's prefab, under the name its identity shows.
+        private static GameObject BeastPrefab(Prefabs prefabs, string name)
+        {
+            prefabs.beastIdentity.name = name;
+            prefabs.beastIdentity.displayName = name;
+            return prefabs.Prefab(name);
+        }
+
+        // The beast's animator controller, its clips still to add, with the bool the brain sets to turn it round and
+        // the pose that holds out the zone of each clip, turned round with it.
+        private static RuntimeAnimatorController Turning(GameObject beastObj, string turnParameter)
+        {
+            RuntimeAnimatorController controller = BeastAnimations.Common();
+            controller.parameters.Add(new AnimatorControllerParameter { name = turnParameter, type = AnimatorControllerParameterType.Bool });
+            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
+            beastObj.AddComponent<BeastPose>().turnParameter = turnParameter;
+            return controller;
         }
 
         // The beast's root components, as on the starter beast.
