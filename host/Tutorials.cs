@@ -51,6 +51,12 @@ namespace Host
             data.selectedExpedition = new ExpeditionData { quest = quest, locationName = quest.locationName };
         }
 
+        // A phase serialized inside its controller (its class is internal to the game), made as the prefab holds it.
+        private static object Phase<T>(string field)
+        {
+            return Activator.CreateInstance(typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+        }
+
         // A conversation: its data in the catalog under "dialogue-<name>", each line "actor: text".
         private static AssetReferenceDialogueData Convo(string name, params string[] lines)
         {
@@ -124,9 +130,7 @@ namespace Host
         private static GameObject Four(Prefabs prefabs)
         {
             GameObject go = prefabs.Prefab("Tutorial 4");
-            // The phase is serialized inside the controller (its class is internal to the game).
-            FieldInfo field = typeof(BattleTutorial4Controller).GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic);
-            object phase = Activator.CreateInstance(field.FieldType, true);
+            object phase = Phase<BattleTutorial4Controller>("phase1");
             phase
                 .Set("introDialogue", Convo("four-intro", "Mentor: Potions help when the fight turns.", "Mentor: Here, take this one."))
                 .Set("destroyCoresDialogue", Convo("four-destroy-cores", "Mentor: A core down! Have a health potion for the rest."))
@@ -156,16 +160,15 @@ namespace Host
 
             GameObject go = prefabs.Prefab("Conditions Tutorial");
             go.AddComponent<ScarConditionSlot>();
-            Type type = typeof(ConditionsTutorialBattleController);
-            object phase1 = Activator.CreateInstance(type.GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
-            object phase2 = Activator.CreateInstance(type.GetField("phase2", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase1 = Phase<ConditionsTutorialBattleController>("phase1");
+            object phase2 = Phase<ConditionsTutorialBattleController>("phase2");
             phase2
                 .Set("introDialogue", Convo("conditions-intro", "Mentor: Some blows leave a mark.", "Mentor: Slash the beast to build up Scar."))
                 .Set("outOfDartsDialogue", Convo("conditions-out-of-darts", "Mentor: Here, more darts."))
                 .Set("killCoreDialogue", Convo("conditions-kill-core", "Mentor: Woah there, not yet!"))
                 .Set("applyScarDialogue", Convo("conditions-apply-scar", "Mentor: The Scar is building up. Keep going."))
                 .Set("triggerDialogue", Convo("conditions-trigger", "Mentor: The beast is scarred!"));
-            object phase3 = Activator.CreateInstance(type.GetField("phase3", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase3 = Phase<ConditionsTutorialBattleController>("phase3");
             phase3
                 .Set("finishIt", Convo("conditions-finish-it", "Mentor: Now finish it."))
                 .Set("prompt", Prompt<TutorialPrompt>(go, "Scar Prompt", "Look at the Scar to learn what it does."));
@@ -189,17 +192,16 @@ namespace Host
         {
             GameObject go = prefabs.Prefab("Tutorial 3");
             go.AddComponent<ModifiersSlot>();
-            Type type = typeof(BattleTutorial3Controller);
-            object phase1 = Activator.CreateInstance(type.GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase1 = Phase<BattleTutorial3Controller>("phase1");
             phase1
                 .Set("grannyDialogue", Convo("three-intro", "Granny: The beast's tiles hold modifiers.", "Granny: Look at them before you strike."))
                 .Set("grannySecondTurnDialogue", Convo("three-second-turn", "Granny: Now go for a core."))
                 .Set("modifiersPrompt", Prompt<TutorialPrompt>(go, "Modifiers Prompt", "Look at the modifiers to learn what they do."));
-            object phase2 = Activator.CreateInstance(type.GetField("phase2", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase2 = Phase<BattleTutorial3Controller>("phase2");
             phase2.Set("grannyDialogue", Convo("three-core-down", "Granny: A core down! Mind your motes."));
-            object phase3 = Activator.CreateInstance(type.GetField("phase3", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase3 = Phase<BattleTutorial3Controller>("phase3");
             phase3.Set("motesPrompt", Prompt<TutorialPrompt>(go, "Motes Prompt", "Ready an ability."));
-            object phase4 = Activator.CreateInstance(type.GetField("phase4", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase4 = Phase<BattleTutorial3Controller>("phase4");
             phase4
                 .Set("grannyDialogueShieldBash", Convo("three-shield-bash", "Granny: A shield bash stops the beast short."))
                 .Set("grannyDialogueSpotFlaw", Convo("three-spot-flaw", "Granny: Spot the flaw and strike it."));
@@ -228,11 +230,10 @@ namespace Host
         {
             GameObject go = prefabs.Prefab("Tutorial 1");
             go.AddComponent<OneSlots>();
-            Type type = typeof(BattleTutorial1Controller);
             object[] phases = new object[10];
             for (int i = 0; i < phases.Length; i++)
             {
-                phases[i] = Activator.CreateInstance(type.GetField("phase" + (i + 1), BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+                phases[i] = Phase<BattleTutorial1Controller>("phase" + (i + 1));
             }
             TutorialPrompt useAbility = Prompt<TutorialPrompt>(go, "Use Ability Prompt", "Aim and use it.");
             phases[2]
@@ -287,15 +288,14 @@ namespace Host
 
             GameObject go = prefabs.Prefab("Tutorial 2");
             go.AddComponent<RampageSlots>();
-            Type type = typeof(BattleTutorial2Controller);
-            object phase1 = Activator.CreateInstance(type.GetField("phase1", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
-            object phase2 = Activator.CreateInstance(type.GetField("phase2", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase1 = Phase<BattleTutorial2Controller>("phase1");
+            object phase2 = Phase<BattleTutorial2Controller>("phase2");
             phase2
                 .Set("introDialogue", Convo("two-intro", "Granny: Your strongest blows cost charge.", "Granny: Slash the beast to build some."))
                 .Set("chargedDialogue", Convo("two-charged", "Granny: Charged! Spend it on a Heavy Slash."))
                 .Set("generatesChargePrompt", Prompt<TutorialPrompt>(go, "Generate Charge Prompt", "Slash to build charge."))
                 .Set("spendChargePrompt", Prompt<TutorialPrompt>(go, "Spend Charge Prompt", "Spend the charge."));
-            object phase3 = Activator.CreateInstance(type.GetField("phase3", BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+            object phase3 = Phase<BattleTutorial2Controller>("phase3");
             phase3
                 .Set("startDialogue", Convo("two-start", "Granny: The beast will not wait forever."))
                 .Set("coreDialogue", Convo("two-core", "Granny: A core down! That slows its rampage."))
