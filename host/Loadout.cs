@@ -25,7 +25,7 @@ namespace Host
     // Each is built as the game's data object plus its battle prefab (registered in the catalog), and put where
     // BattleSetup reads it: the avatar's selected companions, the tracking data's consumables and essence, the
     // equipped armor set and snails.
-    //   --consumable HealthPotion|ChargePotion|BlockPotion|HardenedTonic|<Status>Tonic (host/Statuses.cs)   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra|Mallow|Noble|Tempest|Echo
+    //   --consumable HealthPotion|ChargePotion|BlockPotion|<Status>Tonic (host/Statuses.cs, e.g. HardenedTonic)   --companion Bowscout|Poppy|Cinnabar|Alchemilla|Umbra|Mallow|Noble|Tempest|Echo
     //   --essence Explosive|Fire|Acid|Arcane   --armor Set+Snail+... (host/Loadout.Armor.cs)
     public static partial class Loadout
     {
@@ -98,14 +98,6 @@ namespace Host
                     data.variables.Add(new AbilityVariable { id = "Block", baseValue = 3, upgradedValue = 3 });
                     onStart.AddComponent<GainBlockEffect>().amount = new VariableReference("Block");
                     break;
-                case "HardenedTonic":
-                    data.effectDescription = "Become Hardened for {Turns} turns.";
-                    data.uses = 1;
-                    data.variables.Add(new AbilityVariable { id = "Turns", baseValue = 2, upgradedValue = 2 });
-                    ApplyPlayerStatusEffect apply = onStart.AddComponent<ApplyPlayerStatusEffect>();
-                    apply.statusEffectPrefab = Hardened(prefabs);
-                    apply.amount = new VariableReference("Turns");
-                    break;
                 default:
                     Tonic(prefabs, name, data, onStart);
                     break;
@@ -114,16 +106,10 @@ namespace Host
             return data;
         }
 
-        // The Hardened status effect: while it lasts, each hit gives the avatar as much block as the damage it did.
-        private static HardenedStatus Hardened(Prefabs prefabs)
+        // A status effect prefab of the given type, with its tooltip name and icon.
+        private static StatusEffect Status(Prefabs prefabs, string name, Type type)
         {
-            return Status<HardenedStatus>(prefabs, "Hardened");
-        }
-
-        // A status effect prefab with its tooltip name and icon.
-        private static T Status<T>(Prefabs prefabs, string name) where T : StatusEffect
-        {
-            T status = prefabs.Prefab(name).AddComponent<T>();
+            var status = (StatusEffect)prefabs.Prefab(name).AddComponent(type);
             status.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
             status.tooltipData.shortName = name;
             status.icon = new AssetReferenceSprite(Prefabs.Blank);
@@ -166,8 +152,8 @@ namespace Host
                 case "Cinnabar":
                     // After its swarm, the avatar gains 1 strength and is Hardened for 2 turns.
                     go.AddComponent<CinnabarBattleCompanion>().Set("swarmEffect", prefabs.Prefab("Cinnabar Swarm"))
-                        .Set("statusEffectPrefab1", Status<IncreaseStrengthStatus>(prefabs, "Strength")).Set("statusEffectValue1", 1)
-                        .Set("statusEffectPrefab2", Hardened(prefabs)).Set("statusEffectValue2", 2);
+                        .Set("statusEffectPrefab1", Status(prefabs, "Strength", typeof(IncreaseStrengthStatus))).Set("statusEffectValue1", 1)
+                        .Set("statusEffectPrefab2", StatusPrefab(prefabs, "Hardened")).Set("statusEffectValue2", 2);
                     break;
                 case "Alchemilla":
                     // Scans the beast and marks every core as a weak point: the next hit on it does 1 more damage.

@@ -48,11 +48,7 @@ namespace Host
             {
                 throw Unknown("status effect", name);
             }
-            GameObject go = prefabs.Prefab(name);
-            var status = (StatusEffect)go.AddComponent(type);
-            status.tooltipData = ScriptableObject.CreateInstance<TooltipData>();
-            status.tooltipData.shortName = name;
-            status.icon = new AssetReferenceSprite(Prefabs.Blank);
+            StatusEffect status = Status(prefabs, name, type);
             status.triggerSound = "event:/Status/" + name;
             if (Negative.Contains(name))
             {
