@@ -297,15 +297,21 @@ namespace Host
             MeshGenerator overlay = go.Add<MeshGenerator>("Overlay");
             overlay.gameObject.AddComponent<MeshFilter>();
             overlay.gameObject.AddComponent<MeshRenderer>();
-            GameObject burn = prefabs.Prefab("Burn Particles");
-            burn.AddComponent<ParticleEffect>();
-            ParticleSystem.MainModule main = burn.AddComponent<ParticleSystem>().main;
-            main.duration = 0.5f;
-            PrefabPool pool = go.Add<PrefabPool>("Burn Particles");
-            pool.prefab = burn;
-            scorched.Set("meshGenerator", overlay).Set("burnParticlesPool", pool);
+            scorched.Set("meshGenerator", overlay).Set("burnParticlesPool", ParticlesPool(prefabs, go, "Burn Particles"));
             Wire.Fill(go);
             return scorched;
+        }
+
+        // A pool under owner of a half-second particle effect.
+        private static PrefabPool ParticlesPool(Prefabs prefabs, GameObject owner, string name)
+        {
+            GameObject particles = prefabs.Prefab(name);
+            particles.AddComponent<ParticleEffect>();
+            ParticleSystem.MainModule main = particles.AddComponent<ParticleSystem>().main;
+            main.duration = 0.5f;
+            PrefabPool pool = owner.Add<PrefabPool>(name);
+            pool.prefab = particles;
+            return pool;
         }
 
         // Acid's tile modifier: an overlay drawn over the part; the part takes 1 damage after each regrow.

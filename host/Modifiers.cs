@@ -71,13 +71,7 @@ namespace Host
                 case "Loot": modifier = Overlaid<LootModifier>(go); break;
                 case "Stunted":
                     // Its neighbours cannot regrow while it lives; a puff of particles marks each refusal.
-                    GameObject puff = prefabs.Prefab("Stunted Particles");
-                    puff.AddComponent<ParticleEffect>();
-                    ParticleSystem.MainModule main = puff.AddComponent<ParticleSystem>().main;
-                    main.duration = 0.5f;
-                    PrefabPool pool = go.Add<PrefabPool>("Stunted Particles");
-                    pool.prefab = puff;
-                    modifier = Overlaid<StuntedModifier>(go).Set("particlesPool", pool);
+                    modifier = Overlaid<StuntedModifier>(go).Set("particlesPool", ParticlesPool(prefabs, go, "Stunted Particles"));
                     break;
                 case "Unstable":
                     // On the part's death: a blast, 2 damage to each part in it (a chain when it meets another).
