@@ -30,8 +30,7 @@ namespace Game.Tests
                 "Firing ability \"Dash\"",
                 "Dialogue: Mentor: Dash through your knives",
                 "Quest \"Tutorial knives\" completed");
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
 
         [Fact]
@@ -51,8 +50,7 @@ namespace Game.Tests
                 "Firing ability \"Slam\"",
                 "Quest \"Tutorial hammer\" completed");
             Assert.DoesNotContain("Each Smash builds inertia", log);
-            Assert.Equal(EndCondition.BEAST_DIED, result.endCondition);
-            Assert.Equal(SceneID.Town, result.scene);
+            WonCleanly(result, log);
         }
 
         [Fact]
