@@ -555,6 +555,7 @@ namespace BeastBreaker {
             bool didCompanionActivate = false;
             if(this.endCondition == EndCondition.AVATAR_SPOUTED_OUT || this.endCondition == EndCondition.AVATAR_DIED) {
                 await this.beast.PlayRampageAnimation();
+                return;
             }
             // Companion counters rampage once full.
             else if(this.beast.isAlive && this.flee.isEmpty

@@ -51,9 +51,10 @@ namespace Game.Tests
         [Fact]
         public void AvatarKilledByTheBeastLosesTheFight()
         {
-            var (result, log) = Play.Run("end\nend\nend\nwait-end\nconfirm-all", level: 4);
+            // The avatar falls in the round that would empty the rampage counter: a death, not a flight.
+            var (result, log) = Play.Run("end\nend\nend\nend\nwait-end\nconfirm-all", level: 3);
 
-            Assert.Contains("Avatar(Clone): health 2 -> 0", log);
+            Play.AssertInOrder(log, "Rampage counter: 0/3", "Avatar(Clone): health 1 -> 0");
             Assert.Equal(EndCondition.AVATAR_DIED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
