@@ -37,7 +37,7 @@ namespace BeastBreaker.Resources
         public AsyncCallback<ResourceChangeRecord> onGain = new AsyncCallback<ResourceChangeRecord>();
         // From 0 to above 0.
         public AsyncCallback<ResourceChangeRecord> onFirstGain = new AsyncCallback<ResourceChangeRecord>();
-        // Every Lose (also a loss of 0), and any other change that lowers the amount.
+        // Every change that lowers the amount (a Lose that lowers nothing is not a loss).
         public AsyncCallback<ResourceChangeRecord> onLose = new AsyncCallback<ResourceChangeRecord>();
         // From above 0 to 0.
         public AsyncCallback<ResourceChangeRecord> onBecomeZero = new AsyncCallback<ResourceChangeRecord>();
@@ -161,7 +161,7 @@ namespace BeastBreaker.Resources
                     await onFirstGain.Invoke(record);
                 }
             }
-            else if (kind == ChangeKind.Lose || (kind == ChangeKind.Set && record.changeAmount < 0))
+            else if (record.changeAmount < 0)
             {
                 await onLose.Invoke(record);
                 if (record.didBecomeZero)

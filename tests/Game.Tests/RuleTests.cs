@@ -12,10 +12,11 @@ namespace Game.Tests
     public class RuleTests
     {
         [Fact]
-        public async Task ResourceStopsAtZeroAndMaxAndTellsWhenPushedPastZero()
+        public async Task ResourceStopsAtZeroAndMaxAndTellsALossFromAPushPastZero()
         {
             var resource = new Resource(2, 3);
-            int becameZero = 0, pushedZero = 0;
+            int lost = 0, becameZero = 0, pushedZero = 0;
+            resource.onLose += record => { lost++; };
             resource.onBecomeZero += record => { becameZero++; };
             resource.onPushedZero += record => { pushedZero++; };
 
@@ -25,9 +26,10 @@ namespace Game.Tests
 
             await resource.Lose(3);
             Assert.Equal((1, 0), (becameZero, pushedZero));
+            // A Lose that lowers nothing is no loss, but it still pushes past zero.
             await resource.Lose(1);
             Assert.Equal(0, resource.amount);
-            Assert.Equal(1, pushedZero);
+            Assert.Equal((1, 1), (lost, pushedZero));
         }
 
         [Fact]

@@ -34,22 +34,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HammerTutorialPointsOutLostInertiaAfterTheFirstSmash()
+        public void HammerTutorialPointsOutInertiaGainedThenLost()
         {
             var (result, log) = Play.Run(Script("tutorial-hammer"), weapon: "Hammer", tutorial: "hammer");
 
-            // Paying for the Smash makes the Slam lose inertia at 0 (a loss of 0 is still a loss), so the lost-inertia
-            // line comes first and the momentum line never does.
+            // Paying for the first Smash takes nothing from the Slam's empty combo, so the momentum line comes first;
+            // the Slam then costs the Smash its inertia.
             AssertInOrder(log,
                 "Dialogue: Mentor: The hammer swings you into the beast.",
                 "Dialogue: Mentor: Give it a Smash.",
                 "Firing ability \"Smash\"",
+                "Dialogue: Mentor: Each Smash builds inertia",
+                "Tutorial prompt \"Gain Inertia Prompt\" shown",
+                "Firing ability \"Slam\"",
                 "Dialogue: Mentor: Swinging something else costs",
                 "Tutorial prompt \"Lose Inertia Prompt\" shown",
-                "Tutorial prompt \"Lose Inertia Prompt\" hidden",
-                "Firing ability \"Slam\"",
                 "Quest \"Tutorial hammer\" completed");
-            Assert.DoesNotContain("Each Smash builds inertia", log);
             WonCleanly(result, log);
         }
 
