@@ -12,6 +12,7 @@ using BeastBreaker.Player;
 using BeastBreaker.Player.Ability;
 using BeastBreaker.Player.Ability.Effects;
 using BeastBreaker.Player.Ability.Events;
+using BeastBreaker.Rendering;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Avatar = BeastBreaker.Player.Avatar;
@@ -52,7 +53,7 @@ namespace Host
 
             biome = ScriptableObject.CreateInstance<BiomeData>();
             biome.name = "Plains";
-            biome.arenaBackground = Register("arena-background", Prefab("Arena Background"));
+            biome.arenaBackground = Register("arena-background", BuildArenaBackground());
 
             avatarPrefab = BuildAvatar();
             Register("avatar", avatarPrefab);
@@ -194,6 +195,30 @@ namespace Host
             view.fullHandGameObject = go.Child("Full Hand");
             view.weaponObjects = new AvatarView.WeaponObjects[0];
             projectile.aimViewPrefab = BuildAimView();
+            AddTrail(projectile);
+            return go;
+        }
+
+        // A line through the projectile's last path points.
+        public static void AddTrail(Projectile projectile)
+        {
+            projectile.gameObject.Add<ProjectileTrail>("Projectile Trail").projectile = projectile;
+        }
+
+        // The arena's floor: a textured quad (missing art: a blank texture), shaded from its corner colours.
+        private GameObject BuildArenaBackground()
+        {
+            GameObject go = Prefab("Arena Background");
+            GameObject floor = go.Child("Floor");
+            floor.AddComponent<MeshFilter>().sharedMesh = new Mesh
+            {
+                vertices = new[] { new Vector3(-2000f, -1200f), new Vector3(-2000f, 1200f), new Vector3(2000f, 1200f), new Vector3(2000f, -1200f) },
+                triangles = new[] { 0, 1, 2, 0, 2, 3 },
+            };
+            floor.AddComponent<MeshRenderer>();
+            floor.AddComponent<UVMaterial>().texture = new Texture2D(1, 1);
+            ColorMesh colors = floor.AddComponent<ColorMesh>();
+            colors.blColor = colors.brColor = new Color(0.6f, 0.5f, 0.4f);
             return go;
         }
 

@@ -172,6 +172,7 @@ namespace Host
             Projectile projectile = go.AddComponent<Projectile>();
             projectile.aimViewPrefab = prefabs.avatarPrefab.GetComponent<Projectile>().aimViewPrefab;
             projectile.startRadius = 20;
+            Prefabs.AddTrail(projectile);
             return projectile;
         }
     }

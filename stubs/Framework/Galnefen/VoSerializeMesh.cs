@@ -1,5 +1,5 @@
 // Stand-in for the Galnefen framework's VoSerializeMesh (framework not available here): base of components that
-// build a mesh and, in the editor, save it as an asset. Headless there is no asset saving.
+// build a mesh (its colours are built on Awake) and, in the editor, save it as an asset. Headless there is no asset saving.
 using UnityEngine;
 
 namespace Galnefen
@@ -21,6 +21,7 @@ namespace Galnefen
             {
                 meshRenderer = GetComponent<MeshRenderer>();
             }
+            RebuildColors();
         }
 
         public virtual void RebuildColors()

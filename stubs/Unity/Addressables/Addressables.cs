@@ -1,5 +1,6 @@
 // Stand-in for Unity Addressables (engine not available here): asset references resolve through a catalog that the
-// host fills (Addressables.catalog[key] = asset, key = the reference's GUID or the address); every operation completes at once.
+// host fills (Addressables.catalog[key] = asset, key = the reference's GUID or the address); as in the engine, an
+// operation completes on a later frame (the next frame's update), so components made meanwhile have had their Start.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -7,72 +8,70 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus
+    // The work of one operation (it gives the result or throws), run on the next frame's update.
+    internal sealed class AsyncOperation<TObject>
     {
-        None,
-        Succeeded,
-        Failed,
+        readonly Func<TObject> work;
+        readonly int frame = Time.frameCount;
+        internal readonly TaskCompletionSource<TObject> source = new TaskCompletionSource<TObject>();
+
+        static readonly List<Action> pending = new List<Action>();
+
+        static AsyncOperation()
+        {
+            EngineLoop.onUpdate += () =>
+            {
+                Action[] batch = pending.ToArray();
+                pending.Clear();
+                foreach (Action complete in batch)
+                {
+                    complete();
+                }
+            };
+        }
+
+        internal AsyncOperation(Func<TObject> work)
+        {
+            this.work = work;
+            pending.Add(Complete);
+        }
+
+        void Complete()
+        {
+            // Queued in this frame's update, it waits for the next one; after a world reset (the frame count went
+            // back) it is dropped.
+            if (Time.frameCount == frame)
+            {
+                pending.Add(Complete);
+                return;
+            }
+            if (Time.frameCount < frame)
+            {
+                return;
+            }
+            try
+            {
+                source.SetResult(work());
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.Message);
+                // As in the engine, a failed operation's task gives the default result.
+                source.SetResult(default);
+            }
+        }
     }
 
-    // A finished operation (this stand-in never loads in the background).
     public struct AsyncOperationHandle<TObject>
     {
-        readonly bool valid;
+        readonly AsyncOperation<TObject> operation;
 
-        internal AsyncOperationHandle(TObject result, Exception error)
+        internal AsyncOperationHandle(Func<TObject> work)
         {
-            valid = true;
-            Result = result;
-            OperationException = error;
-            Status = error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
+            operation = new AsyncOperation<TObject>(work);
         }
 
-        public TObject Result { get; }
-        public AsyncOperationStatus Status { get; }
-        public Exception OperationException { get; }
-        public bool IsDone => valid;
-        public float PercentComplete => valid ? 1f : 0f;
-        public Task<TObject> Task => System.Threading.Tasks.Task.FromResult(Result);
-        public bool IsValid() { return valid; }
-        public TObject WaitForCompletion() { return Result; }
-
-        // The operation is already done, so a new handler runs at once.
-        public event Action<AsyncOperationHandle<TObject>> Completed
-        {
-            add { value(this); }
-            remove { }
-        }
-
-        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle)
-        {
-            return new AsyncOperationHandle(handle.valid, handle.Result, handle.OperationException);
-        }
-    }
-
-    public struct AsyncOperationHandle
-    {
-        readonly bool valid;
-
-        internal AsyncOperationHandle(bool valid, object result, Exception error)
-        {
-            this.valid = valid;
-            Result = result;
-            OperationException = error;
-            Status = !valid ? AsyncOperationStatus.None : error == null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
-        }
-
-        public object Result { get; }
-        public AsyncOperationStatus Status { get; }
-        public Exception OperationException { get; }
-        public bool IsDone => valid;
-        public Task<object> Task => System.Threading.Tasks.Task.FromResult(Result);
-        public bool IsValid() { return valid; }
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add { value(this); }
-            remove { }
-        }
+        public Task<TObject> Task => operation.source.Task;
     }
 }
 
@@ -85,46 +84,28 @@ namespace UnityEngine.AddressableAssets
 
         static string KeyOf(object key) { return key is AssetReference r ? r.RuntimeKey?.ToString() : key?.ToString(); }
 
-        internal static AsyncOperationHandle<T> Load<T>(object key, out object asset)
+        // Looks the key up when the operation completes; a missing asset fails it.
+        static T Find<T>(string key)
         {
-            string k = KeyOf(key);
-            asset = k != null && catalog.TryGetValue(k, out var a) ? a : null;
+            object asset = key != null && catalog.TryGetValue(key, out var a) ? a : null;
             object result = asset is GameObject go && typeof(Component).IsAssignableFrom(typeof(T)) ? go.GetComponent(typeof(T)) : asset;
             if (result is T t)
             {
-                return new AsyncOperationHandle<T>(t, null);
+                return t;
             }
-            var error = new Exception($"InvalidKeyException: no {typeof(T).Name} in the Addressables catalog for key '{k}'");
-            Debug.LogError(error.Message);
-            return new AsyncOperationHandle<T>(default, error);
+            throw new Exception($"InvalidKeyException: no {typeof(T).Name} in the Addressables catalog for key '{key}'");
         }
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            return Load<TObject>(key, out _);
+            string k = KeyOf(key);
+            return new AsyncOperationHandle<TObject>(() => Find<TObject>(k));
         }
 
         public static AsyncOperationHandle<GameObject> InstantiateAsync(object key, Transform parent = null, bool instantiateInWorldSpace = false)
         {
-            var load = Load<GameObject>(key, out _);
-            if (load.Status != AsyncOperationStatus.Succeeded)
-            {
-                return load;
-            }
-            return new AsyncOperationHandle<GameObject>(parent != null ? Object.Instantiate(load.Result, parent, instantiateInWorldSpace) : Object.Instantiate(load.Result), null);
-        }
-
-        public static void Release<TObject>(TObject obj) { }
-        public static void Release(AsyncOperationHandle handle) { }
-
-        public static bool ReleaseInstance(GameObject instance)
-        {
-            if (instance == null)
-            {
-                return false;
-            }
-            Object.Destroy(instance);
-            return true;
+            string k = KeyOf(key);
+            return new AsyncOperationHandle<GameObject>(() => parent != null ? Object.Instantiate(Find<GameObject>(k), parent, instantiateInWorldSpace) : Object.Instantiate(Find<GameObject>(k)));
         }
     }
 
@@ -132,25 +113,16 @@ namespace UnityEngine.AddressableAssets
     public class AssetReference
     {
         [SerializeField] string m_AssetGUID = "";
-        [NonSerialized] object asset;
 
         public AssetReference() { }
         public AssetReference(string guid) { m_AssetGUID = guid; }
 
-        public string AssetGUID => m_AssetGUID;
         public virtual object RuntimeKey => m_AssetGUID;
-        public Object Asset => asset as Object;
-        public bool IsValid() { return asset != null; }
         public virtual bool RuntimeKeyIsValid() { return !string.IsNullOrEmpty(m_AssetGUID); }
 
         public virtual AsyncOperationHandle<TObject> LoadAssetAsync<TObject>()
         {
-            var handle = Addressables.Load<TObject>(this, out object loaded);
-            if (handle.Status == AsyncOperationStatus.Succeeded)
-            {
-                asset = loaded;
-            }
-            return handle;
+            return Addressables.LoadAssetAsync<TObject>(this);
         }
 
         public virtual AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false)
@@ -158,8 +130,6 @@ namespace UnityEngine.AddressableAssets
             return Addressables.InstantiateAsync(this, parent, instantiateInWorldSpace);
         }
 
-        public virtual void ReleaseAsset() { asset = null; }
-        public virtual void ReleaseInstance(GameObject obj) { Addressables.ReleaseInstance(obj); }
         public override string ToString() { return "[" + m_AssetGUID + "]"; }
     }
 

@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using BeastBreaker;
+using BeastBreaker.Beasts;
+using BeastBreaker.Beasts.Tiles;
+using BeastBreaker.Rendering;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The rendering helpers on the fight's objects, watched frame by frame.
+    public class RenderingTests
+    {
+        private static void EachFrame(Action check, Action run)
+        {
+            EngineLoop.onUpdate += check;
+            try
+            {
+                run();
+            }
+            finally
+            {
+                EngineLoop.onUpdate -= check;
+            }
+        }
+
+        [Fact]
+        public void BeastShadersAreSwitchedOnAndShadeTheScalesWhileTheBeastActs()
+        {
+            int actingFrames = 0;
+            EachFrame(() =>
+            {
+                Beast beast = FightManager.I == null ? null : FightManager.I.beast;
+                if (beast != null && beast.state != Beast.State.Idle && beast.GetComponentsInChildren<BeastShaders>().All(shaders => shaders.enabled))
+                {
+                    actingFrames++;
+                }
+            }, () => Play.Run("end\nwait 6", maxSeconds: 20f));
+
+            Assert.True(actingFrames > 0);
+            BeastShaders[] scales = FightManager.I.beast.GetComponentsInChildren<BeastShaders>().Where(shaders => shaders.GetComponent<TileData>().type == TileType.Scale).ToArray();
+            Assert.NotEmpty(scales);
+            Assert.All(scales, shaders => Assert.True(shaders.innerGenerator.colorVertexes));
+        }
+
+        [Fact]
+        public void ASlashDrawsATrailThatFollowsItsPath()
+        {
+            int trailFrames = 0, strayFrames = 0;
+            EachFrame(() =>
+            {
+                ProjectileTrail trail = FightManager.I == null || FightManager.I.avatar == null ? null : FightManager.I.avatar.GetComponentInChildren<ProjectileTrail>();
+                if (trail == null || trail.line.positionCount < 2 || trail.projectile.movePath.isCompleted)
+                {
+                    return;
+                }
+                // Newest point first; the trail is drawn in Update, so the projectile may have taken a step since.
+                var history = trail.projectile.movePath.history;
+                bool follows = new[] { 0, 1 }.Any(lag => Enumerable.Range(0, trail.line.positionCount)
+                    .All(i => history.Count - 1 - lag - i >= 0 && history[history.Count - 1 - lag - i].position == (Vector2)trail.line.GetPosition(i)));
+                if (follows) trailFrames++; else strayFrames++;
+            }, () => Play.Run("ability 1\naim 0 0\nfire\nwait 2", maxSeconds: 12f));
+
+            Assert.True(trailFrames > 0);
+            Assert.Equal(0, strayFrames);
+        }
+    }
+}
