@@ -78,6 +78,8 @@ namespace Host
         private Result Play()
         {
             EngineLoop.ResetWorld();
+            // Every run draws the same random numbers, so a play script replays the same fight.
+            UnityEngine.Random.InitState(0);
             UnityEngine.InputSystem.Mouse.current = new UnityEngine.InputSystem.Mouse();
             Time.timeScale = 1f;
             EngineLoop.Install();
