@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -13,7 +14,7 @@ namespace Host
             RuntimeAnimatorController controller = Common();
             // An attack: the setup pose is held at 1s until the player's turn is over, then the attack lands.
             controller.animationClips.Add(Attack("AttackLeft", "Left"));
-            return controller;
+            return Triggers(controller);
         }
 
         // The clips every beast has: idle, the two intros, the rampage and the stun.
@@ -26,6 +27,17 @@ namespace Host
             controller.animationClips.Add(Clip("IntroUnaware", 2.5f, Event(1f, "Signal_TurnSetUp"), Event(2f, "Signal_TurnResolved")));
             controller.animationClips.Add(Clip("Rampage", 1.5f, Event(1f, "Signal_RampageFinished")));
             controller.animationClips.Add(Clip("Stunned", 1.5f, Event(0.5f, "Signal_StunnedSetup"), Event(1f, "Signal_TurnResolved")));
+            return controller;
+        }
+
+        // Each trigger that a clip starts is a Trigger parameter of the controller, as in the engine (the debug tool
+        // "Play Animation" lists them); called once the clips are added.
+        public static RuntimeAnimatorController Triggers(RuntimeAnimatorController controller)
+        {
+            foreach (AnimationClip clip in controller.animationClips.Where(c => c.trigger != null))
+            {
+                controller.parameters.Add(new AnimatorControllerParameter { name = clip.trigger, type = AnimatorControllerParameterType.Trigger });
+            }
             return controller;
         }
 

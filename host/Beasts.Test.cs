@@ -42,6 +42,7 @@ namespace Host
             {
                 controller.animationClips.Add(PosedAttack("Play Attack" + attack, attack));
             }
+            BeastAnimations.Triggers(controller);
             return beastObj;
         }
     }

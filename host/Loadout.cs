@@ -36,14 +36,19 @@ namespace Host
             {
                 data.avatarData.selectedCompanions.Add(Companion(prefabs, name));
             }
+            // The essences that the debug tool "Set Avatar Essence" offers and src has (it has no Poison essence).
+            foreach (string name in new[] { "Explosive", "ExplosiveStrong", "Acid", "AcidStrong" })
+            {
+                Essence(prefabs, name);
+            }
             if (options.essence != null)
             {
                 tracking.essenceData = Essence(prefabs, options.essence);
-                // The weapon's abilities apply the essence where they hit.
-                foreach (ProjectileImpactEvent onImpact in prefabs.root.GetComponentsInChildren<ProjectileImpactEvent>(true))
-                {
-                    onImpact.gameObject.AddComponent<ApplyEssenceEffect>();
-                }
+            }
+            // The weapon's abilities apply the essence where they hit (also one the debug tool sets).
+            foreach (ProjectileImpactEvent onImpact in prefabs.root.GetComponentsInChildren<ProjectileImpactEvent>(true))
+            {
+                onImpact.gameObject.AddComponent<ApplyEssenceEffect>();
             }
             if (options.armor != null)
             {
@@ -245,7 +250,8 @@ namespace Host
         // An essence: its data and battle prefab. Explosive bursts at the first impact of an ability and damages
         // the scales around it; Fire scorches the parts it splashes so their neighbours cannot regrow; Acid marks
         // the parts it splashes, which take 1 damage each time the beast regrows; Arcane dispels (kills) the glyph
-        // scales it splashes (see --beast arcane).
+        // scales it splashes (see --beast arcane). ExplosiveStrong and AcidStrong do 2 damage. Each is in the catalog
+        // under its path in the editor too, where the debug tool "Set Avatar Essence" loads it.
         private static EssenceData Essence(Prefabs prefabs, string name)
         {
             EssenceData data = ScriptableObject.CreateInstance<EssenceData>();
@@ -256,9 +262,10 @@ namespace Host
             switch (name)
             {
                 case "Explosive":
+                case "ExplosiveStrong":
                     data.description = "Bursts on impact, damaging nearby scales.";
                     ExplosiveEssence explosive = go.AddComponent<ExplosiveEssence>();
-                    explosive.Set("damage", 1).Set("hitPause", 0.05f);
+                    explosive.Set("damage", name == "Explosive" ? 1 : 2).Set("hitPause", 0.05f);
                     explosive.aoePrefab = Burst(prefabs, "Explosive Burst", 450f);
                     break;
                 case "Fire":
@@ -268,10 +275,11 @@ namespace Host
                     fire.Set("modifierPrefab", Scorched(prefabs));
                     break;
                 case "Acid":
+                case "AcidStrong":
                     data.description = "Splashed parts take damage each time the beast regrows.";
                     AcidEssence acid = go.AddComponent<AcidEssence>();
                     acid.aoePrefab = Burst(prefabs, "Acid Splash", 450f);
-                    acid.Set("modifierPrefab", Acid(prefabs));
+                    acid.Set("modifierPrefab", Acid(prefabs, name == "Acid" ? 1 : 2));
                     break;
                 case "Arcane":
                     data.description = "Dispels the glyph scales it splashes.";
@@ -286,6 +294,7 @@ namespace Host
             }
             go.GetComponent<Essence>().data = data;
             data.battlePrefab = Prefabs.Register("essence-" + name, go);
+            Prefabs.Register($"Assets/Battle/Essences/{name}.prefab", go);
             return data;
         }
 
@@ -314,15 +323,15 @@ namespace Host
             return pool;
         }
 
-        // Acid's tile modifier: an overlay drawn over the part; the part takes 1 damage after each regrow.
-        private static AcidEssenceModifier Acid(Prefabs prefabs)
+        // Acid's tile modifier: an overlay drawn over the part; the part takes that damage after each regrow.
+        private static AcidEssenceModifier Acid(Prefabs prefabs, int damage)
         {
             GameObject go = prefabs.Prefab("Acid");
             AcidEssenceModifier acid = go.AddComponent<AcidEssenceModifier>();
             MeshGenerator overlay = go.Add<MeshGenerator>("Overlay");
             overlay.gameObject.AddComponent<MeshFilter>();
             overlay.gameObject.AddComponent<MeshRenderer>();
-            acid.Set("damage", 1).Set("meshGenerator", overlay);
+            acid.Set("damage", damage).Set("meshGenerator", overlay);
             Wire.Fill(go);
             return acid;
         }

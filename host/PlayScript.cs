@@ -19,7 +19,8 @@ namespace Host
     //   fire           press "Battle/Use Ability" once an ability is selected
     //   end            press "Battle/End Turn" once the player can choose
     //   press ACTION   press any named action (the rest of the line);   confirm / cancel   press that button
-    //   click BUTTON   the EventSystem delivers a click to the shown button of that name (the rest of the line)
+    //   click BUTTON   the EventSystem delivers a click to the shown button of that name (the rest of the line; a
+    //                  weapon's button on the equipped weapon's view)
     //   hover NAME     the EventSystem delivers a pointer-enter to the shown object of that name (e.g. a tooltip)
     //   unhover NAME   the EventSystem delivers a pointer-exit to it (the tooltip closes)
     //   set VALUE ACTION   give a named action a value (the rest of the line), e.g. a popup's answer
@@ -74,9 +75,17 @@ namespace Host
             }
         }
 
+        // Every weapon's view is in the scene; only the equipped weapon's is shown.
+        private static bool Shown(GameObject go)
+        {
+            WeaponViewController view = go.GetComponentInParent<WeaponViewController>();
+            return view == null || view == weapon;
+        }
+
         private bool TryRun(string[] words)
         {
             GalnefenInput input = GalnefenInput.I;
+            string name = string.Join(" ", words, 1, words.Length - 1);
             switch (words[0])
             {
                 case "ability":
@@ -95,17 +104,16 @@ namespace Host
                     input.TriggerForOneFrame("Battle/End Turn");
                     return true;
                 case "press":
-                    input.TriggerForOneFrame(string.Join(" ", words, 1, words.Length - 1));
+                    input.TriggerForOneFrame(name);
                     return true;
                 case "click":
-                    string name = string.Join(" ", words, 1, words.Length - 1);
-                    ToggleButton button = Object.FindObjectsOfType<ToggleButton>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
+                    ToggleButton button = Object.FindObjectsOfType<ToggleButton>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled && Shown(b.gameObject));
                     if (button == null) return false;
                     button.Confirm();
                     return true;
                 case "hover":
                     GameObject hovered = Object.FindObjectsOfType<GameObject>()
-                        .FirstOrDefault(g => g.name == words[1] && g.GetComponent<IPointerEnterHandler>() != null);
+                        .FirstOrDefault(g => g.name == name && g.GetComponent<IPointerEnterHandler>() != null && Shown(g));
                     if (hovered == null) return false;
                     foreach (IPointerEnterHandler handler in hovered.GetComponents<IPointerEnterHandler>())
                     {
@@ -113,7 +121,7 @@ namespace Host
                     }
                     return true;
                 case "unhover":
-                    GameObject left = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == words[1] && g.GetComponent<IPointerExitHandler>() != null);
+                    GameObject left = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == name && g.GetComponent<IPointerExitHandler>() != null && Shown(g));
                     if (left == null) return false;
                     foreach (IPointerExitHandler handler in left.GetComponents<IPointerExitHandler>())
                     {

@@ -13,8 +13,8 @@ namespace Game.Tests
     public class DebugToolTests
     {
 
-        private const int InstantWin = 0, ReturnHome = 1, SetAvatarHealth = 2, AddAvatarStatusEffect = 8, SetBeastCondition = 11,
-            KillBeastTile = 14, ToggleAttackZoneVisibility = 17;
+        private const int InstantWin = 0, ReturnHome = 1, SetAvatarHealth = 2, SetAvatarEssence = 7, AddAvatarStatusEffect = 8,
+            SetBeastCondition = 11, KillBeastTile = 14, PlayAnimation = 16, ToggleAttackZoneVisibility = 17;
 
         [Fact]
         public void TheDebugKeyOpensTheToolListAndInstantWinWinsTheFight()
@@ -42,6 +42,15 @@ namespace Game.Tests
             var (_, log) = Play.Run(Open + Choose(SetAvatarHealth) + Submit(5) + "wait 1", maxSeconds: 10f);
 
             Assert.Contains("Avatar(Clone): health 10 -> 5", log);
+        }
+
+        [Fact]
+        public void SetAvatarEssenceLoadsTheChosenEssence()
+        {
+            // Choice 3 is Acid: the next slash splashes it over the scales around its first impact.
+            var (_, log) = Play.Run(Open + Choose(SetAvatarEssence) + Submit(3) + "ability 1\naim 0 0\nfire\nwait 1", maxSeconds: 10f);
+
+            Assert.Contains("Tile modifiers: Scale -1,-1 AcidEssenceModifier, Scale -1,1 AcidEssenceModifier", log);
         }
 
         [Fact]
@@ -73,6 +82,17 @@ namespace Game.Tests
             Assert.Contains("Scale 1,0: health 1 -> 0", log);
             Assert.Contains("Debug tool off: Kill Beast Tile", log);
             Assert.DoesNotContain("Scale -1,0: health", log);
+        }
+
+        [Fact]
+        public void PlayAnimationListsTheBeastsAttacksAndItPlaysTheChosenOne()
+        {
+            // Choice 7 is BottomBat; the tiger would plan SideRush against the avatar in the West.
+            var (_, log) = Play.Run(Open + Choose(PlayAnimation) + Submit(7) + "wait 6", maxSeconds: 12f, beast: "tiger");
+
+            Assert.Contains("4: CenterAttack, 5: CenterAttack2, 6: SideRush, 7: BottomBat", log);
+            Assert.Contains("Overriding animation: BottomBat", log);
+            Assert.True(FightManager.I.beast.transform.Find("Bat").gameObject.activeSelf);
         }
 
         [Fact]
