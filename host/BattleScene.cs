@@ -102,6 +102,7 @@ namespace Host
             BuildCompanionSplash(root);
             DebugScene.Build(root, prefabs);
             Wire.Fill(root);
+            root.GetComponentInChildren<ScoringLoseView>(true).Set("resultPlayerDiedString", "You were knocked out.").Set("resultBeastFleeString", "The beast got away.");
             // The bow's ammo display also shows its tooltip (the bow tutorial's end-turn prompt waits behind it).
             root.GetComponentInChildren<BowViewController>(true).ammoDisplay.gameObject.AddComponent<ShowTooltipWhenSelected>();
             CachedAttribute.FillIn(root);

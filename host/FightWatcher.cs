@@ -9,7 +9,7 @@ namespace Host
 {
     // Prints what happens in the fight, as a player watching the screen would see it: rounds, the beast's plan and
     // conditions, the rampage counter, the avatar's moves, stats, actions, ammo and status effects, the tiles'
-    // modifiers, the motes lying in the arena, and every change of health or block.
+    // modifiers, the motes lying in the arena, every change of health or block, and the lose screen's result.
     public class FightWatcher
     {
         private readonly TextWriter output;
@@ -26,6 +26,7 @@ namespace Host
         private string stats;
         private string tiles = "";
         private string conditions = "";
+        private string result;
         private readonly Loadout.StatusWatcher statuses = new Loadout.StatusWatcher();
 
         public FightWatcher(TextWriter output)
@@ -114,6 +115,13 @@ namespace Host
             {
                 motes = lying;
                 output.WriteLine($"Motes lying: {motes}");
+            }
+            // The lose screen's result line, once the fight is over.
+            BeastBreaker.Scoring.ScoringLoseView lose = fight.endCondition == EndCondition.NOT_APPLICABLE ? null : UnityEngine.Object.FindObjectsOfType<BeastBreaker.Scoring.ScoringLoseView>().FirstOrDefault();
+            if (lose != null && ((Galnefen.Localization.TextView)lose.Get("resultText")).text is string line && line != result)
+            {
+                result = line;
+                output.WriteLine($"Lose screen: {result}");
             }
             foreach (Entity entity in Entity.allEntities.ToArray())
             {

@@ -30,7 +30,7 @@ namespace Game.Tests
         {
             var (result, log) = Play.Run("end\nend\nwait-end\nconfirm-all");
 
-            Assert.Contains("Rampage counter: 0/1", log);
+            Play.AssertInOrder(log, "Rampage counter: 0/1", "Lose screen: The beast got away.");
             Assert.Equal(EndCondition.BEAST_FLED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
@@ -54,7 +54,7 @@ namespace Game.Tests
             // The avatar falls in the round that would empty the rampage counter: a death, not a flight.
             var (result, log) = Play.Run("end\nend\nend\nend\nwait-end\nconfirm-all", level: 3);
 
-            Play.AssertInOrder(log, "Rampage counter: 0/3", "Avatar(Clone): health 1 -> 0");
+            Play.AssertInOrder(log, "Rampage counter: 0/3", "Avatar(Clone): health 1 -> 0", "Lose screen: You were knocked out.");
             Assert.Equal(EndCondition.AVATAR_DIED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
         }
