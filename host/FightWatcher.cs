@@ -7,9 +7,10 @@ using BeastBreaker.Player.Weapons;
 
 namespace Host
 {
-    // Prints what happens in the fight, as a player watching the screen would see it: rounds, the beast's plan and
-    // conditions, the rampage counter, the avatar's moves, stats, actions, ammo and status effects, the tiles'
-    // modifiers, the motes lying in the arena, every change of health or block, and the lose screen's result.
+    // Prints what happens in the fight, as a player watching the screen would see it: rounds, the beast's plan,
+    // conditions and shaded tiles, the rampage counter, the avatar's moves and trail, stats, actions, ammo and status
+    // effects, the tiles' modifiers, the motes lying in the arena, every change of health or block, and the lose
+    // screen's result.
     public class FightWatcher
     {
         private readonly TextWriter output;
@@ -27,6 +28,7 @@ namespace Host
         private string tiles = "";
         private string conditions = "";
         private string result;
+        private int shaded;
         private readonly Loadout.StatusWatcher statuses = new Loadout.StatusWatcher();
 
         public FightWatcher(TextWriter output)
@@ -60,13 +62,23 @@ namespace Host
             {
                 shooting = fight.avatar.projectile.isBeingShot;
                 UnityEngine.Vector3 at = fight.avatar.transform.position;
-                output.WriteLine(shooting ? $"Avatar sets off from ({at.x:0}, {at.y:0})" : $"Avatar stops at ({at.x:0}, {at.y:0})");
+                // The trail drawn behind the avatar: its newest point, back to its oldest.
+                UnityEngine.LineRenderer trail = fight.avatar.GetComponentInChildren<BeastBreaker.Rendering.ProjectileTrail>().line;
+                output.WriteLine(shooting ? $"Avatar sets off from ({at.x:0}, {at.y:0})" : $"Avatar stops at ({at.x:0}, {at.y:0}), its trail {trail.positionCount} points"
+                    + (trail.positionCount > 0 ? $" from ({trail.GetPosition(0).x:0}, {trail.GetPosition(0).y:0}) back to ({trail.GetPosition(trail.positionCount - 1).x:0}, {trail.GetPosition(trail.positionCount - 1).y:0})" : ""));
             }
             if (fight.avatar != null && fight.avatar.projectile.isGrinding != grinding)
             {
                 grinding = fight.avatar.projectile.isGrinding;
                 UnityEngine.Vector3 at = fight.avatar.transform.position;
                 output.WriteLine(grinding ? $"Avatar starts grinding at ({at.x:0}, {at.y:0})" : $"Avatar stops grinding at ({at.x:0}, {at.y:0})");
+            }
+            // The beast's tiles whose shaders are on (they switch on when the fight starts).
+            int on = fight.beast.GetComponentsInChildren<BeastBreaker.Rendering.BeastShaders>().Count(shaders => shaders.enabled);
+            if (on != shaded)
+            {
+                shaded = on;
+                output.WriteLine($"Beast shaders on: {on} tiles");
             }
             // The beast's condition buildups, and the conditions in force with the turns they have left.
             string held = string.Join(", ", fight.beast.GetComponents<BeastBreaker.Beasts.Conditions.BeastCondition>().Select(c => $"{c.conditionType} ({(int)c.duration} left)")
