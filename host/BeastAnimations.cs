@@ -14,7 +14,7 @@ namespace Host
             RuntimeAnimatorController controller = Common();
             // An attack: the setup pose is held at 1s until the player's turn is over, then the attack lands.
             controller.animationClips.Add(Attack("AttackLeft", "Left"));
-            return Triggers(controller);
+            return controller;
         }
 
         // The clips every beast has: idle, the two intros, the rampage and the stun.
@@ -31,14 +31,13 @@ namespace Host
         }
 
         // Each trigger that a clip starts is a Trigger parameter of the controller, as in the engine (the debug tool
-        // "Play Animation" lists them); called once the clips are added.
-        public static RuntimeAnimatorController Triggers(RuntimeAnimatorController controller)
+        // "Play Animation" lists them); called on the beast's prefab once it is built.
+        public static void Triggers(RuntimeAnimatorController controller)
         {
             foreach (AnimationClip clip in controller.animationClips.Where(c => c.trigger != null))
             {
                 controller.parameters.Add(new AnimatorControllerParameter { name = clip.trigger, type = AnimatorControllerParameterType.Trigger });
             }
-            return controller;
         }
 
         public static AnimationClip Attack(string trigger, string attackName)

@@ -68,7 +68,7 @@ namespace Host
             controller.animationClips.Add(PosedAttack("Play HopDown", "Hop"));
             controller.animationClips.Add(PosedAttack("Play Croak", "Croak"));
             controller.animationClips.Add(PosedAttack("Play Spit", "Spit"));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = BeastAnimations.Triggers(controller);
+            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
             beastObj.AddComponent<FlipPose>().flipConstraint = brain.flipConstraint;
             return beastObj;
         }

@@ -54,7 +54,7 @@ namespace Host
             {
                 controller.animationClips.Add(PosedAttack("Attack" + attack, attack));
             }
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = BeastAnimations.Triggers(controller);
+            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
             beastObj.AddComponent<FlipPose>().flipConstraint = brain.flipConstraint;
             beast.tileTransitioner = beastObj.AddComponent<BeastTileTransitioner>()
                 .Set("delayCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f))

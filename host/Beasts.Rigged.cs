@@ -43,7 +43,6 @@ namespace Host
             controller.animationClips.Add(PosedAttack("Impale Center", "Impale"));
             controller.animationClips.Add(PosedAttack("Swipe Side", "Swipe"));
             controller.animationClips.Add(PosedAttack("Lunge Top", "Lunge"));
-            BeastAnimations.Triggers(controller);
             return beastObj;
         }
 
@@ -107,7 +106,7 @@ namespace Host
             // A trigger scale hit while the attack is held opens it: the opened attack, posed as the flips stand then.
             controller.animationClips.Add(PosedAttack("Open Corner Bite", "Corner Bite"));
             controller.animationClips.Add(PosedAttack("Open Tail Strike", "Tail Strike"));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = BeastAnimations.Triggers(controller);
+            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
             beastObj.AddComponent<RigPose>().flipConstraint = brain.flipConstraint;
             return beastObj;
         }
@@ -124,7 +123,7 @@ namespace Host
             Zone(beastObj, "Back Kick", new Vector2(1875f, 0f), new Vector2(1250f, 4000f), belly);
             RuntimeAnimatorController controller = BeastAnimations.Common();
             controller.animationClips.Add(BeastAnimations.Attack("Play Back Kick Animation", "Back Kick"));
-            beastObj.GetComponent<Animator>().runtimeAnimatorController = BeastAnimations.Triggers(controller);
+            beastObj.GetComponent<Animator>().runtimeAnimatorController = controller;
             return beastObj;
         }
 

@@ -42,7 +42,6 @@ namespace Host
             {
                 controller.animationClips.Add(PosedAttack("Play Attack" + attack, attack));
             }
-            BeastAnimations.Triggers(controller);
             return beastObj;
         }
     }

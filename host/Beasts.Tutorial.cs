@@ -40,7 +40,6 @@ namespace Host
             controller.animationClips.Add(Posing("TutPoseUp", "Up"));
             controller.animationClips.Add(PosedAttack("SideAttack", "Side"));
             controller.animationClips.Add(PosedAttack("UpAttack", "Up"));
-            BeastAnimations.Triggers(controller);
             return beastObj;
         }
 

@@ -67,7 +67,6 @@ namespace Host
             controller.animationClips.Add(PosedAttack("CenterAttack2", "Ember Field"));
             controller.animationClips.Add(PosedAttack("SideRush", "Rush"));
             controller.animationClips.Add(PosedAttack("BottomBat", "Bat"));
-            BeastAnimations.Triggers(controller);
             return beastObj;
         }
 
@@ -104,7 +103,6 @@ namespace Host
             // The head pulled into the shell: no zone held out, nothing lands.
             controller.animationClips.Add(BeastAnimations.Clip("HeadRetract", 3f, BeastAnimations.Event(0f, nameof(BeastPose.Pose), ""),
                 BeastAnimations.Event(1f, "Signal_TurnSetUp"), BeastAnimations.Event(2.5f, "Signal_TurnResolved")));
-            BeastAnimations.Triggers(controller);
             return beastObj;
         }
 

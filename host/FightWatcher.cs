@@ -64,8 +64,9 @@ namespace Host
                 UnityEngine.Vector3 at = fight.avatar.transform.position;
                 // The trail drawn behind the avatar: its newest point, back to its oldest.
                 UnityEngine.LineRenderer trail = fight.avatar.GetComponentInChildren<BeastBreaker.Rendering.ProjectileTrail>().line;
-                output.WriteLine(shooting ? $"Avatar sets off from ({at.x:0}, {at.y:0})" : $"Avatar stops at ({at.x:0}, {at.y:0}), its trail {trail.positionCount} points"
-                    + (trail.positionCount > 0 ? $" from ({trail.GetPosition(0).x:0}, {trail.GetPosition(0).y:0}) back to ({trail.GetPosition(trail.positionCount - 1).x:0}, {trail.GetPosition(trail.positionCount - 1).y:0})" : ""));
+                string Point(UnityEngine.Vector3 p) => $"({p.x:0}, {p.y:0})";
+                string ends = trail.positionCount > 0 ? $" from {Point(trail.GetPosition(0))} back to {Point(trail.GetPosition(trail.positionCount - 1))}" : "";
+                output.WriteLine(shooting ? $"Avatar sets off from {Point(at)}" : $"Avatar stops at {Point(at)}, its trail {trail.positionCount} points{ends}");
             }
             if (fight.avatar != null && fight.avatar.projectile.isGrinding != grinding)
             {

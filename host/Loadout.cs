@@ -36,8 +36,9 @@ namespace Host
             {
                 data.avatarData.selectedCompanions.Add(Companion(prefabs, name));
             }
-            // The essences that the debug tool "Set Avatar Essence" offers and src has (it has no Poison essence).
-            foreach (string name in new[] { "Explosive", "ExplosiveStrong", "Acid", "AcidStrong" })
+            // The essences that the debug tool "Set Avatar Essence" offers and src has (it has no Poison essence); the
+            // option's own essence is built below.
+            foreach (string name in new[] { "Explosive", "ExplosiveStrong", "Acid", "AcidStrong" }.Where(name => name != options.essence))
             {
                 Essence(prefabs, name);
             }

@@ -49,6 +49,7 @@ namespace Host
             beastIdentity.element.displayName = "Shard";
             beastIdentity.par = 5;
             beastPrefab = options.beast == "starter" ? BuildBeast() : options.beast == "arcane" ? Beasts.Arcane(BuildBeast()) : Beasts.Build(this, options.beast);
+            BeastAnimations.Triggers(beastPrefab.GetComponent<Animator>().runtimeAnimatorController);
             beastIdentity.battlePrefab = Register("beast", beastPrefab);
 
             biome = ScriptableObject.CreateInstance<BiomeData>();
