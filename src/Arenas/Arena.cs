@@ -17,7 +17,7 @@ namespace BeastBreaker.Arenas {
 		public float right => width / 2.0f;
 		public float top => height / 2.0f;
 		public float bottom => -height / 2.0f;
-		public Rect bounds => Rect.MinMaxRect(left, top, right, bottom);
+		public Rect bounds => Rect.MinMaxRect(left, bottom, right, top);
 
 		public event Action onArenaSetup;
 		

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BeastBreaker;
+using BeastBreaker.Arenas;
 using BeastBreaker.Data;
 using BeastBreaker.Resources;
 using UnityEngine;
@@ -59,6 +60,20 @@ namespace Game.Tests
             Assert.Equal(2, values.level);
             Assert.Equal((180, 200), (values.current.xp, values.current.threshold));
             Assert.Equal(1, LevelUpValues.Calculate(430, table, maxLevel: 1).level);
+        }
+
+        [Fact]
+        public void ArenaBoundsRunFromBottomToTopAndHoldTheCentre()
+        {
+            Arena arena = new GameObject("Arena").AddComponent<Arena>();
+            arena.topWall = new GameObject("Top").AddComponent<BoxCollider2D>();
+            arena.bottomWall = new GameObject("Bottom").AddComponent<BoxCollider2D>();
+            arena.leftWall = new GameObject("Left").AddComponent<BoxCollider2D>();
+            arena.rightWall = new GameObject("Right").AddComponent<BoxCollider2D>();
+            arena.SetArenaSize(1000);
+
+            Assert.Equal((arena.bottom, arena.top), (arena.bounds.yMin, arena.bounds.yMax));
+            Assert.True(arena.bounds.Contains(Vector2.zero));
         }
     }
 }
