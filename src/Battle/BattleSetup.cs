@@ -73,9 +73,9 @@ namespace BeastBreaker.Battle
             }
             else
             {
-                // Equipped weapons are looked up with the player's selected type even when the
-                // quest forces another type.
-                config.weapons = avatarData.equipment.GetEquippedWeapons(avatarData.equipment.selectedWeapon).ToArray();
+                // Equipped weapons are looked up with the type chosen above, so a type forced by
+                // the quest gets the player's weapons of that type.
+                config.weapons = avatarData.equipment.GetEquippedWeapons(config.weaponType).ToArray();
             }
             
             config.armorSet = usingQuest && config.quest.forceArmor != null ? config.quest.forceArmor : avatarData.equipment.equippedArmorSet;
