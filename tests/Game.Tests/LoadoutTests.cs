@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using BeastBreaker;
 using BeastBreaker.Battle.Companions;
 using BeastBreaker.Battle.TileModifiers;
@@ -7,6 +9,9 @@ using BeastBreaker.Beasts;
 using BeastBreaker.Pickups;
 using BeastBreaker.Player;
 using BeastBreaker.Player.StatusEffects;
+using BeastBreaker.Records;
+using Host;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -134,6 +139,19 @@ namespace Game.Tests
             Assert.Matches("Scale [^:]*: health 1 -> 0", counter);
             Assert.DoesNotContain("Core: health", log);
             Assert.Contains("Rampage counter: 1/1", log.Substring(log.IndexOf("== Round 3")));
+        }
+
+        [Fact]
+        public async Task TempestWithAFullChanceBreaksEveryScaleItsBallHits()
+        {
+            TempestBattleCompanion tempest = new GameObject("Tempest").AddComponent<TempestBattleCompanion>().Set("damageChance", 1f);
+            Entity scale = new GameObject("Scale") { layer = (int)GameLayer.BeastScale }.AddComponent<Entity>();
+            var impact = new ImpactRecord(null, Vector2.zero, Vector2.right, Vector2.left, Vector2.left, 1, false, false, false);
+            impact.AddEntity(scale);
+
+            await (Task)typeof(TempestBattleCompanion).GetMethod("OnArrowImpact", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tempest, new object[] { null, impact, null });
+            Assert.False(scale.isAlive);
         }
 
         [Fact]

@@ -107,7 +107,7 @@ namespace BeastBreaker.Battle.Companions {
 		private async Task OnArrowImpact(Projectile projectile, Records.ImpactRecord impact, MovePath movePath) {
 			// A draw above the chance percent skips the hit, so with 0.5 (which rounds to 50), a
 			// drawn 55 produces no effect while 50 does.
-			if (Mathf.RoundToInt(damageChance * 100) >= chanceDeck.Draw()) {
+			if (Mathf.RoundToInt(damageChance * 100) < chanceDeck.Draw()) {
 				return;
 			}
 
