@@ -242,6 +242,10 @@ namespace Game.Tests
                 "Tutorial: phase 2 of 3 (Tutorial2Phase2)",
                 "Dialogue: Granny: Your strongest blows cost charge.",
                 "Tutorial prompt \"Generate Charge Prompt\" shown",
+                // The mouse points at nothing: the prompt stays up until the Slash is clicked.
+                "> wait 1",
+                "Tutorial prompt \"Generate Charge Prompt\" hidden",
+                "Selected ability \"Slash\"",
                 "Firing ability \"Slash\"",
                 "Dialogue: Granny: Charged! Spend it on a Heavy Slash.",
                 "Tutorial prompt \"Spend Charge Prompt\" shown",

@@ -222,7 +222,7 @@ namespace BeastBreaker.Battle.Tutorial
         if (currentPrompt != null)
         {
           // While using a mouse, treat mouseover as equivalent to cursor focus
-          var isMousingOver = PlatformState.isUsingMouse && !GalnefenInput.I.currentPointer.HasValue;
+          var isMousingOver = PlatformState.isUsingMouse && GalnefenInput.I.currentPointer.HasValue;
 
           var isAnythingFocused = ToggleButtonGroup.IsAnythingFocused() ||
             isMousingOver ||
