@@ -175,12 +175,13 @@ namespace BeastBreaker.Pickups
         private async Task Detach()
         {
             await onDetach.Invoke(parent);
-            // The handler is removed from the parent here, so a second Detach does not leave it
-            // subscribed twice.
+            // The handler is removed from the parent and the parent cleared here, so a later
+            // pickup does not detach the dagger a second time.
             parent.onDie -= OnParentDied;
+            parent = null;
             // Unity's overloaded null check covers the case where the dagger was destroyed while
             // the detach callback was awaited.
-            if (gameObject != null)
+            if (this != null)
             {
                 transform.SetParent(null);
             }

@@ -1,6 +1,9 @@
 using System.Linq;
+using System.Threading.Tasks;
 using BeastBreaker;
+using BeastBreaker.Pickups;
 using BeastBreaker.Player;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -35,6 +38,23 @@ namespace Game.Tests
 
             Assert.Contains("Scale -1,0: health 1 -> 0", log);
             Assert.Equal(5, avatar.charge.amount);
+        }
+
+        [Fact]
+        public async Task ADaggerPickedUpAfterItsPartDiedDetachesOnlyOnce()
+        {
+            Play.Run("wait 1\n", maxSeconds: 2f, weapon: "Dagger");
+            DaggerItem dagger = new GameObject("Dagger").AddComponent<DaggerItem>();
+            dagger.gameObject.AddComponent<CircleCollider2D>();
+            dagger.transform.position = avatar.transform.position;
+            Entity part = new GameObject("Part").AddComponent<Entity>();
+            int detached = 0;
+            dagger.onDetach += entity => { detached++; };
+
+            await dagger.OnAttachToObject(part);
+            await part.Die(null, false);
+            await dagger.PickUp(avatar.entity);
+            Assert.Equal(1, detached);
         }
     }
 }
