@@ -48,7 +48,7 @@ namespace BeastBreaker.Battle
                 // Play appropriate music if we just loaded a save to battle scene (e.g. retrying a battle)
                 if (GlobalGameData.I != null && GlobalGameData.I.selectedExpedition != null)
                 {
-                    MusicTrack musicTrack = GlobalGameData.I.selectedExpedition.musicTrack;
+                    musicTrack = GlobalGameData.I.selectedExpedition.musicTrack;
                     SoundController.I.PlayMusic(musicTrack);
                 }
             }
