@@ -216,9 +216,9 @@ namespace BeastBreaker
 
 		public static async Task StartTurnForTeam(EntityTeam team)
 		{
-			// Runs lazily over the live set; handlers that enable or disable entities during a
-			// turn change it mid-loop.
-			var entities = allEntities.Where(e => e.team == team);
+			// Runs over a copy of the live set, so handlers that enable or disable entities during a
+			// turn do not change it mid-loop.
+			var entities = allEntities.Where(e => e.team == team).ToList();
 			foreach (var entity in entities) 
 				await entity.StartTurn();
 
@@ -226,7 +226,7 @@ namespace BeastBreaker
 		
 		public static async Task EndTurnForTeam(EntityTeam team)
 		{
-			var entities = allEntities.Where(e => e.team == team);
+			var entities = allEntities.Where(e => e.team == team).ToList();
 			foreach (var entity in entities)
 				await entity.EndTurn();
 		}

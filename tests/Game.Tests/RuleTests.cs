@@ -75,5 +75,19 @@ namespace Game.Tests
             Assert.Equal((arena.bottom, arena.top), (arena.bounds.yMin, arena.bounds.yMax));
             Assert.True(arena.bounds.Contains(Vector2.zero));
         }
+
+        [Fact]
+        public async Task AnEntityEnabledByATurnStartHandlerLeavesTheTurnLoopRunning()
+        {
+            Entity first = new GameObject("First").AddComponent<Entity>();
+            first.team = EntityTeam.BEAST_3;
+            Entity second = null;
+            first.onTurnStart += () => { second = new GameObject("Second").AddComponent<Entity>(); };
+
+            await Entity.StartTurnForTeam(EntityTeam.BEAST_3);
+            Assert.NotNull(second);
+            first.gameObject.SetActive(false);
+            second.gameObject.SetActive(false);
+        }
     }
 }
