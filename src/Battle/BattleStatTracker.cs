@@ -30,14 +30,18 @@ namespace BeastBreaker.Battle
 
         private void OnDestroy()
         {
-            // Unsubscribing from handlers that were never added is harmless, so this also holds
-            // when no fight ever started.
+            // Unsubscribing from handlers that were never added is harmless; the beast and avatar
+            // are only reached once a fight has set them up.
             if (FightManager.I == null)
             {
                 return;
             }
             FightManager.I.onFightStart -= OnFightStart;
             FightManager.I.onRoundEnd -= OnRoundEnd;
+            if (FightManager.I.beast == null || FightManager.I.avatar == null)
+            {
+                return;
+            }
             FightManager.I.beast.onCoreDie -= OnBeastCoreDie;
             FightManager.I.beast.onGainCondition -= OnBeastConditionTriggered;
             FightManager.I.avatar.GetComponent<PickupCollector>().onPickupCollected -= OnPickupCollected;
