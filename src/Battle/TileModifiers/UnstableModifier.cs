@@ -68,16 +68,17 @@ namespace BeastBreaker.Battle.TileModifiers
 
             // The first explosion of the turn counts as 1. Explosions it chains into count 2 and
             // up, and play without pauses.
-            ++triggerCounter;
+            // Kept locally, since explosions chained during the awaits below raise the shared count.
+            int triggerIndex = ++triggerCounter;
 
             //only play pre-animation for the first bomb (triggers happen at the same time)
-            if (triggerCounter <= 1)
+            if (triggerIndex <= 1)
                 await Await.Seconds(aoePreDelay);
 
             VoSingleton<WorldCamera>.I.shaker.Shake(explodeShake, 1f);
 
             //for any additional triggered bombs they shouldn't have a freeze or a delay
-            if (triggerCounter > 1)
+            if (triggerIndex > 1)
             {
                 aoe.freezeTime = 0f;
                 aoe.destroyDelay = 0f;
@@ -85,7 +86,7 @@ namespace BeastBreaker.Battle.TileModifiers
 
             await aoe.FlashAndDie();
 
-            if (triggerCounter <= 1)
+            if (triggerIndex <= 1)
                 await Await.Seconds(aoePostDelay);
 
             // Removed only after the explosion finishes, so this marker still exists while the
