@@ -163,6 +163,10 @@ namespace BeastBreaker
 			// still awaiting.
 			if (didDie) return;
 			if (isInvulnerable && !overrideInvulnerable) return;
+
+			// Set before any await so that re-entrant calls to Die or Damage stop at the guard
+			// above.
+			didDie = true;
 			
 			// Attacked - even if not damage
 			if (!fromDamage)
@@ -172,10 +176,6 @@ namespace BeastBreaker
 				var attackRecord = new AttackRecord(attacker, this, health, null);
 				await onAttacked.Invoke(attackRecord);
 			}
-
-			// Set before any await so that re-entrant calls to Die or Damage stop at the guard
-			// above.
-			didDie = true;
 			
 			await health.LoseAll();
 			
