@@ -40,10 +40,11 @@ namespace BeastBreaker.Battle.Consumables {
 			button.onToggle -= OnToggleButton;
 		}
 		/// <summary>
-		/// Passing null only clears the reference; the old consumable's onSetUsedState subscription
-		/// is left as is.
+		/// The old consumable's onSetUsedState subscription is removed first, so passing null
+		/// clears the slot.
 		/// </summary>
 		public void SetConsumable(Consumable consumable) {
+			if (this.consumable != null) this.consumable.onSetUsedState -= OnUsedStateChange;
 			this.consumable = consumable;
 			if (consumable == null) return;
 			
