@@ -51,9 +51,9 @@ namespace BeastBreaker.Pickups
         {
             if (wasJustSpawned && FightManager.I != null)
             {
-                // Only onAbilityEnd is unsubscribed here. onTurnBegin is cleared only in
-                // EnablePickup.
+                // Both handlers are unsubscribed here too, as in EnablePickup.
                 FightManager.I.avatar.onAbilityEnd -= OnPlayerAbilityComplete;
+                FightManager.I.avatar.onTurnBegin -= EnablePickup;
             }
         }
 
