@@ -120,7 +120,7 @@ namespace BeastBreaker.Battle.Companions
 
             // Background particles are stopped and cleared so the next splash starts with none
             // left over.
-            p.Pause();
+            p.Stop();
             p.Clear();
             
 			await canvasGroup.DOFade(0, .15f).WaitForCompletion();
