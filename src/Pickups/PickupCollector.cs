@@ -44,6 +44,7 @@ namespace BeastBreaker.Pickups
         {
             avatar.projectile.onStartMove -= OnProjectileStartMove;
             avatar.projectile.onEndMove -= OnProjectileEndMove;
+            avatar.projectile.onTakeStep -= OnProjectileTakeStep;
             avatar.onAbilityEnd -= OnAbilityEnd;
         }
 
