@@ -57,6 +57,7 @@ namespace BeastBreaker.Pickups
                 transform.position = Vector3.Lerp(transform.position, target.position, Time.deltaTime * speed);
                 await Await.NextUpdate();
             }
+            if (this == null) return;
             SoundController.I.PlayOneShot(pickupSound);
             await OnSuckedUp();
             Destroy(gameObject);
