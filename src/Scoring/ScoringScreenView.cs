@@ -104,7 +104,7 @@ namespace BeastBreaker.Scoring
                 // all reveal animations are finished.
                 if (pinView.isPlaying || animationCanceller != null)
                     Advance();
-                else
+                else if (continueButton.interactable)
                     Continue();
             }
         }

@@ -36,6 +36,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ConfirmBeforeTheRevealDoesNotCloseTheScoringScreen()
+        {
+            // The first confirm falls in the screen's half-second wait before its reveal.
+            var (result, log) = Play.Run("end\nend\nwait-end\nwait 0.7\nconfirm\nwait 20\nconfirm");
+
+            Play.AssertInOrder(log, "> wait 20", "> confirm", "Transition to scene Town");
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
         public void KillingTheVitalCoreWinsAndAwardsRenown()
         {
             string turn = "ability 1\naim 0 0\nfire\nability 1\naim 0 0\nfire\n";
