@@ -34,10 +34,12 @@ namespace BeastBreaker.Scoring
         private List<MoteView> views = new List<MoteView>();
         
         /// <summary>
-        /// Each call adds more spawned views to the list and never clears the old ones.
+        /// Each call replaces the spawned views of the call before.
         /// </summary>
         public void SetData(BattleEndData battleData)
         {
+            moteViewPool.DespawnAll();
+            views.Clear();
             var entries = battleData.motes.Select(entry =>
             {
                 var moteCount = entry.Value;

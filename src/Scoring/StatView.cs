@@ -47,6 +47,7 @@ namespace BeastBreaker.Scoring
             this.label = label;
             this.value = value;
             this.beastLevel = beastLevel;
+            scoreRevealed = false;
             nameText.SetString(label);
             amountText.text = $"{value}";
         }

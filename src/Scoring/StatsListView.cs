@@ -84,6 +84,8 @@ namespace BeastBreaker.Scoring
         {
             score = new Resource(0);
             scoreView.SetResource(score);
+            statViewPool.DespawnAll();
+            views.Clear();
             
             //No tracking stats when the tracking was abandoned
             bool abandon = trackingData.stats.Length == 0;
@@ -120,8 +122,6 @@ namespace BeastBreaker.Scoring
 
                 statView.SetData(showStat.label, showStat.value, beastLevel);
                 statView.onScoreRevealed = OnShownScoreToAdd;
-                // views is never cleared here, so calling SetData again appends to the existing
-                // list.
                 views.Add(statView);
             }
         }

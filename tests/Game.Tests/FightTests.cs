@@ -1,4 +1,8 @@
 using BeastBreaker;
+using BeastBreaker.Data;
+using BeastBreaker.Scoring;
+using BeastBreaker.Shared;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -43,6 +47,26 @@ namespace Game.Tests
 
             Play.AssertInOrder(log, "> wait 20", "> confirm", "Transition to scene Town");
             Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void ShowingTheWinScreenAgainScoresEachCategoryOnce()
+        {
+            var root = new GameObject("Stats");
+            root.SetActive(false);
+            StatsListView stats = root.AddComponent<StatsListView>();
+            Host.Wire.Fill(root);
+            var battle = new BattleEndData { stats = new[] { new StatData(StatId.CoresDestroyed, 1), new StatData(StatId.RoundsVsPar, 4) } };
+            var tracking = new TrackingData { beastStats = new BeastStats(null, 1) };
+
+            // Each SetData is a Show of the win screen; the second one counts its own three categories alone.
+            stats.SetData(battle, tracking);
+            stats.Skip();
+            stats.SetData(battle, tracking);
+            stats.Skip();
+
+            Assert.Equal(105, stats.score.amount);
+            Assert.Equal(3, ((PrefabPool)Host.Wire.Get(stats, "statViewPool")).GetAll<StatView>().Count);
         }
 
         [Fact]
