@@ -110,6 +110,7 @@ namespace BeastBreaker.UI
             if (I != null)
             {
                 Destroy(gameObject);
+                return;
             }
             I = this;
         }
