@@ -162,14 +162,13 @@ namespace BeastBreaker.UI
 				// at once; Update clears it a frame later.
 				firstFrame = true;
 
-				SelectButton (selectIndex != -1 ? selectIndex : selectedIndex, true, fireEvent);
+				SelectButton (Mathf.Clamp(selectIndex != -1 ? selectIndex : selectedIndex, 0, buttons.Count - 1), true, fireEvent);
 			}
 			else
 			{
 				if (selectIndex != -1)
 				{
-					// Clamped only on this path; on first focus selectIndex goes to SelectButton
-					// unclamped.
+					// Clamped to the list, as on first focus.
 					selectIndex = Mathf.Clamp(selectIndex, 0, buttons.Count - 1);
 					SelectButton(selectIndex, false, fireEvent);
 				}

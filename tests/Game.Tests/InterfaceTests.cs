@@ -36,5 +36,32 @@ namespace Game.Tests
             view.SetActive(true);
             return controller;
         }
+
+        private static SelectionGroup Group(int count, out Button[] buttons)
+        {
+            var group = new GameObject("Group").AddComponent<SelectionGroup>();
+            buttons = Buttons(group, count);
+            group.buttons.AddRange(buttons);
+            return group;
+        }
+
+        private static Button[] Buttons(SelectionGroup group, int count)
+        {
+            return Enumerable.Range(0, count).Select(i => group.gameObject.Add<Button>("Button " + i)).ToArray();
+        }
+
+        [Fact]
+        public void FirstFocusSelectsWithinTheListWithoutAUsableButtonOrPastItsEnd()
+        {
+            SelectionGroup group = Group(2, out Button[] buttons);
+            group.wrapSelection = false;
+            buttons[0].interactable = buttons[1].interactable = false;
+            group.Focus();
+            Assert.Equal(0, group.selectedIndex);
+
+            group = Group(2, out buttons);
+            group.Focus(5);
+            Assert.Same(buttons[1], group.selectedButton);
+        }
     }
 }
