@@ -315,7 +315,7 @@ namespace BeastBreaker.UI
 				
 				
 				this.selectedIndex = Mathf.Clamp (selectedIndex, 0, buttons.Count - 1);
-				SelectButton(selectedIndex);
+				SelectButton(selectedIndex, true);
 			}
 		}
 

@@ -63,5 +63,18 @@ namespace Game.Tests
             group.Focus(5);
             Assert.Same(buttons[1], group.selectedButton);
         }
+
+        [Fact]
+        public void ReplacingTheListWhileFocusedSelectsAButtonOfTheNewList()
+        {
+            EventSystem events = new GameObject("Event System").AddComponent<EventSystem>();
+            SelectionGroup group = Group(2, out _);
+            group.Focus();
+
+            Button[] fresh = Buttons(group, 2);
+            group.ReplaceFullList(new List<Selectable>(fresh));
+
+            Assert.Same(fresh[0].gameObject, events.currentSelectedGameObject);
+        }
     }
 }
