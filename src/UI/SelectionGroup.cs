@@ -271,15 +271,23 @@ namespace BeastBreaker.UI
 				index = 0;
 			}
 			
-			// Loops forever if every button is inactive or not interactable, since the wrap at
-			// each end always returns before moving on.
+			// Wrapping during the skip goes on checking from the far end; a full round without an
+			// active, interactable button keeps the current index.
+			var start = index;
 			while (!buttons [index].gameObject.activeInHierarchy || !buttons[index].interactable)
 			{
 				index += dir;
-				// Wrapping during the skip returns the far end as is, without checking that button
-				// is active or interactable.
-				if(dir < 0 && index < 0) return wrapSelection ? buttons.Count-1 : selectedIndex;
-				if(dir > 0 && index >= buttons.Count) return wrapSelection ? 0 : selectedIndex;
+				if(dir < 0 && index < 0)
+				{
+					if(wrapSelection == false) return selectedIndex;
+					index = buttons.Count - 1;
+				}
+				if(dir > 0 && index >= buttons.Count)
+				{
+					if(wrapSelection == false) return selectedIndex;
+					index = 0;
+				}
+				if(index == start) return selectedIndex;
 			}
 			
 			return index;

@@ -76,5 +76,19 @@ namespace Game.Tests
 
             Assert.Same(fresh[0].gameObject, events.currentSelectedGameObject);
         }
+
+        [Fact]
+        public void WrappingPastAnInactiveLastButtonSkipsAFirstButtonThatIsNotInteractable()
+        {
+            SelectionGroup group = Group(3, out Button[] buttons);
+            group.Focus(2);
+            group.LoseFocus();
+            buttons[2].gameObject.SetActive(false);
+            buttons[0].interactable = false;
+
+            // Focus starts again from the last button, and wraps around to the first usable one.
+            group.Focus();
+            Assert.Same(buttons[1], group.selectedButton);
+        }
     }
 }
