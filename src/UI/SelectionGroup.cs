@@ -122,7 +122,7 @@ namespace BeastBreaker.UI
 
 		/// <summary>
 		/// A selectIndex of -1 keeps the stored index; focusing while another group holds focus
-		/// logs an error but still takes focus over.
+		/// logs an error but still takes focus over, and that group loses its focus.
 		/// </summary>
 		public void Focus (int selectIndex = -1, bool fireEvent = true)
 		{
@@ -141,6 +141,7 @@ namespace BeastBreaker.UI
 
 			if (!isFocused)
 			{
+				LoseFocusAll();
 				isFocused = true;
 				focusedList = this;
 				
