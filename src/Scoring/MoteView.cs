@@ -104,12 +104,13 @@ namespace BeastBreaker.Scoring
         public void Skip()
         {
             fader.Skip();
+            var shownLevel = fillBar.values.level;
             fillBar.SkipAnimation();
             
-            // Jumps to the final total; a result above level one means the skipped fill crossed a
-            // threshold, so the level-up effect still plays.
+            // Jumps to the final total; a result above the level shown means the skipped fill
+            // crossed a threshold, so the level-up effect still plays.
             var result = fillBar.SetValue(moteData.startMoteCount + moteData.addedMoteCount);
-            if (result.level > 1)
+            if (result.level > shownLevel)
             {
                 FireAndForgetLevelUp();
             }
