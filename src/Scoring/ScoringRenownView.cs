@@ -131,6 +131,7 @@ namespace BeastBreaker.Scoring
 					// weapon.
 					await Await.Seconds(bounceTime);
 					await Await.Seconds(equipmentBounceDelay);
+					cancellationToken.ThrowIfCancellationRequested();
 				}
 			}
 
@@ -141,6 +142,7 @@ namespace BeastBreaker.Scoring
 				await Await.Seconds(bounceTime);
 			}
 
+			cancellationToken.ThrowIfCancellationRequested();
 			await levelUpBar.AnimateToNewValue(avatarData.renownExp + (int) gainedRenown);
 			Debug.Log($"Showing total renown gain: {baseRenown} renown + {bonusPercent}% weapon bonus = {gainedRenown.amount} renown");
 		}
