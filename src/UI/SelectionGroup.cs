@@ -122,7 +122,7 @@ namespace BeastBreaker.UI
 
 		/// <summary>
 		/// A selectIndex of -1 keeps the stored index; focusing while another group holds focus
-		/// logs an error but still takes focus over.
+		/// logs an error but still takes focus over, and that group loses its focus.
 		/// </summary>
 		public void Focus (int selectIndex = -1, bool fireEvent = true)
 		{
@@ -141,6 +141,7 @@ namespace BeastBreaker.UI
 
 			if (!isFocused)
 			{
+				LoseFocusAll();
 				isFocused = true;
 				focusedList = this;
 				
@@ -162,14 +163,13 @@ namespace BeastBreaker.UI
 				// at once; Update clears it a frame later.
 				firstFrame = true;
 
-				SelectButton (selectIndex != -1 ? selectIndex : selectedIndex, true, fireEvent);
+				SelectButton (Mathf.Clamp(selectIndex != -1 ? selectIndex : selectedIndex, 0, buttons.Count - 1), true, fireEvent);
 			}
 			else
 			{
 				if (selectIndex != -1)
 				{
-					// Clamped only on this path; on first focus selectIndex goes to SelectButton
-					// unclamped.
+					// Clamped to the list, as on first focus.
 					selectIndex = Mathf.Clamp(selectIndex, 0, buttons.Count - 1);
 					SelectButton(selectIndex, false, fireEvent);
 				}
@@ -272,15 +272,23 @@ namespace BeastBreaker.UI
 				index = 0;
 			}
 			
-			// Loops forever if every button is inactive or not interactable, since the wrap at
-			// each end always returns before moving on.
+			// Wrapping during the skip goes on checking from the far end; a full round without an
+			// active, interactable button keeps the current index.
+			var start = index;
 			while (!buttons [index].gameObject.activeInHierarchy || !buttons[index].interactable)
 			{
 				index += dir;
-				// Wrapping during the skip returns the far end as is, without checking that button
-				// is active or interactable.
-				if(dir < 0 && index < 0) return wrapSelection ? buttons.Count-1 : selectedIndex;
-				if(dir > 0 && index >= buttons.Count) return wrapSelection ? 0 : selectedIndex;
+				if(dir < 0 && index < 0)
+				{
+					if(wrapSelection == false) return selectedIndex;
+					index = buttons.Count - 1;
+				}
+				if(dir > 0 && index >= buttons.Count)
+				{
+					if(wrapSelection == false) return selectedIndex;
+					index = 0;
+				}
+				if(index == start) return selectedIndex;
 			}
 			
 			return index;
@@ -316,7 +324,7 @@ namespace BeastBreaker.UI
 				
 				
 				this.selectedIndex = Mathf.Clamp (selectedIndex, 0, buttons.Count - 1);
-				SelectButton(selectedIndex);
+				SelectButton(selectedIndex, true);
 			}
 		}
 

@@ -1,4 +1,8 @@
 using BeastBreaker;
+using BeastBreaker.Data;
+using BeastBreaker.Scoring;
+using BeastBreaker.Shared;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -33,6 +37,36 @@ namespace Game.Tests
             Play.AssertInOrder(log, "Rampage counter: 0/1", "Lose screen: The beast got away.");
             Assert.Equal(EndCondition.BEAST_FLED, result.endCondition);
             Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void ConfirmBeforeTheRevealDoesNotCloseTheScoringScreen()
+        {
+            // The first confirm falls in the screen's half-second wait before its reveal.
+            var (result, log) = Play.Run("end\nend\nwait-end\nwait 0.7\nconfirm\nwait 20\nconfirm");
+
+            Play.AssertInOrder(log, "> wait 20", "> confirm", "Transition to scene Town");
+            Assert.Equal(SceneID.Town, result.scene);
+        }
+
+        [Fact]
+        public void ShowingTheWinScreenAgainScoresEachCategoryOnce()
+        {
+            var root = new GameObject("Stats");
+            root.SetActive(false);
+            StatsListView stats = root.AddComponent<StatsListView>();
+            Host.Wire.Fill(root);
+            var battle = new BattleEndData { stats = new[] { new StatData(StatId.CoresDestroyed, 1), new StatData(StatId.RoundsVsPar, 4) } };
+            var tracking = new TrackingData { beastStats = new BeastStats(null, 1) };
+
+            // Each SetData is a Show of the win screen; the second one counts its own three categories alone.
+            stats.SetData(battle, tracking);
+            stats.Skip();
+            stats.SetData(battle, tracking);
+            stats.Skip();
+
+            Assert.Equal(105, stats.score.amount);
+            Assert.Equal(3, ((PrefabPool)Host.Wire.Get(stats, "statViewPool")).GetAll<StatView>().Count);
         }
 
         [Fact]
