@@ -112,9 +112,9 @@ namespace BeastBreaker.Player
             stretchVel += delta * .01f * stretchMod;
             stretch += stretchVel * Time.deltaTime;
             stretch = Mathf.Clamp(stretch, -stretchMax, stretchMax);
-            // The damping term is not scaled by deltaTime, so how quickly it settles depends on
-            // frame rate. With stretchDamp above 1 the velocity flips sign every frame.
-            stretchVel -= stretchSpring * stretch + stretchVel * stretchDamp;
+            // The damping term is scaled by deltaTime, so stretchDamp is a rate per second and the
+            // velocity settles instead of flipping sign and growing every frame.
+            stretchVel -= stretchSpring * stretch + stretchVel * stretchDamp * Time.deltaTime;
 
             // X grows by the amount Y shrinks, so the area stays about the same. For example,
             // stretch 0.2 gives a scale of (1.2, 0.8).

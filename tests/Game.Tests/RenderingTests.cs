@@ -65,5 +65,16 @@ namespace Game.Tests
             Assert.True(trailFrames > 0);
             Assert.Equal(0, strayFrames);
         }
+
+        [Fact]
+        public void TheAvatarsSquashAndStretchSettlesAfterASlash()
+        {
+            Play.Run("ability 1\naim 0 0\nfire\nwait 2", maxSeconds: 12f);
+
+            // The stretch springs back to the rest scale (1, 1) instead of growing until it overflows.
+            Vector3 scale = FightManager.I.avatar.view.root1.localScale;
+            Assert.InRange(scale.x, 0.99f, 1.01f);
+            Assert.InRange(scale.y, 0.99f, 1.01f);
+        }
     }
 }
