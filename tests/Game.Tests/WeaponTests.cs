@@ -59,5 +59,20 @@ namespace Game.Tests
             Assert.Equal(2, (int)avatar.actions);
             Assert.Equal(40, (int)avatar.charge);
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SpellbookWithAnOddPageLeftOverShufflesOnlyWholeSpreads()
+        {
+            Play.Run("wait 0.5", maxSeconds: 5f, weapon: "Spellbook");
+            var book = (BeastBreaker.Player.Weapons.SpellbookViewController)avatar.weapon;
+
+            // Run, Shuffle and three pages: the last page has no partner, so it starts no spread.
+            book.playerAbilities.RemoveAt(5);
+            for (int i = 0; i < 4; i++)
+            {
+                await book.ShuffleSpread(false);
+                Assert.Equal(book.playerAbilities[3], book.abilityViews[3].ability);
+            }
+        }
     }
 }

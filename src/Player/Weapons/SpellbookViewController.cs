@@ -47,8 +47,8 @@ namespace BeastBreaker.Player.Weapons {
 			var validSpreads = new System.Collections.Generic.List<int>();
 
 			// Spreads start at index 2 and step by two, so each spread is a pair of abilities.
-			// With 6 abilities the spreads are 2 and 4.
-			for(int i = 2; i < this.playerAbilities.Count; i += 2) {
+			// With 6 abilities the spreads are 2 and 4; a last ability without a partner starts none.
+			for(int i = 2; i + 1 < this.playerAbilities.Count; i += 2) {
 				validSpreads.Add(i);
 			}
 
