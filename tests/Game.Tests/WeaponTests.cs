@@ -24,6 +24,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BowHotkeyOfTheEmptyFourthSlotLeavesTheShotSelected()
+        {
+            var (_, log) = Play.Run("ability 1\npress Battle/Ability Hotkey 4\naim 0 0\nfire\nwait 1", maxSeconds: 12f, weapon: "Bow");
+
+            Assert.DoesNotContain("Exception", log);
+            Assert.Contains("Scale -1,0: health 1 -> 0", log);
+        }
+
+        [Fact]
         public void DaggerKnifeSticksInTheCoreAndTheDashPicksTheKnivesBackUp()
         {
             var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nability 1\naim 0 0\nfire\nwait 0.5\nability 2\naim 0 0\nfire\nwait 1", maxSeconds: 15f, weapon: "Dagger");

@@ -848,8 +848,8 @@ namespace BeastBreaker.Player.Weapons
     private async Task SelectAbility(PlayerAbility ability)
     {
       // Consumables skip the charge check. Anything else must be affordable before it can be
-      // selected.
-      bool canSelectAbility = ability is ConsumableAbility || CanAffordAbility(ability);
+      // selected; an empty slot has no ability to check.
+      bool canSelectAbility = ability is ConsumableAbility || ability != null && CanAffordAbility(ability);
 
       if (ability == null || ability == selectedAbility || !canSelectAbility) return;
 
