@@ -339,7 +339,7 @@ namespace BeastBreaker
             // This allows the projectile to flow through regions that augment time, and to
             // be indifferent to regions that stop time.
             // Flow through regions that speed up time are done so by overriding this value
-            timePerSec = GameSettings.I.secondsPerSecond + timeFactor;
+            timePerSec = GameSettings.I.secondsPerSecond * timeFactor;
 
             // Move the projectile step by step
             while (stepsRemaining > 0)

@@ -116,7 +116,7 @@ namespace Game.Tests
 
             // It slides east along the shell's top (y 450 plus the avatar's radius) instead of bouncing off, over the
             // Shell L core without hurting it, and keeps the rest of its distance.
-            AssertInOrder(log, "Avatar sets off from (-1500, 800)", "Avatar starts grinding at (103, 501)", "Avatar stops at (466, 501)");
+            AssertInOrder(log, "Avatar sets off from (-1500, 800)", "Avatar starts grinding at (-81, 501)", "Avatar stops at (467, 501)");
             Assert.DoesNotContain("Shell L: health", log);
             Assert.DoesNotContain("Scale -1,1: health", log);
         }

@@ -90,6 +90,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShotFlowsAtTheGamesTimeRate()
+        {
+            Play.Run("ability 1\naim -1800 500\nfire\nwait 2", maxSeconds: 12f);
+
+            // The game's 1.5 seconds a second times the shot's time factor of 1: about 0.22s up to the wall
+            // (at 1.5 plus 1 it took 0.13s).
+            var path = BeastBreaker.FightManager.I.avatar.projectile.movePath.history;
+            Assert.InRange(path[path.Count - 1].time, 0.2f, 0.24f);
+        }
+
+        [Fact]
         public void AimingOffTheScreenCancelsTheShot()
         {
             var (_, log) = Play.Run("ability 1\naim -1800 3000\nfire\nwait 2", maxSeconds: 12f);
