@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BeastBreaker;
 using BeastBreaker.Data;
+using BeastBreaker.Player.Ability;
+using BeastBreaker.Player.Ability.Effects;
 using BeastBreaker.Resources;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -60,5 +63,29 @@ namespace Game.Tests
             Assert.Equal((180, 200), (values.current.xp, values.current.threshold));
             Assert.Equal(1, LevelUpValues.Calculate(430, table, maxLevel: 1).level);
         }
+
+        // An ability effect that no built ability carries, added to the slash of a started fight.
+        private static T SlashEffect<T>() where T : PlayerAbilityEffect
+        {
+            Play.Run("wait 0.5", maxSeconds: 5f);
+            PlayerAbility slash = FightManager.I.avatar.weapon.playerAbilities[0];
+            T effect = slash.gameObject.AddComponent<T>();
+            effect.Initialize(slash.events[0]);
+            return effect;
+        }
+
+        [Fact]
+        public async Task ModifyRemainingStepsMovesTheTotalDistanceByTheChangeOnly()
+        {
+            var effect = SlashEffect<ModifyRemainingStepsEffect>().Set("op", ModifyOp.Subtract).Set("value", new VariableReference(2));
+            Projectile projectile = FightManager.I.avatar.loadedProjectiles[0];
+            projectile.stepsRemaining = 5;
+            projectile.totalDistance = 10 * GameSettings.I.stepSize;
+
+            await effect.OnAbilityStart();
+            Assert.Equal(3, projectile.stepsRemaining);
+            Assert.Equal(8 * GameSettings.I.stepSize, projectile.totalDistance);
+        }
+
     }
 }

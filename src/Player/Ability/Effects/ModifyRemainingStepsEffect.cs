@@ -5,7 +5,7 @@ using UnityEngine;
 namespace BeastBreaker.Player.Ability.Effects
 {
     /// <summary>
-    /// Changes the remaining steps of every loaded projectile and grows its total distance to
+    /// Changes the remaining steps of every loaded projectile and moves its total distance to
     /// match.
     /// </summary>
     public class ModifyRemainingStepsEffect : UniversalPlayerAbilityEffect
@@ -24,11 +24,11 @@ namespace BeastBreaker.Player.Ability.Effects
                 // stepSize or more are left unchanged.
                 if (!skipIfExceedsMaxSteps || projectile.totalDistance < maxSteps * GameSettings.I.stepSize)
                 {
+                    int oldSteps = projectile.stepsRemaining;
                     projectile.stepsRemaining = ModifyInt.Modify(projectile.stepsRemaining, op,
                         value.GetValue(ability.variableData, ability.isUpgraded));
-                    // Adds all remaining steps after the change, not only the difference: 5 steps
-                    // at size 1 adds 5 even if the change was +1.
-                    projectile.totalDistance += projectile.stepsRemaining * GameSettings.I.stepSize;
+                    // Moves by the difference only: 5 steps changed by -2 take 2 steps' distance off.
+                    projectile.totalDistance += (projectile.stepsRemaining - oldSteps) * GameSettings.I.stepSize;
                 }
             }
         }
