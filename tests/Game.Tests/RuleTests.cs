@@ -87,5 +87,17 @@ namespace Game.Tests
             Assert.Equal(8 * GameSettings.I.stepSize, projectile.totalDistance);
         }
 
+        [Fact]
+        public async Task ModifyAbilityCounterChangesTheCounterInTheAbilitysVariableData()
+        {
+            var effect = SlashEffect<ModifyAbilityCounterEffect>().Set("operation", ModifyOp.Add)
+                .Set("counter", new VariableReference(VariableReference.Mode.AbilityCounter) { id = "hits" });
+            AbilityVariableData data = ScriptableObject.CreateInstance<AbilityVariableData>();
+            data.counters.Add(new AbilityCounter { id = "hits", startValue = 1 });
+            FightManager.I.avatar.weapon.playerAbilities[0].variableData = data;
+
+            await effect.OnAbilityStart();
+            Assert.Equal(2, data.counters[0].value);
+        }
     }
 }

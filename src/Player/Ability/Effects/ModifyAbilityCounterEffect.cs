@@ -22,8 +22,8 @@ namespace BeastBreaker.Player.Ability.Effects
                 return;
             }
 
-            // The cast fails if the ability data is not AbilityVariableData.
-            AbilityVariableData abilityData = (AbilityVariableData)ability.abilityData;
+            // The counter lives in the ability's variable data, as every other reference reads it.
+            AbilityVariableData abilityData = ability.variableData;
             AbilityCounter c = abilityData.GetCounter(counter.GetId());
             // The amount is read from the same ability data as the counter.
             c.value = ModifyInt.Modify(c.value, operation, amount.GetValue(abilityData, ability.isUpgraded));
