@@ -59,6 +59,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HammerAbilitiesShowTheirComboCounter()
+        {
+            Play.Run("wait 0.5", maxSeconds: 5f, weapon: "Hammer");
+
+            Assert.True(avatar.weapon.abilityViews[0].hammerInertiaView.gameObject.activeSelf);
+            Assert.True(avatar.weapon.abilityViews[1].hammerInertiaView.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void SpellbookActionsRefillEachTurnAndSparkBreaksTheScale()
         {
             var (_, log) = Play.Run("ability 3\naim 0 0\nfire\nwait 0.5", maxSeconds: 15f, weapon: "Spellbook");

@@ -125,6 +125,7 @@ namespace BeastBreaker.Player.Ability
                     break;
                 case HammerAbility hammer:
                     hammerInertiaView.SetResource(hammer.combo);
+                    hammerInertiaView.gameObject.SetActive(true);
                     hammer.combo.onGain += OnGainCombo;
                     hammer.combo.onFirstGain += OnActivateCombo;
                     hammer.combo.onBecomeZero += OnDeactivateCombo;
