@@ -92,5 +92,17 @@ namespace Game.Tests
                 Assert.Equal(book.playerAbilities[3], book.abilityViews[3].ability);
             }
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SpellbookPageTooltipShowsThePageOfTheNewSpread()
+        {
+            Play.Run("wait 2\nhover Ability 3\nunhover Ability 3\nwait 0.5", maxSeconds: 5f, weapon: "Spellbook");
+            var book = (BeastBreaker.Player.Weapons.SpellbookViewController)avatar.weapon;
+
+            await book.ShuffleSpread(true);
+            PlayerAbilityView page = book.abilityViews[2];
+            page.OnPointerEnter(null);
+            Assert.Equal(page.ability.abilityData, ((BeastBreaker.UI.PlayerAbilityDetailView)Host.Wire.Get(page, "popup")).abilityData);
+        }
     }
 }

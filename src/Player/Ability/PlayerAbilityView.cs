@@ -229,13 +229,13 @@ namespace BeastBreaker.Player.Ability
             if (ability == null) return;
             
             // The popup is instantiated only once and reused on later hovers or selections; it is
-            // dismissed, not destroyed.
+            // dismissed, not destroyed, and shows the ability bound at each summon.
             if (popup == null)
             {
                 popup = Instantiate(popupPrefab, hoverAttachPoint);
                 popup.hoverPopup.AttachTo(hoverAttachPoint);
-                popup.SetData(ability.abilityData, ability.isUpgraded, true, false);
             }
+            popup.SetData(ability.abilityData, ability.isUpgraded, true, false);
             popup.hoverPopup.Summon();
             
             onShowTooltip?.Invoke();
