@@ -267,7 +267,7 @@ namespace BeastBreaker.Player
             if (ability != null && ability == readiedAbility)
             {          
                 readiedAbility = null;
-                await onAbilityUnready.Invoke(null);
+                await onAbilityUnready.Invoke(ability);
                 ability.StopListeners();
                 RemoveAbilityCollision(ability);
             }

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using BeastBreaker;
+using BeastBreaker.Player.Ability;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -98,6 +102,33 @@ namespace Game.Tests
             // (at 1.5 plus 1 it took 0.13s).
             var path = BeastBreaker.FightManager.I.avatar.projectile.movePath.history;
             Assert.InRange(path[path.Count - 1].time, 0.2f, 0.24f);
+        }
+
+        [Fact]
+        public void DeselectingTheSlashTellsTheUnreadyListenersWhichAbilityEnded()
+        {
+            PlayerAbility readied = null;
+            var unreadied = new List<PlayerAbility>();
+            Action listen = () =>
+            {
+                if (readied == null && FightManager.I != null && FightManager.I.avatar != null && FightManager.I.avatar.readiedAbility != null)
+                {
+                    readied = FightManager.I.avatar.readiedAbility;
+                    FightManager.I.avatar.onAbilityUnready += ability => unreadied.Add(ability);
+                }
+            };
+            EngineLoop.onUpdate += listen;
+            try
+            {
+                Play.Run("ability 1\nwait 0.2\npress Battle/Ability Hotkey 1\nwait 0.5", maxSeconds: 10f);
+            }
+            finally
+            {
+                EngineLoop.onUpdate -= listen;
+            }
+
+            Assert.NotNull(readied);
+            Assert.Equal(new[] { readied }, unreadied);
         }
 
         [Fact]
