@@ -239,8 +239,9 @@ namespace BeastBreaker
                 // bounce parks the projectile.
                 aimData.end = finalHit.centroid + finalHit.normal * kRaycastFudge;
 
-                // Calculate how much distance would be left over if we bounced off of this surface
-                aimData.remainingDist = totalDistance - finalHit.distance;
+                // Calculate how much distance would be left over if we bounced off of this surface.
+                // Measured from the origin, since the backed-up circle cast starts near the wall.
+                aimData.remainingDist = totalDistance - (finalHit.centroid - origin).magnitude;
             }
             else
             {

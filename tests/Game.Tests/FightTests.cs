@@ -132,6 +132,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AimingAtTheScaleLeavesTheDistanceBeyondTheHitForTheBounce()
+        {
+            Play.Run("ability 1\naim 0 100\nwait 0.5", maxSeconds: 4f);
+
+            var projectile = FightManager.I.avatar.projectile;
+            var aim = (BeastBreaker.Player.AimData)Host.Wire.Get(projectile, "aimData");
+            float total = projectile.stepsRemaining * GameSettings.I.stepSize;
+            // The preview ends about 1300 along the 2000 of the slash, where the edge ray meets the scale.
+            Assert.InRange(aim.remainingDist, total - (aim.end - aim.start).magnitude - 5, total - (aim.end - aim.start).magnitude + 5);
+        }
+
+        [Fact]
         public void AimingOffTheScreenCancelsTheShot()
         {
             var (_, log) = Play.Run("ability 1\naim -1800 3000\nfire\nwait 2", maxSeconds: 12f);
