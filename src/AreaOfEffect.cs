@@ -79,6 +79,7 @@ namespace BeastBreaker
 
             ContactFilter2D contactFilter = new ContactFilter2D()
             {
+                useLayerMask = true,
                 layerMask = GameSettings.I.damageCollisionMask
             };
 

@@ -206,6 +206,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ExplosiveEssenceBurstTakesInTheBeastsPartsOnly()
+        {
+            // The knife's burst is where the knife is; the knife is on the pickup layer, outside the damage collision mask.
+            var caught = new System.Collections.Generic.List<string>();
+            System.Action watch = () =>
+            {
+                foreach (AreaOfEffect aoe in UnityEngine.Object.FindObjectsOfType<AreaOfEffect>())
+                {
+                    caught.AddRange(aoe.entities.Select(entity => entity.name).Except(caught));
+                }
+            };
+            UnityEngine.EngineLoop.onUpdate += watch;
+            try
+            {
+                Play.Run("ability 1\naim 0 0\nfire\nwait 1", maxSeconds: 8f, weapon: "Dagger", essence: "Explosive");
+            }
+            finally
+            {
+                UnityEngine.EngineLoop.onUpdate -= watch;
+            }
+
+            Assert.Contains("Scale -1,1", caught);
+            Assert.DoesNotContain("Knife(Clone)", caught);
+        }
+
+        [Fact]
         public void FireEssenceScorchesTheSplashedPartsSoTheBrokenScaleCannotRegrow()
         {
             // Without essence "Scale -1,0" regrows when the beast sets up round 2.
