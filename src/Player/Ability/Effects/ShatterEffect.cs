@@ -21,7 +21,7 @@ namespace BeastBreaker.Player.Ability.Effects {
 
         private async Task Damage(Projectile projectile, ImpactRecord impact) {
             // Only the first hit entity that has a Tile component is used.
-            var tile = impact.hitEntities.Select(x => x.GetComponent<Tile>()).FirstOrDefault();
+            var tile = impact.hitEntities.Select(x => x.GetComponent<Tile>()).FirstOrDefault(x => x != null);
 
             // Non-scale tiles are ignored when onlyScales is set.
             if (tile == null || (onlyScales && tile.GetComponent<BeastScale>() == null)) {
