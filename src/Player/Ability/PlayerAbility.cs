@@ -422,8 +422,9 @@ namespace BeastBreaker.Player.Ability
         {
             if (movementType == AbilityMovementType.Player)
             {
-                // Resets the avatar projectile's speed multiplier set at start to 1.
+                // Resets the avatar projectile's speed multiplier and shoot delay set at start.
                 targetAvatar.projectile.speedMultiplier = 1f;
+                targetAvatar.projectile.shootModifications.delay = 0;
             }
 
             foreach (PlayerAbilityEvent eventObj in events)
