@@ -22,10 +22,10 @@ namespace BeastBreaker.Player.StatusEffects
 
 		private int OnCalculateDamage(int damage)
 		{
-			// With a reduction of 1, damage 1 stays 1 and damage 3 becomes 2.
+			// With a reduction of 1, damage 1 stays 1 and damage 3 becomes 2; with 2, damage 2 becomes 1.
 			if (damage - damageReduction < 1)
 			{
-				return damage;
+				return Mathf.Min(damage, 1);
 			}
 
 			return (damage - damageReduction);
