@@ -797,9 +797,8 @@ namespace BeastBreaker.Player.Weapons
         // Reset toggle status if the ability's actually not this ability.
         else
         {
-          // The rejected ability's own button is not reset here. This looks up the button of the
-          // current selection, which DeselectAbility has just cleared to null.
-          Galnefen.ToggleButton selectedToggleButton = GetAbilityButton(selectedAbility);
+          // The rejected ability's own button is turned back off.
+          Galnefen.ToggleButton selectedToggleButton = GetAbilityButton(ability);
           if (selectedToggleButton != null)
           {
             selectedToggleButton.isOn = false;
