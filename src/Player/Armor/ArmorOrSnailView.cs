@@ -38,6 +38,7 @@ namespace BeastBreaker.Player.Armor {
         }
 
         public void SetSnail(SnailCharmData snailCharm) {
+            this.armorSet = null;
             this.snailCharm = snailCharm;
             upgradeFrame.SetActive(false);
             BBAssetManager.I.Load<Sprite>(snailCharm.icon, asset => { icon.sprite = asset; }, BBAssetGroup.UI, "icon for snail charm \"" + snailCharm.name + "\"");
