@@ -292,15 +292,15 @@ namespace BeastBreaker.Player
                 {
                     var ability = avatar.weapon.selectedAbility;
                     // With no usable selected ability, or a dagger already spawned, this is
-                    // skipped unless forced. A forced call falls back to the first ability. If
-                    // daggerView already exists, that spawns a second dagger and the reference to
-                    // the first is lost.
+                    // skipped unless forced. A forced call falls back to the first ability and
+                    // replaces a dagger already spawned.
                     if (ability == null || ability.projectileData.prefab == null || daggerView != null)
                     {
                         if (!forced) continue;
                         ability = avatar.weapon.playerAbilities[0];
                     }
 
+                    if (daggerView != null) Destroy(daggerView);
                     daggerView = Instantiate(ability.projectileData.prefab, fullHandGameObject.transform).gameObject;
                     daggerView.transform.rotation =
                         aimBone.rotation * Quaternion.Euler(0, 0, 180); // because its in the sprite already 
