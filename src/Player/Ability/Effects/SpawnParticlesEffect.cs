@@ -92,9 +92,11 @@ namespace BeastBreaker.Player.Ability.Effects
 			// The prefab's scale is read before reparenting, so a parent's scale does not carry
 			// into the instance.
 			var size = particleEffectPool.prefab.transform.localScale;
-			// Works on a local copy so Auto is re-resolved on every call and the inspector value
-			// stays Auto.
+			// Works on local copies so Auto is re-resolved on every call and the inspector values
+			// stay as set.
 			var effectPosition = position;
+			var effectParent = parent;
+			var effectRotation = rotation;
 
 			// Auto-set enums
 			if (effectPosition == ParticleEffectPosition.Auto)
@@ -111,16 +113,15 @@ namespace BeastBreaker.Player.Ability.Effects
 			}
 			
 			// Validate inputs
-			switch (parent)
+			switch (effectParent)
 			{
 				// Avatar
 				case ParticleEffectParent.Avatar:
-					// Unlike position, a missing parent writes None back into the field, so later
-					// calls also stay unparented.
+					// A missing parent falls back to None for this call only.
 					if (FightManager.I.avatar == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"Avatar\" but avatar is null");
-						parent = ParticleEffectParent.None;
+						effectParent = ParticleEffectParent.None;
 					}
 						
 					break;
@@ -129,7 +130,7 @@ namespace BeastBreaker.Player.Ability.Effects
 					if (projectile == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"Projectile\" but projectile is null");
-						parent = ParticleEffectParent.None;
+						effectParent = ParticleEffectParent.None;
 					}
 						
 					break;
@@ -138,12 +139,12 @@ namespace BeastBreaker.Player.Ability.Effects
 					if (impact == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"HitEntity\" but impact is null");
-						parent = ParticleEffectParent.None;
+						effectParent = ParticleEffectParent.None;
 					}
 					else if (impact.hitEntities.Count == 0)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect parent is \"HitEntity\" but no entities were hit");
-						parent = ParticleEffectParent.None;
+						effectParent = ParticleEffectParent.None;
 					}
 						
 					break;
@@ -197,16 +198,15 @@ namespace BeastBreaker.Player.Ability.Effects
 			}
 
 			// Rotation
-			switch (rotation)
+			switch (effectRotation)
 			{
 				// Projectile Move Dir
 				case ParticleEffectRotation.ProjectileMoveDir:
 					if (projectile == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"ProjectileMoveDir\" but projectile is null");
-						// Falling back writes None into the field, so later calls also spawn
-						// unrotated.
-						rotation = ParticleEffectRotation.None;
+						// Falls back to None for this call only.
+						effectRotation = ParticleEffectRotation.None;
 					}
 						
 					break;
@@ -215,7 +215,7 @@ namespace BeastBreaker.Player.Ability.Effects
 					if (impact == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"ProjectileMoveDirPreImpact\" but impact is null");
-						rotation = ParticleEffectRotation.None;
+						effectRotation = ParticleEffectRotation.None;
 					}
 						
 					break;
@@ -224,7 +224,7 @@ namespace BeastBreaker.Player.Ability.Effects
 					if (impact == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"ProjectileMoveDirPostImpact\" but impact is null");
-						rotation = ParticleEffectRotation.None;
+						effectRotation = ParticleEffectRotation.None;
 					}
 						
 					break;
@@ -233,14 +233,14 @@ namespace BeastBreaker.Player.Ability.Effects
 					if (impact == null)
 					{
 						Debug.LogWarning("SpawnParticlesEffect: Particle effect rotation is \"AngleOfImpact\" but impact is null");
-						rotation = ParticleEffectRotation.None;
+						effectRotation = ParticleEffectRotation.None;
 					}
 						
 					break;
 			}
 			
 			// Parent OnHit
-			switch (parent)
+			switch (effectParent)
 			{
 				// Avatar
 				case ParticleEffectParent.Avatar:
@@ -294,7 +294,7 @@ namespace BeastBreaker.Player.Ability.Effects
 			}
 			
 			// Set rotation OnHit
-			switch (rotation)
+			switch (effectRotation)
 			{
 				// Projectile Move Dir
 				case ParticleEffectRotation.ProjectileMoveDir:
