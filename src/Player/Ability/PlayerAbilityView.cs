@@ -78,8 +78,8 @@ namespace BeastBreaker.Player.Ability
             if (ability == null) return;
 
             // Tooltips can be turned off while one is showing, so an open popup is dismissed on
-            // the next frame.
-            if (TooltipData.disableTooltips && popup != null)
+            // the next frame, once.
+            if (TooltipData.disableTooltips && popup != null && popup.hoverPopup.isSummoned)
                 DestroyPopup();
                 
             int steps = (int)ability.GetSteps();
