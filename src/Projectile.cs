@@ -239,8 +239,9 @@ namespace BeastBreaker
                 // bounce parks the projectile.
                 aimData.end = finalHit.centroid + finalHit.normal * kRaycastFudge;
 
-                // Calculate how much distance would be left over if we bounced off of this surface
-                aimData.remainingDist = totalDistance - finalHit.distance;
+                // Calculate how much distance would be left over if we bounced off of this surface.
+                // Measured from the origin, since the backed-up circle cast starts near the wall.
+                aimData.remainingDist = totalDistance - (finalHit.centroid - origin).magnitude;
             }
             else
             {
@@ -339,7 +340,7 @@ namespace BeastBreaker
             // This allows the projectile to flow through regions that augment time, and to
             // be indifferent to regions that stop time.
             // Flow through regions that speed up time are done so by overriding this value
-            timePerSec = GameSettings.I.secondsPerSecond + timeFactor;
+            timePerSec = GameSettings.I.secondsPerSecond * timeFactor;
 
             // Move the projectile step by step
             while (stepsRemaining > 0)

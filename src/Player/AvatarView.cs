@@ -112,9 +112,9 @@ namespace BeastBreaker.Player
             stretchVel += delta * .01f * stretchMod;
             stretch += stretchVel * Time.deltaTime;
             stretch = Mathf.Clamp(stretch, -stretchMax, stretchMax);
-            // The damping term is not scaled by deltaTime, so how quickly it settles depends on
-            // frame rate. With stretchDamp above 1 the velocity flips sign every frame.
-            stretchVel -= stretchSpring * stretch + stretchVel * stretchDamp;
+            // The damping term is scaled by deltaTime, so stretchDamp is a rate per second and the
+            // velocity settles instead of flipping sign and growing every frame.
+            stretchVel -= stretchSpring * stretch + stretchVel * stretchDamp * Time.deltaTime;
 
             // X grows by the amount Y shrinks, so the area stays about the same. For example,
             // stretch 0.2 gives a scale of (1.2, 0.8).
@@ -292,15 +292,15 @@ namespace BeastBreaker.Player
                 {
                     var ability = avatar.weapon.selectedAbility;
                     // With no usable selected ability, or a dagger already spawned, this is
-                    // skipped unless forced. A forced call falls back to the first ability. If
-                    // daggerView already exists, that spawns a second dagger and the reference to
-                    // the first is lost.
+                    // skipped unless forced. A forced call falls back to the first ability and
+                    // replaces a dagger already spawned.
                     if (ability == null || ability.projectileData.prefab == null || daggerView != null)
                     {
                         if (!forced) continue;
                         ability = avatar.weapon.playerAbilities[0];
                     }
 
+                    if (daggerView != null) Destroy(daggerView);
                     daggerView = Instantiate(ability.projectileData.prefab, fullHandGameObject.transform).gameObject;
                     daggerView.transform.rotation =
                         aimBone.rotation * Quaternion.Euler(0, 0, 180); // because its in the sprite already 

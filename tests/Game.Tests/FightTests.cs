@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using BeastBreaker;
 using BeastBreaker.Data;
+using BeastBreaker.Player.Ability;
 using BeastBreaker.Scoring;
 using BeastBreaker.Shared;
 using UnityEngine;
@@ -121,6 +124,56 @@ namespace Game.Tests
             Assert.Equal("-1800", stop.Groups[1].Value);
             Assert.InRange(int.Parse(stop.Groups[2].Value), 1500, 1950);
             Assert.DoesNotContain("Scale", log.Substring(log.IndexOf("> fire")));
+        }
+
+        [Fact]
+        public void AShotFlowsAtTheGamesTimeRate()
+        {
+            Play.Run("ability 1\naim -1800 500\nfire\nwait 2", maxSeconds: 12f);
+
+            // The game's 1.5 seconds a second times the shot's time factor of 1: about 0.22s up to the wall
+            // (at 1.5 plus 1 it took 0.13s).
+            var path = BeastBreaker.FightManager.I.avatar.projectile.movePath.history;
+            Assert.InRange(path[path.Count - 1].time, 0.2f, 0.24f);
+        }
+
+        [Fact]
+        public void DeselectingTheSlashTellsTheUnreadyListenersWhichAbilityEnded()
+        {
+            PlayerAbility readied = null;
+            var unreadied = new List<PlayerAbility>();
+            Action listen = () =>
+            {
+                if (readied == null && FightManager.I != null && FightManager.I.avatar != null && FightManager.I.avatar.readiedAbility != null)
+                {
+                    readied = FightManager.I.avatar.readiedAbility;
+                    FightManager.I.avatar.onAbilityUnready += ability => unreadied.Add(ability);
+                }
+            };
+            EngineLoop.onUpdate += listen;
+            try
+            {
+                Play.Run("ability 1\nwait 0.2\npress Battle/Ability Hotkey 1\nwait 0.5", maxSeconds: 10f);
+            }
+            finally
+            {
+                EngineLoop.onUpdate -= listen;
+            }
+
+            Assert.NotNull(readied);
+            Assert.Equal(new[] { readied }, unreadied);
+        }
+
+        [Fact]
+        public void AimingAtTheScaleLeavesTheDistanceBeyondTheHitForTheBounce()
+        {
+            Play.Run("ability 1\naim 0 100\nwait 0.5", maxSeconds: 4f);
+
+            var projectile = FightManager.I.avatar.projectile;
+            var aim = (BeastBreaker.Player.AimData)Host.Wire.Get(projectile, "aimData");
+            float total = projectile.stepsRemaining * GameSettings.I.stepSize;
+            // The preview ends about 1300 along the 2000 of the slash, where the edge ray meets the scale.
+            Assert.InRange(aim.remainingDist, total - (aim.end - aim.start).magnitude - 5, total - (aim.end - aim.start).magnitude + 5);
         }
 
         [Fact]

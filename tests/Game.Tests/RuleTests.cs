@@ -3,7 +3,10 @@ using System.Threading.Tasks;
 using BeastBreaker;
 using BeastBreaker.Arenas;
 using BeastBreaker.Data;
+using BeastBreaker.Player.Ability;
+using BeastBreaker.Player.Ability.Effects;
 using BeastBreaker.Resources;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -88,6 +91,42 @@ namespace Game.Tests
             Assert.NotNull(second);
             first.gameObject.SetActive(false);
             second.gameObject.SetActive(false);
+        }
+
+        // An ability effect that no built ability carries, added to the slash of a started fight.
+        private static T SlashEffect<T>() where T : PlayerAbilityEffect
+        {
+            Play.Run("wait 0.5", maxSeconds: 5f);
+            PlayerAbility slash = FightManager.I.avatar.weapon.playerAbilities[0];
+            T effect = slash.gameObject.AddComponent<T>();
+            effect.Initialize(slash.events[0]);
+            return effect;
+        }
+
+        [Fact]
+        public async Task ModifyRemainingStepsMovesTheTotalDistanceByTheChangeOnly()
+        {
+            var effect = SlashEffect<ModifyRemainingStepsEffect>().Set("op", ModifyOp.Subtract).Set("value", new VariableReference(2));
+            Projectile projectile = FightManager.I.avatar.loadedProjectiles[0];
+            projectile.stepsRemaining = 5;
+            projectile.totalDistance = 10 * GameSettings.I.stepSize;
+
+            await effect.OnAbilityStart();
+            Assert.Equal(3, projectile.stepsRemaining);
+            Assert.Equal(8 * GameSettings.I.stepSize, projectile.totalDistance);
+        }
+
+        [Fact]
+        public async Task ModifyAbilityCounterChangesTheCounterInTheAbilitysVariableData()
+        {
+            var effect = SlashEffect<ModifyAbilityCounterEffect>().Set("operation", ModifyOp.Add)
+                .Set("counter", new VariableReference(VariableReference.Mode.AbilityCounter) { id = "hits" });
+            AbilityVariableData data = ScriptableObject.CreateInstance<AbilityVariableData>();
+            data.counters.Add(new AbilityCounter { id = "hits", startValue = 1 });
+            FightManager.I.avatar.weapon.playerAbilities[0].variableData = data;
+
+            await effect.OnAbilityStart();
+            Assert.Equal(2, data.counters[0].value);
         }
     }
 }

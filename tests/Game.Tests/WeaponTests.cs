@@ -24,6 +24,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BowHotkeyOfTheEmptyFourthSlotLeavesTheShotSelected()
+        {
+            var (_, log) = Play.Run("ability 1\npress Battle/Ability Hotkey 4\naim 0 0\nfire\nwait 1", maxSeconds: 12f, weapon: "Bow");
+
+            Assert.DoesNotContain("Exception", log);
+            Assert.Contains("Scale -1,0: health 1 -> 0", log);
+        }
+
+        [Fact]
         public void DaggerKnifeSticksInTheCoreAndTheDashPicksTheKnivesBackUp()
         {
             var (_, log) = Play.Run("ability 1\naim 0 0\nfire\nability 1\naim 0 0\nfire\nwait 0.5\nability 2\naim 0 0\nfire\nwait 1", maxSeconds: 15f, weapon: "Dagger");
@@ -50,6 +59,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void HammerAbilitiesShowTheirComboCounter()
+        {
+            Play.Run("wait 0.5", maxSeconds: 5f, weapon: "Hammer");
+
+            Assert.True(avatar.weapon.abilityViews[0].hammerInertiaView.gameObject.activeSelf);
+            Assert.True(avatar.weapon.abilityViews[1].hammerInertiaView.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void SpellbookActionsRefillEachTurnAndSparkBreaksTheScale()
         {
             var (_, log) = Play.Run("ability 3\naim 0 0\nfire\nwait 0.5", maxSeconds: 15f, weapon: "Spellbook");
@@ -58,6 +76,33 @@ namespace Game.Tests
             Assert.DoesNotContain("== Round 2", log);
             Assert.Equal(2, (int)avatar.actions);
             Assert.Equal(40, (int)avatar.charge);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SpellbookWithAnOddPageLeftOverShufflesOnlyWholeSpreads()
+        {
+            Play.Run("wait 0.5", maxSeconds: 5f, weapon: "Spellbook");
+            var book = (BeastBreaker.Player.Weapons.SpellbookViewController)avatar.weapon;
+
+            // Run, Shuffle and three pages: the last page has no partner, so it starts no spread.
+            book.playerAbilities.RemoveAt(5);
+            for (int i = 0; i < 4; i++)
+            {
+                await book.ShuffleSpread(false);
+                Assert.Equal(book.playerAbilities[3], book.abilityViews[3].ability);
+            }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task SpellbookPageTooltipShowsThePageOfTheNewSpread()
+        {
+            Play.Run("wait 2\nhover Ability 3\nunhover Ability 3\nwait 0.5", maxSeconds: 5f, weapon: "Spellbook");
+            var book = (BeastBreaker.Player.Weapons.SpellbookViewController)avatar.weapon;
+
+            await book.ShuffleSpread(true);
+            PlayerAbilityView page = book.abilityViews[2];
+            page.OnPointerEnter(null);
+            Assert.Equal(page.ability.abilityData, ((BeastBreaker.UI.PlayerAbilityDetailView)Host.Wire.Get(page, "popup")).abilityData);
         }
     }
 }

@@ -78,8 +78,8 @@ namespace BeastBreaker.Player.Ability
             if (ability == null) return;
 
             // Tooltips can be turned off while one is showing, so an open popup is dismissed on
-            // the next frame.
-            if (TooltipData.disableTooltips && popup != null)
+            // the next frame, once.
+            if (TooltipData.disableTooltips && popup != null && popup.hoverPopup.isSummoned)
                 DestroyPopup();
                 
             int steps = (int)ability.GetSteps();
@@ -125,6 +125,7 @@ namespace BeastBreaker.Player.Ability
                     break;
                 case HammerAbility hammer:
                     hammerInertiaView.SetResource(hammer.combo);
+                    hammerInertiaView.gameObject.SetActive(true);
                     hammer.combo.onGain += OnGainCombo;
                     hammer.combo.onFirstGain += OnActivateCombo;
                     hammer.combo.onBecomeZero += OnDeactivateCombo;
@@ -228,13 +229,13 @@ namespace BeastBreaker.Player.Ability
             if (ability == null) return;
             
             // The popup is instantiated only once and reused on later hovers or selections; it is
-            // dismissed, not destroyed.
+            // dismissed, not destroyed, and shows the ability bound at each summon.
             if (popup == null)
             {
                 popup = Instantiate(popupPrefab, hoverAttachPoint);
                 popup.hoverPopup.AttachTo(hoverAttachPoint);
-                popup.SetData(ability.abilityData, ability.isUpgraded, true, false);
             }
+            popup.SetData(ability.abilityData, ability.isUpgraded, true, false);
             popup.hoverPopup.Summon();
             
             onShowTooltip?.Invoke();

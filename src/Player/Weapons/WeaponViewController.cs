@@ -797,9 +797,8 @@ namespace BeastBreaker.Player.Weapons
         // Reset toggle status if the ability's actually not this ability.
         else
         {
-          // The rejected ability's own button is not reset here. This looks up the button of the
-          // current selection, which DeselectAbility has just cleared to null.
-          Galnefen.ToggleButton selectedToggleButton = GetAbilityButton(selectedAbility);
+          // The rejected ability's own button is turned back off.
+          Galnefen.ToggleButton selectedToggleButton = GetAbilityButton(ability);
           if (selectedToggleButton != null)
           {
             selectedToggleButton.isOn = false;
@@ -848,8 +847,8 @@ namespace BeastBreaker.Player.Weapons
     private async Task SelectAbility(PlayerAbility ability)
     {
       // Consumables skip the charge check. Anything else must be affordable before it can be
-      // selected.
-      bool canSelectAbility = ability is ConsumableAbility || CanAffordAbility(ability);
+      // selected; an empty slot has no ability to check.
+      bool canSelectAbility = ability is ConsumableAbility || ability != null && CanAffordAbility(ability);
 
       if (ability == null || ability == selectedAbility || !canSelectAbility) return;
 
