@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Beasts;
+using BeastBreaker.Beasts.Appearance;
 using BeastBreaker.Beasts.Tiles;
+using BeastBreaker.Data;
 using BeastBreaker.Rendering;
 using UnityEngine;
 using Xunit;
@@ -42,6 +44,22 @@ namespace Game.Tests
             BeastShaders[] scales = FightManager.I.beast.GetComponentsInChildren<BeastShaders>().Where(shaders => shaders.GetComponent<TileData>().type == TileType.Scale).ToArray();
             Assert.NotEmpty(scales);
             Assert.All(scales, shaders => Assert.True(shaders.innerGenerator.colorVertexes));
+        }
+
+        [Fact]
+        public void ATileKeepsTheFirstMaterialsPropagatedToItAndAppliesThemAgain()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            Tile tile = FightManager.I.beast.GetComponentsInChildren<Tile>().First(t => t.name == "Scale -1,0");
+            BeastTileAppearance appearance = tile.gameObject.AddComponent<BeastTileAppearance>();
+            BeastAppearanceData data = ScriptableObject.CreateInstance<BeastAppearanceData>();
+            Material first = new Material((Shader)null), second = new Material((Shader)null);
+
+            appearance.OnPropagateMaterials(new BeastTileMaterials { innerMaterial = first }, data);
+            appearance.OnPropagateMaterials(new BeastTileMaterials { innerMaterial = second }, data);
+            appearance.ApplyMaterials();
+
+            Assert.Same(first, tile.innerTile.material);
         }
 
         [Fact]

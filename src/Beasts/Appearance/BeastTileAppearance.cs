@@ -21,15 +21,15 @@ namespace BeastBreaker.Beasts.Appearance
 
             // overrideing borrowed materials is not supported
             if(materials.innerMaterial == null && newMaterials.innerMaterial != null)
-                ApplyMaterial(tile.innerTile, newMaterials.innerMaterial);
+                ApplyMaterial(tile.innerTile, materials.innerMaterial = newMaterials.innerMaterial);
 
             if (materials.mortarMaterial == null && newMaterials.mortarMaterial != null)
                 foreach (var mortar in tile.interiorMortars)
-                    ApplyMaterial(mortar, newMaterials.mortarMaterial);
+                    ApplyMaterial(mortar, materials.mortarMaterial = newMaterials.mortarMaterial);
             // The exterior mortar comes from the appearance data, not from the type's materials.
             if (exteriorMortarMaterial == null && appearanceData.exteriorMortarMaterial != null)
                 foreach (var mortar in tile.exteriorMortars)
-                    ApplyMaterial(mortar, appearanceData.exteriorMortarMaterial);
+                    ApplyMaterial(mortar, exteriorMortarMaterial = appearanceData.exteriorMortarMaterial);
             this.appearanceData = appearanceData;
         }
 
