@@ -505,6 +505,9 @@ namespace BeastBreaker.Beasts {
 						AsyncUtils.FireAndForget(() => candidate.entity.Resurrect(0));
 						poppedScales.Remove(candidate);
 						FindBestCandidates(candidate, candidates);
+						// The re-search can find startDead scales again, so they are filtered out
+						// as above.
+						candidates.RemoveAll(scale => scale != null && scale.startDead && FightManager.I.fullTurnCount == 0);
 						FightViewController.I.beastView.grwPopper.Pop();
 						SoundController.I.PlayOneShot(FightManager.I.effects.scaleRegrowSound);
 						// Higher regrowSpeedMod shortens the pause. For example, a mod of 2 gives

@@ -1,7 +1,11 @@
+using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using BeastBreaker;
 using BeastBreaker.Beasts;
 using BeastBreaker.Beasts.Conditions;
+using BeastBreaker.Beasts.Parts;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -80,6 +84,37 @@ namespace Game.Tests
             Assert.Equal(3, Regex.Matches(log, @"Scale -?\d,-?\d: health 1 -> 0").Count);
             Assert.DoesNotMatch(@"health 0 -> 1", log.Substring(0, round2));
             Assert.Equal(level, Regex.Matches(log.Substring(round2), @"Scale -?\d,-?\d: health 0 -> 1").Count);
+        }
+
+        [Fact]
+        public void AStartDeadScaleStaysDeadInTheFirstRoundBesideAScaleThatRegrows()
+        {
+            // Before the first regrowth, the scale west of the core dies and the one north of it, marked start-dead, too.
+            bool killed = false;
+            Action kill = () =>
+            {
+                Beast beast = FightManager.I == null ? null : FightManager.I.beast;
+                if (killed || beast == null) return;
+                killed = true;
+                BeastScale[] scales = beast.GetComponentsInChildren<BeastScale>();
+                BeastScale west = scales.Single(s => s.name == "Scale -1,0"), northWest = scales.Single(s => s.name == "Scale -1,1");
+                northWest.startDead = true;
+                _ = west.entity.Die(west.entity, false);
+                _ = northWest.entity.Die(northWest.entity, false);
+            };
+            EngineLoop.onUpdate += kill;
+            string log;
+            try
+            {
+                (_, log) = Play.Run("wait 2", maxSeconds: 5f, level: 2);
+            }
+            finally
+            {
+                EngineLoop.onUpdate -= kill;
+            }
+
+            AssertInOrder(log, "Scale -1,0: health 0 -> 1", "Phase: Start Player Turn");
+            Assert.DoesNotContain("Scale -1,1: health 0 -> 1", log);
         }
 
         [Fact]
