@@ -22,10 +22,13 @@ namespace BeastBreaker.Beasts
         public List<BeastBone> linkedBones;
 
         public async Task Die(DeathRecord record) {
+            // A bone already dead is not taken down again, so a cycle of linked bones ends here.
+            if (didDie)
+                return;
             Beast beast = GetComponentInParent<Beast>();
             didDie = true;
 
-            // Recursive: a cycle of linked bones would recurse without end.
+            // Recursive: linked bones die in turn.
             foreach (BeastBone bone in linkedBones) {
                 await bone.Die(record);
 

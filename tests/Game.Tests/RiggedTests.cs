@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using BeastBreaker.Beasts;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -46,6 +50,19 @@ namespace Game.Tests
             Assert.DoesNotContain("Beast plan: Tail Strike", log.Substring(log.IndexOf("== Round 4")));
             Assert.DoesNotContain("Front Core: health", log);
             Assert.Equal(1, Hits(log));
+        }
+
+        [Fact]
+        public async Task BonesLinkedToEachOtherBothDieOnce()
+        {
+            BeastBone back = new GameObject("Back Bone").AddComponent<BeastBone>(), tail = new GameObject("Tail Bone").AddComponent<BeastBone>();
+            back.linkedBones = new List<BeastBone> { tail };
+            tail.linkedBones = new List<BeastBone> { back };
+
+            await back.Die(null);
+
+            Assert.False(back.isAlive);
+            Assert.False(tail.isAlive);
         }
 
         [Fact]
