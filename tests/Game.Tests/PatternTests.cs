@@ -47,6 +47,19 @@ namespace Game.Tests
             CheckShapes(generator, pattern);
         }
 
+        [Fact]
+        public void AGridNotAlignedToTheCornerCentresItsFirstCellOnTheOrigin()
+        {
+            EngineLoop.ResetWorld();
+            EngineLoop.Install();
+            ScalePatternGenerator generator = PatternPreview.Build("Grid");
+            generator.gridAlignToCorner = false;
+
+            List<Vector2> first = new ScalePattern_Grid().GenerateOutlines(generator)[0];
+
+            Assert.True(Vector2.Distance(generator.origin, (first[0] + first[2]) / 2) < 0.01f);
+        }
+
         private static void CheckShapes(ScalePatternGenerator generator, string context)
         {
             var hard = new List<Vector2>(generator.hardOutline.points);

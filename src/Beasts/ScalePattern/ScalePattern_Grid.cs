@@ -38,8 +38,8 @@ namespace BeastBreaker.Beasts.ScalePattern
             if (generator.gridAlignToCorner == false)
             {
                 // Without corner alignment, the start corner moves half a cell back along dir1 and
-                // half a cell forward along dir2, relative to the origin.
-                origin -= dir1 * size * 0.5f - dir2 * size2 * 0.5f;
+                // along dir2, so the first cell is centred on the origin.
+                origin -= dir1 * size * 0.5f + dir2 * size2 * 0.5f;
             }
 
             HashSet<HashVector> processed = new HashSet<HashVector>();
