@@ -484,14 +484,13 @@ namespace BeastBreaker.Beasts.ScalePattern
             {
                 Line pendingLine = corner.pendingLine1;
 
-                // Tries a random def first and then the other, so this needs at least two options.
+                // Tries a random def first and then the other, if there is one.
                 ShapeDef[] shapeDefs = VoHelp.ShuffleList(optionsList);
 
                 Shape shape = AddShape(pendingLine, shapeDefs[0]);
-                if (shape == null)
+                // With a single option, as on the first step, a failed def leaves no other to try.
+                if (shape == null && shapeDefs.Length > 1)
                 {
-                    // With a single option, as on the first step, index 1 is out of range whenever
-                    // index 0 fails.
                     shape = AddShape(pendingLine, shapeDefs[1]);
                 }
                 if (shape == null)
