@@ -617,7 +617,7 @@ namespace BeastBreaker.Beasts.ScalePattern
             } while (failed && loop < 50);
 
             // After 50 failed attempts the result is empty.
-            if (loop >= 50)
+            if (failed)
             {
                 shapes.Clear();
 
