@@ -39,6 +39,7 @@ namespace BeastBreaker.Beasts.ScalePattern
             HashSet<HashVector> processed = new HashSet<HashVector>();
             HashSet<HashVector> pending = new HashSet<HashVector>();
             pending.Add(new HashVector(origin, 1f));
+            debugPoints.Clear();
 
             // The step is sqrt(3) times hexRadius, the spacing between centres of adjacent
             // hexagons; radius 10 gives about 17.32.
@@ -60,8 +61,8 @@ namespace BeastBreaker.Beasts.ScalePattern
                     angle += 60f;
                     if (IsContained(newPoint.vector, outline))
                     {
-                        // Every contained neighbour is added, duplicates included, and the list is
-                        // never cleared between calls.
+                        // Every contained neighbour is added, duplicates included; the list is
+                        // cleared on each call.
                         debugPoints.Add(newPoint);
                         if (processed.Contains(newPoint) == false && pending.Contains(newPoint) == false)
                         {
