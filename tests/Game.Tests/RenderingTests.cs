@@ -63,6 +63,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSparklesOfTheLastCoresPopsGoBackToTheirOwnPool()
+        {
+            Play.Run(Play.Script("sword"));
+
+            PrefabPool pool = FightManager.I.effects.omnidirectionalTileSparklesPrefabPool;
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleEffect>(true), effect => effect.name.StartsWith(pool.prefab.name));
+            Assert.Empty(pool.GetAll<ParticleEffect>());
+        }
+
+        [Fact]
         public void ASlashDrawsATrailThatFollowsItsPath()
         {
             int trailFrames = 0, strayFrames = 0;

@@ -256,15 +256,17 @@ namespace BeastBreaker.Beasts.Tiles {
 			// Spawn sparkles after creating fragments
 			if (impactRecord != null) {
 				ParticleEffect sparkles;
+				PrefabPool sparklesPool;
 
 				// && binds tighter than ||, so this reads as (Pop) or (last vital core death).
 				if (damageRecord != null && damageRecord.flavor == DamageRecord.DamageFlavor.Pop
 					|| damageRecord != null && damageRecord.flavor == DamageRecord.DamageFlavor.LastVitalCoreDeath) {
-					sparkles = FightManager.I.effects.omnidirectionalTileSparklesPrefabPool.Spawn<ParticleEffect>();
+					sparklesPool = FightManager.I.effects.omnidirectionalTileSparklesPrefabPool;
 				}
 				else {
-					sparkles = FightManager.I.effects.tileSparklesPrefabPool.Spawn<ParticleEffect>();
+					sparklesPool = FightManager.I.effects.tileSparklesPrefabPool;
 				}
+				sparkles = sparklesPool.Spawn<ParticleEffect>();
 
 				sparkles.transform.SetParent(null);
 				sparkles.transform.position = tileCenter;
@@ -280,9 +282,8 @@ namespace BeastBreaker.Beasts.Tiles {
 				// old handlers.
 				sparkles.onFinish += () => {
 					sparkles.onFinish = null;
-					// Always returns the effect to the directional sparkle pool, even when it was
-					// taken from the omnidirectional pool.
-					FightManager.I.effects.tileSparklesPrefabPool.Despawn<ParticleEffect>(sparkles);
+					// Returns the effect to the pool it was taken from.
+					sparklesPool.Despawn<ParticleEffect>(sparkles);
 				};
 				sparkles.Play();
 			}
