@@ -73,6 +73,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APooledFragmentShownAgainDestroysItsPreviousMesh()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            ShatteredTileFragment fragment = FightManager.I.effects.shatteredTileFragmentPrefabPool.Spawn<ShatteredTileFragment>();
+            Mesh first = new Mesh();
+
+            fragment.Show(Vector3.zero, first, Vector3.zero);
+            fragment.Show(Vector3.zero, new Mesh(), Vector3.zero);
+            EngineLoop.RunFrame(1f / 60f);
+
+            Assert.True(first == null);
+        }
+
+        [Fact]
         public void ASlashDrawsATrailThatFollowsItsPath()
         {
             int trailFrames = 0, strayFrames = 0;

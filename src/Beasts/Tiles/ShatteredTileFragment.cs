@@ -111,6 +111,8 @@ namespace BeastBreaker.Beasts.Tiles {
             this.transform.rotation = Quaternion.identity;
             this.transform.localScale = Vector3.one;
 
+            // The mesh made for the previous shatter is destroyed as it is replaced.
+            Destroy(this.meshFilter.mesh);
             this.meshFilter.mesh = mesh;
 
             this.velocity = velocity;
