@@ -87,6 +87,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APooledAfterImageShownAgainDestroysItsPreviousMesh()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            Tile tile = FightManager.I.beast.GetComponentsInChildren<Tile>().First(t => t.name == "Core");
+            TileAfterImage afterImage = FightManager.I.effects.tileAfterImagePrefabPool.Spawn<TileAfterImage>();
+
+            afterImage.Show(tile);
+            Mesh first = afterImage.GetComponent<MeshFilter>().sharedMesh;
+            afterImage.Show(tile);
+            EngineLoop.RunFrame(1f / 60f);
+
+            Assert.True(first == null);
+        }
+
+        [Fact]
         public void ASlashDrawsATrailThatFollowsItsPath()
         {
             int trailFrames = 0, strayFrames = 0;

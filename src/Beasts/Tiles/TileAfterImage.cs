@@ -65,6 +65,8 @@ namespace BeastBreaker.Beasts.Tiles {
             mesh.vertices = tile.innerTile.meshFilter.mesh.vertices;
             mesh.normals = tile.innerTile.meshFilter.mesh.normals;
             mesh.triangles = tile.innerTile.meshFilter.mesh.triangles;
+            // The mesh made for the previous tile is destroyed as it is replaced.
+            Destroy(this.meshFilter.mesh);
             this.meshFilter.mesh = mesh;
 
             this.fadeTime = 0;
