@@ -414,10 +414,11 @@ namespace BeastBreaker.Rendering
                 }
             }
 
-            // Scale tiles drop the block entirely, since their look comes from vertex data.
-            // Barrier tiles keep the block because it holds their tiling and tint. Using tileData
-            // here assumes ApplyShaders has already cached it.
-            if (tileData.type == TileType.Scale)
+            // Scale tiles drop the block entirely once faded out, since their look comes from
+            // vertex data; a glow that ends visible keeps it. Barrier tiles keep the block because
+            // it holds their tiling and tint. Using tileData here assumes ApplyShaders has already
+            // cached it.
+            if (tileData.type == TileType.Scale && endAlpha == 0)
             {
                 ClearMaterialBlock();
             }

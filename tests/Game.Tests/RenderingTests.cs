@@ -47,6 +47,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AScaleThatGlowsKeepsGlowingOnceFadedIn()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            Tile tile = FightManager.I.beast.GetComponentsInChildren<Tile>().First(t => t.name == "Scale -1,0");
+
+            tile.Glow(Color.white, 0.2f);
+            for (int i = 0; i < 30; i++) EngineLoop.RunFrame(1f / 60f);
+
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            tile.GetComponent<BeastShaders>().innerRenderer.GetPropertyBlock(block);
+            Assert.Equal(1f, block.GetFloat("Alpha"));
+        }
+
+        [Fact]
         public void ATileKeepsTheFirstMaterialsPropagatedToItAndAppliesThemAgain()
         {
             Play.Run("wait 1", maxSeconds: 5f);
