@@ -110,8 +110,8 @@ namespace BeastBreaker.Rendering
             for (int i = 0; i < vCount; i++)
             {
                 Vector3 delerp = ((Vector3)min).Delerp(max, ecm.vertices[i]);
-                Color rLerp = Color.Lerp(trColor, tlColor, delerp.x);
-                Color lLerp = Color.Lerp(brColor, blColor, delerp.x);
+                Color rLerp = Color.Lerp(tlColor, trColor, delerp.x);
+                Color lLerp = Color.Lerp(blColor, brColor, delerp.x);
                 colors[i] = Color.Lerp(lLerp, rLerp, delerp.y);
             }
 

@@ -115,6 +115,30 @@ namespace Game.Tests
             Assert.True(first == null);
         }
 
+        // A unit quad (bottom left, top left, top right, bottom right) shaded by a ColorMesh with four corner colours.
+        private static ColorMesh Quad()
+        {
+            GameObject go = new GameObject("Quad");
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh
+            {
+                vertices = new[] { new Vector3(-1f, -1f), new Vector3(-1f, 1f), new Vector3(1f, 1f), new Vector3(1f, -1f) },
+                triangles = new[] { 0, 1, 2, 0, 2, 3 },
+            };
+            go.AddComponent<MeshRenderer>();
+            ColorMesh colors = go.AddComponent<ColorMesh>();
+            (colors.blColor, colors.tlColor, colors.trColor, colors.brColor) = (Color.red, Color.green, Color.blue, Color.black);
+            colors.RebuildColors();
+            return colors;
+        }
+
+        [Fact]
+        public void AColorMeshGivesEachCornerItsOwnColour()
+        {
+            ColorMesh colors = Quad();
+
+            Assert.Equal(new[] { Color.red, Color.green, Color.blue, Color.black }, colors.meshRenderer.additionalVertexStreams.colors);
+        }
+
         [Fact]
         public void ASlashDrawsATrailThatFollowsItsPath()
         {
