@@ -118,6 +118,9 @@ namespace BeastBreaker.Rendering
             ecm.colors = colors;
             ecm.UploadMeshData(true);
             // Colours go into an additional stream, so the shared mesh is not changed at runtime.
+            // The stream mesh of the previous rebuild is destroyed as it is replaced.
+            if (meshRenderer.additionalVertexStreams != null)
+                DestroyImmediate(meshRenderer.additionalVertexStreams);
             meshRenderer.additionalVertexStreams = ecm;
             
             // Only in edit mode are the colours also written into the shared mesh and saved, so

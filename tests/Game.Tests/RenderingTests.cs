@@ -140,6 +140,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AColorMeshRebuiltDestroysItsPreviousStreamMesh()
+        {
+            ColorMesh colors = Quad();
+            Mesh first = colors.meshRenderer.additionalVertexStreams;
+
+            colors.RebuildColors();
+
+            Assert.True(first == null);
+        }
+
+        [Fact]
         public void ASlashDrawsATrailThatFollowsItsPath()
         {
             int trailFrames = 0, strayFrames = 0;
