@@ -41,6 +41,17 @@ namespace BeastBreaker.Rendering
 
         void OnDisable()
         {
+            // Disabling stops the flash coroutine, so a running flash settles on the resting
+            // colours here.
+            if (flashing)
+            {
+                flashing = false;
+                tlColor = startTL;
+                trColor = startTR;
+                blColor = startBL;
+                brColor = startBR;
+                RebuildColors();
+            }
             StopBlink();
         }
 

@@ -151,6 +151,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AColorMeshDisabledMidFlashIsBackOnItsOwnColours()
+        {
+            ColorMesh colors = Quad();
+
+            colors.Flash(Color.white, 1f);
+            colors.gameObject.SetActive(false);
+
+            Assert.Equal((Color.red, Color.green, Color.blue, Color.black), (colors.blColor, colors.tlColor, colors.trColor, colors.brColor));
+        }
+
+        [Fact]
         public void ASlashDrawsATrailThatFollowsItsPath()
         {
             int trailFrames = 0, strayFrames = 0;
