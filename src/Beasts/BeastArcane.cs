@@ -70,11 +70,10 @@ namespace BeastBreaker.Beasts
 
         private void UpdateCores() {
             foreach ((string glyphType, HashSet<BeastCore> existingCores) in cores) {
-                // Indexing scales directly assumes every core's glyph id also has a scale group; a
-                // core glyph with no scales throws a KeyNotFoundException here.
+                // A core glyph with no scale group has no scales alive.
                 int aliveScales =
-                    scales[glyphType]
-                        .Count(IsScaleAlive); // See if any of the glyph's scales are alive, if so, it can't be destroyed
+                    scales.TryGetValue(glyphType, out HashSet<BeastScale> glyphScales)
+                        ? glyphScales.Count(IsScaleAlive) : 0; // See if any of the glyph's scales are alive, if so, it can't be destroyed
 
                 foreach (BeastCore core in existingCores) {
                     bool oldInv = core.entity.isInvulnerable;

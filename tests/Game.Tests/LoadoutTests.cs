@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BeastBreaker;
@@ -7,6 +8,7 @@ using BeastBreaker.Beasts;
 using BeastBreaker.Pickups;
 using BeastBreaker.Player;
 using BeastBreaker.Player.StatusEffects;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -177,6 +179,30 @@ namespace Game.Tests
             Assert.Contains("Scale -1,1: health 0 -> 1", round3);
             Assert.Contains("Core: health 2 -> 1", round3);
             Assert.False(FightManager.I.beast.allCores.Single().entity.isInvulnerable);
+        }
+
+        [Fact]
+        public void ArcaneCoreWhoseGlyphNoScaleCarriesCanBeHurt()
+        {
+            // The beast's prefab loses the glyph of its scale before the fight starts, so no scale carries the core's.
+            Action strip = () =>
+            {
+                GameObject prefab = (GameObject)UnityEngine.AddressableAssets.Addressables.catalog["beast"];
+                UnityEngine.Object.DestroyImmediate(prefab.GetComponentsInChildren<GlyphTile>(true).SingleOrDefault(glyph => glyph.name == "Scale -1,1"));
+            };
+            EngineLoop.onUpdate += strip;
+            string log;
+            try
+            {
+                (_, log) = Play.Run("ability 1\naim 0 0\nfire\nability 1\naim 0 0\nfire\nwait 1", maxSeconds: 10f, beast: "arcane");
+            }
+            finally
+            {
+                EngineLoop.onUpdate -= strip;
+            }
+
+            Assert.Contains("Core: health 2 -> 1", log);
+            Assert.DoesNotContain("KeyNotFoundException", log);
         }
 
         [Fact]
