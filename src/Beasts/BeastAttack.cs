@@ -282,7 +282,7 @@ namespace BeastBreaker.Beasts
             }
 
             if (statusFieldPreview != null) {
-                Destroy(statusFieldPreview);
+                Destroy(statusFieldPreview.gameObject);
                 statusFieldPreview = null;
             }
         }

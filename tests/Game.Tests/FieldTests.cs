@@ -1,3 +1,8 @@
+using BeastBreaker;
+using BeastBreaker.Battle.StatusFields;
+using BeastBreaker.Beasts;
+using Host;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Play;
 
@@ -33,6 +38,25 @@ namespace Game.Tests
             // In place of the burn.
             AssertInOrder(log, "Beast plan: Spit", "== Round 2", "Phase: Resolve Avatar Turn", "Avatar status: +Toxin 2");
             Assert.DoesNotContain("Avatar(Clone): health 10 -> 9", log);
+        }
+
+        // The Spit's preview of its field, shown at the beast's setup in round 1.
+        private static (BeastAttack spit, GameObject preview) SpitPreview()
+        {
+            Play.Run("wait 2", maxSeconds: 5f, level: 3, beast: "frog");
+            BeastAttack spit = FightManager.I.beast.GetAttack("Spit");
+            return (spit, ((StatusField)spit.Get("statusFieldPreview")).gameObject);
+        }
+
+        [Fact]
+        public void HidingTheSpitTakesItsPreviewOutOfTheScene()
+        {
+            var (spit, preview) = SpitPreview();
+
+            spit.Hide();
+            EngineLoop.RunFrame(1f / 60f);
+
+            Assert.True(preview == null);
         }
 
         [Fact]
