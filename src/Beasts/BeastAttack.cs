@@ -267,9 +267,11 @@ namespace BeastBreaker.Beasts
                 meshGenerator.meshRenderer.enabled = true;
             }
             
-            // Each call makes a new preview; calling Show twice without Hide leaves the first
-            // instance in the scene untracked.
+            // Each call makes a new preview, destroying the one an earlier call made.
             if (attackType == AttackType.StatusField && canAttack) {
+                if (statusFieldPreview != null) {
+                    Destroy(statusFieldPreview.gameObject);
+                }
                 // Create the preview
                 statusFieldPreview = Instantiate(statusFieldPrefab, circleShape.GetCenter(), Quaternion.identity);
                 statusFieldPreview.Init(circleShape.radius);

@@ -60,6 +60,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShowingTheSpitAgainReplacesItsPreview()
+        {
+            var (spit, preview) = SpitPreview();
+
+            spit.Show();
+            EngineLoop.RunFrame(1f / 60f);
+
+            Assert.True(preview == null);
+        }
+
+        [Fact]
         public void AFieldStaysUntilItActsOnceThenTheFrogSpitsAgain()
         {
             // Out of the spit for round 2's start, into it (by the debug tool, no action begun) before round 2 ends.
