@@ -19,7 +19,9 @@ namespace BeastBreaker.Beasts.Parts {
 		/// subclass overrides.
 		/// </summary>
 		protected virtual void Reset() {
-			gameObject.AddComponent<TileDamageEffect>();
+			if (gameObject.GetComponent<TileDamageEffect>() == null) {
+				gameObject.AddComponent<TileDamageEffect>();
+			}
 			if (gameObject.GetComponent<BeastShaders>() == null) {
 				gameObject.AddComponent<BeastShaders>();
 			}
