@@ -62,6 +62,10 @@ namespace BeastBreaker.Beasts
             beast.onGainCondition -= OnBeastGainCondition;
             beast.onLoseCondition -= OnBeastLoseCondition;
             conditionBuildup.onChangeAmount -= OnChangeAmount;
+            // A condition still active on the old beast keeps its duration handler otherwise.
+            foreach (BeastCondition condition in beast.GetComponents<BeastCondition>()) {
+                condition.duration.onChangeAmount -= OnDurationChange;
+            }
             barView.ClearResource();
 
             beast = null;
