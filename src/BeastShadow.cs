@@ -76,6 +76,7 @@ public class BeastShadow : MonoBehaviour
     private void DeallocateRenderTexture()
     {
         renderTexture.Release();
+        Destroy(renderTexture);
         renderTexture = null;
 
         if (shadowCamera != null)
