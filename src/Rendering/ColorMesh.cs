@@ -41,6 +41,17 @@ namespace BeastBreaker.Rendering
 
         void OnDisable()
         {
+            // Disabling stops the flash coroutine, so a running flash settles on the resting
+            // colours here.
+            if (flashing)
+            {
+                flashing = false;
+                tlColor = startTL;
+                trColor = startTR;
+                blColor = startBL;
+                brColor = startBR;
+                RebuildColors();
+            }
             StopBlink();
         }
 
@@ -110,14 +121,17 @@ namespace BeastBreaker.Rendering
             for (int i = 0; i < vCount; i++)
             {
                 Vector3 delerp = ((Vector3)min).Delerp(max, ecm.vertices[i]);
-                Color rLerp = Color.Lerp(trColor, tlColor, delerp.x);
-                Color lLerp = Color.Lerp(brColor, blColor, delerp.x);
+                Color rLerp = Color.Lerp(tlColor, trColor, delerp.x);
+                Color lLerp = Color.Lerp(blColor, brColor, delerp.x);
                 colors[i] = Color.Lerp(lLerp, rLerp, delerp.y);
             }
 
             ecm.colors = colors;
             ecm.UploadMeshData(true);
             // Colours go into an additional stream, so the shared mesh is not changed at runtime.
+            // The stream mesh of the previous rebuild is destroyed as it is replaced.
+            if (meshRenderer.additionalVertexStreams != null)
+                DestroyImmediate(meshRenderer.additionalVertexStreams);
             meshRenderer.additionalVertexStreams = ecm;
             
             // Only in edit mode are the colours also written into the shared mesh and saved, so

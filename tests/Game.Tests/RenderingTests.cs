@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using BeastBreaker;
 using BeastBreaker.Beasts;
+using BeastBreaker.Beasts.Appearance;
 using BeastBreaker.Beasts.Tiles;
+using BeastBreaker.Data;
 using BeastBreaker.Rendering;
 using UnityEngine;
 using Xunit;
@@ -42,6 +44,121 @@ namespace Game.Tests
             BeastShaders[] scales = FightManager.I.beast.GetComponentsInChildren<BeastShaders>().Where(shaders => shaders.GetComponent<TileData>().type == TileType.Scale).ToArray();
             Assert.NotEmpty(scales);
             Assert.All(scales, shaders => Assert.True(shaders.innerGenerator.colorVertexes));
+        }
+
+        [Fact]
+        public void AScaleThatGlowsKeepsGlowingOnceFadedIn()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            Tile tile = FightManager.I.beast.GetComponentsInChildren<Tile>().First(t => t.name == "Scale -1,0");
+
+            tile.Glow(Color.white, 0.2f);
+            for (int i = 0; i < 30; i++) EngineLoop.RunFrame(1f / 60f);
+
+            MaterialPropertyBlock block = new MaterialPropertyBlock();
+            tile.GetComponent<BeastShaders>().innerRenderer.GetPropertyBlock(block);
+            Assert.Equal(1f, block.GetFloat("Alpha"));
+        }
+
+        [Fact]
+        public void ATileKeepsTheFirstMaterialsPropagatedToItAndAppliesThemAgain()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            Tile tile = FightManager.I.beast.GetComponentsInChildren<Tile>().First(t => t.name == "Scale -1,0");
+            BeastTileAppearance appearance = tile.gameObject.AddComponent<BeastTileAppearance>();
+            BeastAppearanceData data = ScriptableObject.CreateInstance<BeastAppearanceData>();
+            Material first = new Material((Shader)null), second = new Material((Shader)null);
+
+            appearance.OnPropagateMaterials(new BeastTileMaterials { innerMaterial = first }, data);
+            appearance.OnPropagateMaterials(new BeastTileMaterials { innerMaterial = second }, data);
+            appearance.ApplyMaterials();
+
+            Assert.Same(first, tile.innerTile.material);
+        }
+
+        [Fact]
+        public void TheSparklesOfTheLastCoresPopsGoBackToTheirOwnPool()
+        {
+            Play.Run(Play.Script("sword"));
+
+            PrefabPool pool = FightManager.I.effects.omnidirectionalTileSparklesPrefabPool;
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleEffect>(true), effect => effect.name.StartsWith(pool.prefab.name));
+            Assert.Empty(pool.GetAll<ParticleEffect>());
+        }
+
+        [Fact]
+        public void APooledFragmentShownAgainDestroysItsPreviousMesh()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            ShatteredTileFragment fragment = FightManager.I.effects.shatteredTileFragmentPrefabPool.Spawn<ShatteredTileFragment>();
+            Mesh first = new Mesh();
+
+            fragment.Show(Vector3.zero, first, Vector3.zero);
+            fragment.Show(Vector3.zero, new Mesh(), Vector3.zero);
+            EngineLoop.RunFrame(1f / 60f);
+
+            Assert.True(first == null);
+        }
+
+        [Fact]
+        public void APooledAfterImageShownAgainDestroysItsPreviousMesh()
+        {
+            Play.Run("wait 1", maxSeconds: 5f);
+            Tile tile = FightManager.I.beast.GetComponentsInChildren<Tile>().First(t => t.name == "Core");
+            TileAfterImage afterImage = FightManager.I.effects.tileAfterImagePrefabPool.Spawn<TileAfterImage>();
+
+            afterImage.Show(tile);
+            Mesh first = afterImage.GetComponent<MeshFilter>().sharedMesh;
+            afterImage.Show(tile);
+            EngineLoop.RunFrame(1f / 60f);
+
+            Assert.True(first == null);
+        }
+
+        // A unit quad (bottom left, top left, top right, bottom right) shaded by a ColorMesh with four corner colours.
+        private static ColorMesh Quad()
+        {
+            GameObject go = new GameObject("Quad");
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh
+            {
+                vertices = new[] { new Vector3(-1f, -1f), new Vector3(-1f, 1f), new Vector3(1f, 1f), new Vector3(1f, -1f) },
+                triangles = new[] { 0, 1, 2, 0, 2, 3 },
+            };
+            go.AddComponent<MeshRenderer>();
+            ColorMesh colors = go.AddComponent<ColorMesh>();
+            (colors.blColor, colors.tlColor, colors.trColor, colors.brColor) = (Color.red, Color.green, Color.blue, Color.black);
+            colors.RebuildColors();
+            return colors;
+        }
+
+        [Fact]
+        public void AColorMeshGivesEachCornerItsOwnColour()
+        {
+            ColorMesh colors = Quad();
+
+            Assert.Equal(new[] { Color.red, Color.green, Color.blue, Color.black }, colors.meshRenderer.additionalVertexStreams.colors);
+        }
+
+        [Fact]
+        public void AColorMeshRebuiltDestroysItsPreviousStreamMesh()
+        {
+            ColorMesh colors = Quad();
+            Mesh first = colors.meshRenderer.additionalVertexStreams;
+
+            colors.RebuildColors();
+
+            Assert.True(first == null);
+        }
+
+        [Fact]
+        public void AColorMeshDisabledMidFlashIsBackOnItsOwnColours()
+        {
+            ColorMesh colors = Quad();
+
+            colors.Flash(Color.white, 1f);
+            colors.gameObject.SetActive(false);
+
+            Assert.Equal((Color.red, Color.green, Color.blue, Color.black), (colors.blColor, colors.tlColor, colors.trColor, colors.brColor));
         }
 
         [Fact]

@@ -484,14 +484,13 @@ namespace BeastBreaker.Beasts.ScalePattern
             {
                 Line pendingLine = corner.pendingLine1;
 
-                // Tries a random def first and then the other, so this needs at least two options.
+                // Tries a random def first and then the other, if there is one.
                 ShapeDef[] shapeDefs = VoHelp.ShuffleList(optionsList);
 
                 Shape shape = AddShape(pendingLine, shapeDefs[0]);
-                if (shape == null)
+                // With a single option, as on the first step, a failed def leaves no other to try.
+                if (shape == null && shapeDefs.Length > 1)
                 {
-                    // With a single option, as on the first step, index 1 is out of range whenever
-                    // index 0 fails.
                     shape = AddShape(pendingLine, shapeDefs[1]);
                 }
                 if (shape == null)
@@ -618,7 +617,7 @@ namespace BeastBreaker.Beasts.ScalePattern
             } while (failed && loop < 50);
 
             // After 50 failed attempts the result is empty.
-            if (loop >= 50)
+            if (failed)
             {
                 shapes.Clear();
 
