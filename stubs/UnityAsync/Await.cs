@@ -207,6 +207,15 @@ namespace UnityAsync
             return p;
         }
 
+        // Drops every pending continuation (EngineLoop.ResetWorld).
+        internal static void Clear()
+        {
+            foreach (List<Pending> list in lists)
+            {
+                list.Clear();
+            }
+        }
+
         // Only the continuations pending when the phase starts are checked; ones added meanwhile wait for the next pass.
         private static void Run(int phase)
         {

@@ -74,6 +74,8 @@ namespace UnityEngine
             pendingDestroy.Clear();
             timedDestroy.Clear();
             context.Clear();
+            UnityAsync.Scheduling.Clear();
+            DG.Tweening.TweenManager.active.Clear();
             Time.Reset();
         }
 
