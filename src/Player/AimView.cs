@@ -160,17 +160,17 @@ namespace BeastBreaker.Player
                         break;
                     case AoeBehavior.StepInterval or AoeBehavior.Constant:
                         int i = 0;
-                        // The +1 tolerance can add one step beyond the end. With stepSize 1 and
-                        // totalDist 3.5, previews fall at steps 1, 2, 3 and 4.
-                        for (float step = GameSettings.I.stepSize; step <= totalDist + 1; step += GameSettings.I.stepSize)
+                        // A step at the end itself counts, within float rounding. With stepSize 1
+                        // and totalDist 3.5, previews fall at steps 1, 2 and 3.
+                        for (float step = GameSettings.I.stepSize; step <= totalDist + 0.01f; step += GameSettings.I.stepSize)
                         {
                             i++;
                             var interval = 0;
                             // Without an ability the interval stays 0, which shows a preview at
                             // every step.
                             if (data.aoeData.behavior == AoeBehavior.StepInterval) interval = ability == null ? 0 : data.aoeData.stepInterval.GetValue(ability.variableData, ability.isUpgraded);
-                            // With interval 2 and the steps above, only i = 2 and 4 show a
-                            // preview, at steps 2 and 4.
+                            // With interval 2 and the steps above, only i = 2 shows a preview,
+                            // at step 2.
                             if (data.aoeData.behavior == AoeBehavior.Constant || interval <= 0 || i % interval == 0)
                                 CreateAoePreview(data.aoeData.prefab, data.start + data.startDir * step, data.startDir, data.aoeData.scale);
                         }

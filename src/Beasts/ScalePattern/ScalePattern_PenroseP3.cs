@@ -47,7 +47,7 @@ namespace BeastBreaker.Beasts.ScalePattern
         }
 
         List<Shape> shapes = new List<Shape>();
-        Dictionary<int, Corner> cornerDict = new Dictionary<int, Corner>();
+        Dictionary<Tuple<float, float>, Corner> cornerDict = new Dictionary<Tuple<float, float>, Corner>();
         List<Corner> pendingCorners = new List<Corner>();
 
         class Corner
@@ -212,16 +212,16 @@ namespace BeastBreaker.Beasts.ScalePattern
 
             public override int GetHashCode()
             {
-                return GetHashCode(position);
+                return GetKey(position).GetHashCode();
             }
 
             /// <summary>
-            /// Positions are rounded to thousandths before hashing, so small float differences map
-            /// corners to the same key. Distinct positions can still collide in the hash.
+            /// Positions are rounded to thousandths for the key, so small float differences map
+            /// corners to the same key. The key itself is compared, so a hash collision does not.
             /// </summary>
-            public static int GetHashCode(Vector2 position)
+            public static Tuple<float, float> GetKey(Vector2 position)
             {
-                return Tuple.Create(Mathf.RoundToInt(position.x * 1000) + 1073741824f, Mathf.RoundToInt(position.y * 1000) + 1073741824f).GetHashCode();
+                return Tuple.Create(Mathf.RoundToInt(position.x * 1000) + 1073741824f, Mathf.RoundToInt(position.y * 1000) + 1073741824f);
             }
         }
 
@@ -378,7 +378,7 @@ namespace BeastBreaker.Beasts.ScalePattern
             {
                 int actualIndex = VoHelp.Wrap(i + startIndex, 0, 4);
 
-                int cornerHash = Corner.GetHashCode(pos);
+                var cornerHash = Corner.GetKey(pos);
 
 
                 Corner corner;
@@ -561,7 +561,7 @@ namespace BeastBreaker.Beasts.ScalePattern
             do
             {
                 shapes = new List<Shape>();
-                cornerDict = new Dictionary<int, Corner>();
+                cornerDict = new Dictionary<Tuple<float, float>, Corner>();
                 pendingCorners = new List<Corner>();
                 failed = false;
 
@@ -601,7 +601,7 @@ namespace BeastBreaker.Beasts.ScalePattern
                     {
                         // Corners that never received a line are removed from the dictionary as
                         // well.
-                        cornerDict.Remove(currentCorner.GetHashCode());
+                        cornerDict.Remove(Corner.GetKey(currentCorner.position));
                     }
                     pendingCorners.Remove(currentCorner);
                     count++;
