@@ -105,7 +105,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> receivers = new Dictionary<(Type, string), MethodInfo>();
         static bool hooked;
 
-        State S => states.GetValue(this, _ => new State());
+        State state => states.GetValue(this, _ => new State());
 
         public AnimatorControllerParameter[] parameters => runtimeAnimatorController != null ? runtimeAnimatorController.parameters.ToArray() : new AnimatorControllerParameter[0];
 
@@ -140,23 +140,23 @@ namespace UnityEngine
 
         T Get<T>(string name, T fallback)
         {
-            return S.values.TryGetValue(name, out var v) && v is T t ? t : fallback;
+            return state.values.TryGetValue(name, out var v) && v is T t ? t : fallback;
         }
 
-        public void SetFloat(string name, float value) { S.values[name] = value; }
+        public void SetFloat(string name, float value) { state.values[name] = value; }
         public void SetFloat(int id, float value) { SetFloat(NameOf(id), value); }
         public float GetFloat(string name) { return Get(name, Param(name)?.defaultFloat ?? 0f); }
-        public void SetBool(string name, bool value) { S.values[name] = value; }
+        public void SetBool(string name, bool value) { state.values[name] = value; }
         public void SetBool(int id, bool value) { SetBool(NameOf(id), value); }
         public bool GetBool(string name) { return Get(name, Param(name)?.defaultBool ?? false); }
-        public void SetInteger(string name, int value) { S.values[name] = value; }
+        public void SetInteger(string name, int value) { state.values[name] = value; }
         public int GetInteger(string name) { return Get(name, Param(name)?.defaultInt ?? 0); }
-        public void ResetTrigger(string name) { S.values[name] = false; }
+        public void ResetTrigger(string name) { state.values[name] = false; }
         public void SetTrigger(int id) { SetTrigger(NameOf(id)); }
 
         public void SetTrigger(string name)
         {
-            S.values[name] = true;
+            state.values[name] = true;
             var clip = runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.trigger == name);
             if (clip != null)
             {
@@ -171,7 +171,7 @@ namespace UnityEngine
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            var clip = stateNameHash == 0 ? S.clip : runtimeAnimatorController?.animationClips.FirstOrDefault(c => StringToHash(c.name) == stateNameHash);
+            var clip = stateNameHash == 0 ? state.clip : runtimeAnimatorController?.animationClips.FirstOrDefault(c => StringToHash(c.name) == stateNameHash);
             if (clip != null)
             {
                 Begin(clip, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * clip.length);
@@ -180,7 +180,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            var s = S;
+            var s = state;
             if (s.clip == null)
             {
                 return new AnimatorStateInfo();
@@ -195,7 +195,7 @@ namespace UnityEngine
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
-            return S.clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = S.clip, weight = 1f } };
+            return state.clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = state.clip, weight = 1f } };
         }
 
         public void Update(float deltaTime)
@@ -205,7 +205,7 @@ namespace UnityEngine
 
         void Begin(AnimationClip clip, float time)
         {
-            var s = S;
+            var s = state;
             s.clip = clip;
             s.time = time;
             s.version++;
@@ -237,7 +237,7 @@ namespace UnityEngine
 
         void Advance(float dt)
         {
-            var s = S;
+            var s = state;
             for (int guard = 0; s.clip != null && dt > 0 && guard < 100; guard++)
             {
                 var clip = s.clip;
@@ -287,7 +287,7 @@ namespace UnityEngine
                     animatorClipInfo = new AnimatorClipInfo { clip = clip, weight = 1f },
                 };
                 Dispatch(copy);
-                if (this == null || S.version != version)
+                if (this == null || state.version != version)
                 {
                     return false;
                 }
