@@ -209,17 +209,17 @@ namespace UnityEngine
             var t = c.transform;
             Vector3 p0 = t.TransformPoint(new Vector3(0f, 0f, 0f)), px = t.TransformPoint(new Vector3(1f, 0f, 0f)), py = t.TransformPoint(new Vector3(0f, 1f, 0f));
             object data = c is BoxCollider2D b ? b.size : c is CircleCollider2D cc ? cc.radius : c is PolygonCollider2D pc ? pc.paths : null;
-            var hit = cache.GetValue(c, _ => new Cached());
-            if (hit.shape == null || !Same(hit.p0, p0) || !Same(hit.px, px) || !Same(hit.py, py) || hit.offset.x != c.offset.x || hit.offset.y != c.offset.y || !Equals(hit.data, data))
+            var cached = cache.GetValue(c, _ => new Cached());
+            if (cached.shape == null || !Same(cached.p0, p0) || !Same(cached.px, px) || !Same(cached.py, py) || cached.offset.x != c.offset.x || cached.offset.y != c.offset.y || !Equals(cached.data, data))
             {
-                hit.p0 = p0;
-                hit.px = px;
-                hit.py = py;
-                hit.offset = c.offset;
-                hit.data = data;
-                hit.shape = Build(c, p0, px, py);
+                cached.p0 = p0;
+                cached.px = px;
+                cached.py = py;
+                cached.offset = c.offset;
+                cached.data = data;
+                cached.shape = Build(c, p0, px, py);
             }
-            return hit.shape;
+            return cached.shape;
         }
 
         static bool Same(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
