@@ -118,7 +118,7 @@ namespace ClipperLib
 
         internal static C2.FillRule Fill(PolyFillType t)
         {
-            return (C2.FillRule)(int)t;
+            return (C2.FillRule)t;
         }
 
         internal static C2.JoinType Join(JoinType t)
