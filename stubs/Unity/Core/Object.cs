@@ -48,16 +48,16 @@ namespace UnityEngine
 
         private static bool Compare(Object a, Object b)
         {
-            bool an = a is null, bn = b is null;
-            if (an && bn)
+            bool aIsNull = a is null, bIsNull = b is null;
+            if (aIsNull && bIsNull)
             {
                 return true;
             }
-            if (bn)
+            if (bIsNull)
             {
                 return a.destroyed;
             }
-            if (an)
+            if (aIsNull)
             {
                 return b.destroyed;
             }
