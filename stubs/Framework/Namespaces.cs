@@ -15,13 +15,6 @@ namespace Galnefen.AssetManagement
     }
 }
 
-namespace Galnefen.Localization
-{
-    public static class LocalizationNamespace
-    {
-    }
-}
-
 namespace Galnefen.Numbers
 {
     public static class NumbersNamespace
@@ -60,13 +53,6 @@ namespace Vodeo.Attributes
 namespace Vodeo.AssetManagement
 {
     public static class AssetManagementNamespace
-    {
-    }
-}
-
-namespace Vodeo.Localization
-{
-    public static class LocalizationNamespace
     {
     }
 }
