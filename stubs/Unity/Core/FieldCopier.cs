@@ -184,12 +184,12 @@ namespace UnityEngine
 
         private static int[] LengthsOf(Array a)
         {
-            var l = new int[a.Rank];
-            for (int i = 0; i < l.Length; i++)
+            var lengths = new int[a.Rank];
+            for (int i = 0; i < lengths.Length; i++)
             {
-                l[i] = a.GetLength(i);
+                lengths[i] = a.GetLength(i);
             }
-            return l;
+            return lengths;
         }
 
         private static void CopyAllFields(object src, object dst, Type type, Dictionary<object, object> map)
