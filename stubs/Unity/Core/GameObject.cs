@@ -87,9 +87,9 @@ namespace UnityEngine
             {
                 return;
             }
-            bool was = activeInHierarchy;
+            bool wasActive = activeInHierarchy;
             m_ActiveSelf = value;
-            ActivationChanged(this, was);
+            ActivationChanged(this, wasActive);
         }
 
         // ---- Components ----
