@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = new Vector2(1f, 1f);
+        public Vector2 size = Vector2.one;
     }
 
     public class CircleCollider2D : Collider2D

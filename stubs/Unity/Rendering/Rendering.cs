@@ -132,7 +132,7 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = new Color(1f, 1f, 1f, 1f);
+        public Color color = Color.white;
         public bool flipX;
         public bool flipY;
 
@@ -144,8 +144,8 @@ namespace UnityEngine
         Vector3[] positions = new Vector3[0];
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public Color startColor = new Color(1f, 1f, 1f, 1f);
-        public Color endColor = new Color(1f, 1f, 1f, 1f);
+        public Color startColor = Color.white;
+        public Color endColor = Color.white;
         public bool useWorldSpace = true;
 
         public int positionCount

@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : UIBehaviour
     {
-        public Color color = new Color(1f, 1f, 1f, 1f);
+        public Color color = Color.white;
         public Material material;
         public bool raycastTarget = true;
     }
