@@ -103,7 +103,7 @@ namespace BeastBreaker.Beasts
         /// mortar on the shape.
         /// </summary>
         private void Reset() {
-            gameObject.layer = 9;
+            gameObject.layer = (int)GameLayer.DamageZone;
 
             GetComponent<TileShape>().hasMortar = false;
         }
@@ -253,8 +253,8 @@ namespace BeastBreaker.Beasts
             meshGenerator.Generate();
         }
 
-        public void SetVisible(bool flag) {
-            if (flag) {
+        public void SetVisible(bool visible) {
+            if (visible) {
                 Show();
             }
             else {
