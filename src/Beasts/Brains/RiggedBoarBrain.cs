@@ -47,9 +47,7 @@ namespace BeastBreaker.Beasts.Brains
 
 		public override async Task SetupTurn()
 		{
-			string oldPlan = plan;
-			
-			beast.animator.SetTrigger(oldPlan);
+			beast.animator.SetTrigger(plan);
 			beast.animator.SetBool("Turned Around", turnedAround);
 		}
 

@@ -49,9 +49,7 @@ namespace BeastBreaker.Beasts.Brains{
         
         public override async Task SetupTurn()
         {
-            string trigger = plan;
-
-            beast.animator.SetTrigger(trigger);
+            beast.animator.SetTrigger(plan);
             beast.animator.SetBool("Turned Around", turnedAround);
         }
 
