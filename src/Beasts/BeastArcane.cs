@@ -76,14 +76,14 @@ namespace BeastBreaker.Beasts
                         ? glyphScales.Count(IsScaleAlive) : 0; // See if any of the glyph's scales are alive, if so, it can't be destroyed
 
                 foreach (BeastCore core in existingCores) {
-                    bool oldInv = core.entity.isInvulnerable;
+                    bool wasInvulnerable = core.entity.isInvulnerable;
                     // Example: three scales with one alive gives aliveScales 1, so the core stays
                     // invulnerable; only at 0 does it become hittable.
                     core.entity.isInvulnerable = aliveScales > 0;
                     // Refreshed every pass, not only when the flag flips, so the display always
                     // matches.
                     core.healthDisplay.UpdateDisplay();
-                    if (oldInv != core.entity.isInvulnerable) {
+                    if (wasInvulnerable != core.entity.isInvulnerable) {
                         Debug.Log(
                             $"Core with glyph {glyphType} isInvulnerable changed to {core.entity.isInvulnerable}");
                     }

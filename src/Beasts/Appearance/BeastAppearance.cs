@@ -23,27 +23,27 @@ namespace BeastBreaker.Beasts.Appearance
         {
             // Reuses the tile's existing appearance component, or adds one so every tile can hold
             // its materials.
-            if (tile.TryGetComponent(out BeastTileAppearance out_appear))
+            if (tile.TryGetComponent(out BeastTileAppearance existingAppearance))
             {
-                out_appear.OnPropagateMaterials(materials, data);
+                existingAppearance.OnPropagateMaterials(materials, data);
             }
             else
             {
-                var appear = tile.gameObject.
+                var addedAppearance = tile.gameObject.
                     AddComponent<BeastTileAppearance>();
-                appear.OnPropagateMaterials(materials, data);
+                addedAppearance.OnPropagateMaterials(materials, data);
             }
         }
         public void PropagateAllMaterials()
         {
             // Tiles with no linked tile are skipped; any type not listed below keeps its
             // materials.
-            foreach (var tiledata in GetComponentsInChildren<TileData>())
+            foreach (var tileData in GetComponentsInChildren<TileData>())
             {
-                var tile = tiledata.tile;
+                var tile = tileData.tile;
                 if (!tile)
                     continue;
-                switch(tiledata.type)
+                switch(tileData.type)
                 {
                     case TileType.Scale:
                         {
