@@ -148,9 +148,9 @@ namespace BeastBreaker.Beasts.ScalePattern {
 			this.generatedPreview = new GameObject("Mesh Preview");
 			this.generatedPreview.transform.SetParent(this.transform, false);
 
-			var num = 0;
+			var scaleIndex = 0;
 			foreach (var scaleShape in this.shapes) {
-				var shapeObj = new GameObject($"Scale [{num}]");
+				var shapeObj = new GameObject($"Scale [{scaleIndex}]");
 				shapeObj.transform.SetParent(this.generatedPreview.transform, false);
 				// Each scale is placed at the center of its inner outline, and its paths are
 				// rebuilt relative to that point.
@@ -165,10 +165,10 @@ namespace BeastBreaker.Beasts.ScalePattern {
 					outerOutline.Add(point - (Vector2)shapeObj.transform.localPosition);
 				}
 
-				var c = shapeObj.AddComponent<PolygonCollider2D>();
-				c.SetPath(0, outerOutline.ToArray());
+				var shapeCollider = shapeObj.AddComponent<PolygonCollider2D>();
+				shapeCollider.SetPath(0, outerOutline.ToArray());
 
-				num++;
+				scaleIndex++;
 			}
 		}
 

@@ -55,16 +55,16 @@ namespace BeastBreaker.Beasts.ScalePattern
             // placed so far.
             while (pending.Count > 0 && count < 500)
             {
-                HashVector origin2 = pending.First();
+                HashVector center = pending.First();
                 // The popped centre always gets a circle, including the origin, which is never
                 // tested against the outline; only its neighbours are.
-                result.Add(GenerateCircle(origin2.vector, circleRadius, generator.circleResolution));
+                result.Add(GenerateCircle(center.vector, circleRadius, generator.circleResolution));
                 // The six neighbours sit every 60 degrees, starting 30 degrees off the generator
                 // angle.
                 float angle = generator.angle + 30f;
                 for (int i = 0; i < 6; ++i)
                 {
-                    HashVector newPoint = new HashVector(origin2.vector + VoHelp2D.GetVector(angle, stepDist), 1f);
+                    HashVector newPoint = new HashVector(center.vector + VoHelp2D.GetVector(angle, stepDist), 1f);
                     angle += 60f;
                     if (IsContained(newPoint.vector, outline))
                     {
@@ -78,8 +78,8 @@ namespace BeastBreaker.Beasts.ScalePattern
                     }
                 }
 
-                processed.Add(origin2);
-                pending.Remove(origin2);
+                processed.Add(center);
+                pending.Remove(center);
                 count++;
             }
 

@@ -23,8 +23,8 @@ namespace BeastBreaker.Beasts.ScalePattern
         {
             Vector2 origin = generator.origin;
             List<Vector2> outline = new List<Vector2>(generator.softOutline.points);
-            float size = generator.gridCellWidth;
-            float size2 = generator.gridCellHeight;
+            float cellWidth = generator.gridCellWidth;
+            float cellHeight = generator.gridCellHeight;
             Vector2 dir1 = VoHelp2D.GetVector(generator.angle, 1f);
             Vector2 dir2 = VoHelp2D.GetVector(generator.angle + 90f, 1f);
 
@@ -39,7 +39,7 @@ namespace BeastBreaker.Beasts.ScalePattern
             {
                 // Without corner alignment, the start corner moves half a cell back along dir1 and
                 // along dir2, so the first cell is centred on the origin.
-                origin -= dir1 * size * 0.5f + dir2 * size2 * 0.5f;
+                origin -= dir1 * cellWidth * 0.5f + dir2 * cellHeight * 0.5f;
             }
 
             HashSet<HashVector> processed = new HashSet<HashVector>();
@@ -54,15 +54,15 @@ namespace BeastBreaker.Beasts.ScalePattern
             // was built.
             while (pending.Count > 0 && count < 500)
             {
-                HashVector origin2 = pending.First();
+                HashVector cellCorner = pending.First();
 
                 // Corner order is origin, +dir1, +dir1+dir2, +dir2, which walks the cell's
                 // perimeter as a closed loop.
                 Vector2[] points = new Vector2[4];
-                points[0] = origin2.vector;
-                points[1] = points[0] + dir1 * size;
-                points[2] = points[1] + dir2 * size2;
-                points[3] = points[2] - dir1 * size;
+                points[0] = cellCorner.vector;
+                points[1] = points[0] + dir1 * cellWidth;
+                points[2] = points[1] + dir2 * cellHeight;
+                points[3] = points[2] - dir1 * cellWidth;
 
                 int numContained = 0;
                 foreach (Vector2 point in points)
@@ -84,10 +84,10 @@ namespace BeastBreaker.Beasts.ScalePattern
                     // The four neighbouring cell corners are one cell step away along each axis,
                     // in both directions.
                     foreach (Vector2 newPoint in new Vector2[] {
-                        points[0] + dir2 * size2,
-                        points[0] + dir1 * size,
-                        points[0] - dir2 * size2,
-                        points[0] - dir1 * size
+                        points[0] + dir2 * cellHeight,
+                        points[0] + dir1 * cellWidth,
+                        points[0] - dir2 * cellHeight,
+                        points[0] - dir1 * cellWidth
                     })
                     {
                         HashVector newVec = new HashVector(newPoint, kHashScale);
@@ -101,8 +101,8 @@ namespace BeastBreaker.Beasts.ScalePattern
                     }
                 }
 
-                processed.Add(origin2);
-                pending.Remove(origin2);
+                processed.Add(cellCorner);
+                pending.Remove(cellCorner);
                 count++;
             }
 

@@ -50,14 +50,14 @@ namespace BeastBreaker.Beasts.ScalePattern
             // Caps the fill at 500 hexagons and logs an error if the cap is reached.
             while (pending.Count > 0 && count < 500)
             {
-                HashVector origin2 = pending.First();
-                result.Add(GenerateHexagon(origin2.vector, generator.angle, hexRadius));
+                HashVector center = pending.First();
+                result.Add(GenerateHexagon(center.vector, generator.angle, hexRadius));
                 // Neighbours lie at 30 degrees off each vertex direction, which is the normal
                 // through the middle of each edge.
                 float angle = generator.angle + 30f;
                 for (int i = 0; i < 6; ++i)
                 {
-                    HashVector newPoint = new HashVector(origin2.vector + VoHelp2D.GetVector(angle, stepDist), 1f);
+                    HashVector newPoint = new HashVector(center.vector + VoHelp2D.GetVector(angle, stepDist), 1f);
                     angle += 60f;
                     if (IsContained(newPoint.vector, outline))
                     {
@@ -71,8 +71,8 @@ namespace BeastBreaker.Beasts.ScalePattern
                     }
                 }
 
-                processed.Add(origin2);
-                pending.Remove(origin2);
+                processed.Add(center);
+                pending.Remove(center);
                 count++;
             }
 
