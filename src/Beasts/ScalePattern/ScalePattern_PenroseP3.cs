@@ -23,7 +23,7 @@ namespace BeastBreaker.Beasts.ScalePattern
         Vector2 origin;
         List<Vector2> outline;
         float sideScale;
-        const int kIntScale = 10000;
+        const int kMaxCornerSteps = 10000;
 
         float resultScale
         {
@@ -363,14 +363,14 @@ namespace BeastBreaker.Beasts.ScalePattern
 
         /// <summary>
         /// Walks four sides of length kSideLength, turning by the def's angles, and reuses existing
-        /// corners that share a hash. startIndex rotates which side comes first.
+        /// corners that share a key. startIndex rotates which side comes first.
         /// </summary>
         Shape AddShape(Vector2 position, float angle, ShapeDef shapeDef, int startIndex = 0)
         {
             Shape shape = new Shape(4, position, angle);
 
             Vector2 pos = position;
-            float angle2 = angle;
+            float sideAngle = angle;
 
             Corner[] corners = new Corner[4];
 
@@ -378,14 +378,14 @@ namespace BeastBreaker.Beasts.ScalePattern
             {
                 int actualIndex = VoHelp.Wrap(i + startIndex, 0, 4);
 
-                var cornerHash = Corner.GetKey(pos);
+                var cornerKey = Corner.GetKey(pos);
 
 
                 Corner corner;
-                if (cornerDict.ContainsKey(cornerHash) == false)
+                if (cornerDict.ContainsKey(cornerKey) == false)
                 {
                     corner = new Corner(pos);
-                    cornerDict[cornerHash] = corner;
+                    cornerDict[cornerKey] = corner;
 
                     // Only corners that lie inside the outline are queued for solving, which is
                     // what stops the tiling at the edge.
@@ -396,11 +396,11 @@ namespace BeastBreaker.Beasts.ScalePattern
                 }
                 else
                 {
-                    corner = cornerDict[cornerHash];
+                    corner = cornerDict[cornerKey];
                 }
                 corners[actualIndex] = corner;
-                pos += VoHelp2D.GetVector(angle2, kSideLength);
-                angle2 += shapeDef.angles[actualIndex];
+                pos += VoHelp2D.GetVector(sideAngle, kSideLength);
+                sideAngle += shapeDef.angles[actualIndex];
             }
 
             // The shape is committed only if every corner accepts its new line's angle. Otherwise
@@ -572,7 +572,7 @@ namespace BeastBreaker.Beasts.ScalePattern
                 shapes.Add(starterShape);
 
                 int count = 0;
-                while (pendingCorners.Count > 0 && count < kIntScale)
+                while (pendingCorners.Count > 0 && count < kMaxCornerSteps)
                 {
                     Corner currentCorner = GetNextPendingCorner();
                     if (currentCorner.hasLines)
@@ -607,7 +607,7 @@ namespace BeastBreaker.Beasts.ScalePattern
                     count++;
                 }
 
-                if (count >= kIntScale)
+                if (count >= kMaxCornerSteps)
                 {
                     Debug.LogError("Infinite Loop");
                     break;
