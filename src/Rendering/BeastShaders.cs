@@ -134,17 +134,17 @@ namespace BeastBreaker.Rendering
             }
         }
 
-        private BeastTileAppearance _tileApperance;
+        private BeastTileAppearance _tileAppearance;
 
         private BeastTileAppearance tileAppearance
         {
             get
             {
-                if (_tileApperance == null)
+                if (_tileAppearance == null)
                 {
-                    _tileApperance = GetComponent<BeastTileAppearance>();
+                    _tileAppearance = GetComponent<BeastTileAppearance>();
                 }
-                return _tileApperance;
+                return _tileAppearance;
             }
         }
 

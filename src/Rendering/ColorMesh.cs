@@ -101,13 +101,13 @@ namespace BeastBreaker.Rendering
         public override void RebuildColors()
         {
             base.RebuildColors();
-            Mesh ecm = new Mesh();
-            ecm.vertices = mesh.vertices;
+            Mesh streamMesh = new Mesh();
+            streamMesh.vertices = mesh.vertices;
             
             Vector2 min = new Vector2(float.MaxValue, float.MaxValue);
             Vector2 max = new Vector2(float.MinValue, float.MinValue);
             // Empty meshes leave min and max at ±MaxValue and produce an empty colour array.
-            foreach (Vector3 point in ecm.vertices)
+            foreach (Vector3 point in streamMesh.vertices)
             {
                 min.x = Mathf.Min(min.x, point.x);
                 min.y = Mathf.Min(min.y, point.y);
@@ -116,23 +116,23 @@ namespace BeastBreaker.Rendering
                 max.y = Mathf.Max(max.y, point.y);
             }
 
-            int vCount = ecm.vertices.Length;
+            int vCount = streamMesh.vertices.Length;
             Color[] colors = new Color[vCount];
             for (int i = 0; i < vCount; i++)
             {
-                Vector3 delerp = ((Vector3)min).Delerp(max, ecm.vertices[i]);
-                Color rLerp = Color.Lerp(tlColor, trColor, delerp.x);
-                Color lLerp = Color.Lerp(blColor, brColor, delerp.x);
-                colors[i] = Color.Lerp(lLerp, rLerp, delerp.y);
+                Vector3 delerp = ((Vector3)min).Delerp(max, streamMesh.vertices[i]);
+                Color topColor = Color.Lerp(tlColor, trColor, delerp.x);
+                Color bottomColor = Color.Lerp(blColor, brColor, delerp.x);
+                colors[i] = Color.Lerp(bottomColor, topColor, delerp.y);
             }
 
-            ecm.colors = colors;
-            ecm.UploadMeshData(true);
+            streamMesh.colors = colors;
+            streamMesh.UploadMeshData(true);
             // Colours go into an additional stream, so the shared mesh is not changed at runtime.
             // The stream mesh of the previous rebuild is destroyed as it is replaced.
             if (meshRenderer.additionalVertexStreams != null)
                 DestroyImmediate(meshRenderer.additionalVertexStreams);
-            meshRenderer.additionalVertexStreams = ecm;
+            meshRenderer.additionalVertexStreams = streamMesh;
             
             // Only in edit mode are the colours also written into the shared mesh and saved, so
             // they persist.
