@@ -57,8 +57,8 @@ namespace BeastBreaker.Beasts
 
 			// The spawn position is set again just below, because a reused crack keeps its old
 			// position.
-			GameObject newCrack = freeCracks.Count > 0 ? freeCracks.Dequeue() : Instantiate(crackPrefab, record.ImpactRecord.pos - (Vector2)record.ImpactRecord.normalDir * 50, Quaternion.identity, transform);
-			newCrack.transform.position = record.ImpactRecord.pos - (Vector2)record.ImpactRecord.normalDir * 50;
+			GameObject newCrack = freeCracks.Count > 0 ? freeCracks.Dequeue() : Instantiate(crackPrefab, record.ImpactRecord.pos - record.ImpactRecord.normalDir * 50, Quaternion.identity, transform);
+			newCrack.transform.position = record.ImpactRecord.pos - record.ImpactRecord.normalDir * 50;
 
 			Vector3 currentScale = transform.localScale;
 			// Dividing by the tile's own scale keeps each crack at prefab size in world terms,

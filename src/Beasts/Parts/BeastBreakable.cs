@@ -146,7 +146,7 @@ namespace BeastBreaker.Beasts.Parts{
             // A hit that kills the part shows no number, because isAlive is checked after the
             // damage.
             if (entity.isAlive && playStamp) {
-                Vector3 pos = record.ImpactRecord == null ? (Vector3)tile.GetCenter() : record.ImpactRecord.pos;
+                Vector3 pos = record.ImpactRecord == null ? tile.GetCenter() : record.ImpactRecord.pos;
                 // Moves the number up to 50 units in a random direction, so that stacked hits do
                 // not overlap.
                 pos += VoHelp2D.GetRandomDir() * 50;
