@@ -266,8 +266,8 @@ namespace BeastBreaker.Beasts {
 			waitingForSignal = AnimationSignal.Rampage;
 
 			// Cancel all attacks
-			foreach (var (k, v) in attacks) {
-				v.Cancel();
+			foreach (var (attackName, attack) in attacks) {
+				attack.Cancel();
 			}
 			foreach (var thorn in BeastThorn.allThorns) {
 				thorn.attack.Cancel();
@@ -672,7 +672,7 @@ namespace BeastBreaker.Beasts {
 			foreach (var kvp in chargingParticles) {
 				GameObject.Destroy(kvp.Value);
 				var particleAttack = particleAttacks.FirstOrDefault(x => x.name.Equals(kvp.Key, StringComparison.InvariantCultureIgnoreCase));
-				var go = GameObject.Instantiate(particleAttack.firePrefab, particleAttack.fireParent);
+				GameObject.Instantiate(particleAttack.firePrefab, particleAttack.fireParent);
 			}
 			chargingParticles.Clear();
 		}
@@ -828,8 +828,8 @@ namespace BeastBreaker.Beasts {
 				return;
 
 			if (showArenaOutline) {
-				var d = Arena.GetArenaDimensions(arenaSize);
-				float minX = -d.x / 2f, maxX = d.x / 2f, maxY = d.y / 2f, minY = -d.y / 2f;
+				var dimensions = Arena.GetArenaDimensions(arenaSize);
+				float minX = -dimensions.x / 2f, maxX = dimensions.x / 2f, maxY = dimensions.y / 2f, minY = -dimensions.y / 2f;
 
 				// Main rect
 				Gizmos.color = Color.white;
