@@ -71,9 +71,9 @@ namespace BeastBreaker.Beasts
             Gizmos.DrawWireSphere(transform.position, 25f);
         }
 
-        private void ExecuteOnChildComponents<T>(MonoBehaviour target, Action<T> func) where T : Component {
-            foreach (T c in target.GetComponentsInChildren<T>()) {
-                func.Invoke(c);
+        private void ExecuteOnChildComponents<T>(MonoBehaviour target, Action<T> action) where T : Component {
+            foreach (T component in target.GetComponentsInChildren<T>()) {
+                action.Invoke(component);
             }
         }
     }

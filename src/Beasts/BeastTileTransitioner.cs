@@ -186,12 +186,12 @@ namespace BeastBreaker.Beasts
 
                             // Apply a rotation to match the direction of moveDirection
                             float angleRad = Vector2.Angle(moveDirection, Vector2.up) * Mathf.Deg2Rad;      // Rotate relative to Unity's up axis
-                            Vector2 rotatedIndicentRandom = new Vector2(
+                            Vector2 rotatedRandomOffset = new Vector2(
                                 randomX * Mathf.Cos(angleRad) - randomY * Mathf.Sin(angleRad),
                                 randomX * Mathf.Sin(angleRad) + randomY * Mathf.Cos(angleRad)
                             );
 
-                            tile.bezierControl += rotatedIndicentRandom;
+                            tile.bezierControl += rotatedRandomOffset;
                             break;
                     }
                 }
@@ -200,16 +200,16 @@ namespace BeastBreaker.Beasts
                 {
                     if (delayScalesAfterCoresBarriers)
                     {
-                        float mult = maxDelay / 2;
+                        float halfMaxDelay = maxDelay / 2;
                         // With this option Barriers and Cores use the curve over only the first
                         // half of maxDelay, while the rest start randomly in the later half.
                         if (tile.tile.data.type == Tiles.TileType.Barrier || tile.tile.data.type == Tiles.TileType.Core)
                         {
-                            tile.timer = -delayCurve.Evaluate(Mathf.InverseLerp(minDelaySortValue, maxDelaySortValue, tile.delaySortValue)) * mult; // Start before 0
+                            tile.timer = -delayCurve.Evaluate(Mathf.InverseLerp(minDelaySortValue, maxDelaySortValue, tile.delaySortValue)) * halfMaxDelay; // Start before 0
                         }
                         else
                         {
-                            tile.timer = -Random.Range(mult, maxDelay);
+                            tile.timer = -Random.Range(halfMaxDelay, maxDelay);
                         }
                     }
                     else

@@ -273,8 +273,8 @@ namespace BeastBreaker.Beasts.Tiles {
 				sparkles.transform.SetParent(null);
 				sparkles.transform.position = tileCenter;
 				if (impactRecord.isAreaOfEffect) {
-					Vector2 v = new Vector2(tileCenter.x - impactRecord.pos.x, tileCenter.y - impactRecord.pos.y);
-					sparkles.transform.eulerAngles = new Vector3(0, 0, Vector2.SignedAngle(Vector2.up, v));
+					Vector2 fromImpact = new Vector2(tileCenter.x - impactRecord.pos.x, tileCenter.y - impactRecord.pos.y);
+					sparkles.transform.eulerAngles = new Vector3(0, 0, Vector2.SignedAngle(Vector2.up, fromImpact));
 				}
 				else {
 					sparkles.transform.eulerAngles = new Vector3(0, 0, impactRecord.preImpactAngle - 90);
@@ -300,11 +300,11 @@ namespace BeastBreaker.Beasts.Tiles {
             FragmentData newFragment2 = new FragmentData();
 
             Vector3 normal = UnityEngine.Random.insideUnitCircle.normalized;
-            Vector3 rep = new Vector3(
+            Vector3 planePoint = new Vector3(
                 Mathf.Lerp(fragment.minX, fragment.maxX, UnityEngine.Random.Range(0.3f, 0.7f)),
                 Mathf.Lerp(fragment.minY, fragment.maxY, UnityEngine.Random.Range(0.3f, 0.7f)),
                 Mathf.Lerp(fragment.minZ, fragment.maxZ, UnityEngine.Random.Range(0.3f, 0.7f)));
-            Plane plane = new Plane(normal, rep);
+            Plane plane = new Plane(normal, planePoint);
 
             foreach (var triangle in fragment.triangles) {
                 var side1 = plane.GetSide(triangle.point1);
