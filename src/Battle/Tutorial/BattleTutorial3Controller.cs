@@ -32,7 +32,7 @@ namespace BeastBreaker.Battle.Tutorial
             // once the fight exists.
             FightManager.I.onFightStart += NextPhase;
 
-            // ADD: listen for rampage bar hitting zero so we can soften the blow
+            // Listen for rampage bar hitting zero so we can soften the blow
             FightManager.I.flee.onPushedZero += OnRampagePushedZero;
         }
 
@@ -53,18 +53,18 @@ namespace BeastBreaker.Battle.Tutorial
         /// </summary>
         private async Task OnRampagePushedZero(ResourceChangeRecord record)
         {
-            // ADD: fade screen to black to hide the snap back
+            // Fade screen to black to hide the snap back
             await new WaitForTween(
                 fadeToBlack.DOFade(1f, 1f)
             );
 
-            // ADD: reset rampage to its starting value instead of letting it die
+            // Reset rampage to its starting value instead of letting it die
             await FightManager.I.flee.SetAmount(FightManager.I.beast.stats.aggro);
 
-            // ADD: brief pause so the black screen lingers before the fade-in
+            // Brief pause so the black screen lingers before the fade-in
             await Await.Seconds(0.5f);
 
-            // ADD: fade back in — no defeat state, just continue the tutorial
+            // Fade back in — no defeat state, just continue the tutorial
             await new WaitForTween(
                 fadeToBlack.DOFade(0f, 1f)
             );

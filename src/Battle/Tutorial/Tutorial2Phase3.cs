@@ -34,7 +34,7 @@ namespace BeastBreaker.Battle.Tutorial
 
         public override void OnBegin()
         {
-            // ADD: register for player turn start event
+            // Register for player turn start event
             FightManager.I.onPlayerTurnStart += OnTurnStart;
         }
 
@@ -54,10 +54,10 @@ namespace BeastBreaker.Battle.Tutorial
         /// </summary>
         private async Task OnTurnStart()
         {
-            // ADD: lock all weapon buttons during dialogue so player can't attack
+            // Lock all weapon buttons during dialogue so player can't attack
             SetButtonsInteractable(false);
 
-            // ADD: step 1 — show intro dialogue once per tutorial run
+            // Show intro dialogue once per tutorial run
             if (didShowStart)
             {
                 // On later turns the buttons locked a few lines up are unlocked again at once, so
@@ -72,9 +72,9 @@ namespace BeastBreaker.Battle.Tutorial
 
             await ShowConvo(startDialogue);
 
-            // ADD: step 2 — animate the rampage count view sliding in from the right
+            // Animate the rampage count view sliding in from the right
 
-            // ADD: activate the view and grab references for the slide/fade animation
+            // Activate the view and grab references for the slide/fade animation
             var view = FightViewController.I.ramCountView;
             view.gameObject.SetActive(value: true);
             // A new CanvasGroup is added each time this runs; didShowStart limits that to one run
@@ -83,13 +83,13 @@ namespace BeastBreaker.Battle.Tutorial
             var trans = (RectTransform)view.transform;
             var anchoredPosition = trans.anchoredPosition;
 
-            // ADD: nudge it right before animating so it slides into place
+            // Nudge it right before animating so it slides into place
             trans.anchoredPosition = new Vector2(
                 anchoredPosition.x + 400f,
                 anchoredPosition.y
             );
 
-            // ADD: build sequence — fade in + slide to home position, then brief pause
+            // Build sequence — fade in + slide to home position, then brief pause
             var obj = DOTween.Sequence();
             // From() makes the fade run from 0 up to the group's current alpha, so the view starts
             // hidden and ends fully visible, in step with the slide.
@@ -99,14 +99,14 @@ namespace BeastBreaker.Battle.Tutorial
                 rampageAnimationDuration
             ).SetEase(Ease.OutQuad));
 
-            // ADD: hold the final frame for a beat before continuing
+            // Hold the final frame for a beat before continuing
             obj.AppendInterval(rampageAnimationDuration / 2f);
 
             // With the default 0.5 duration this waits 0.75 s: 0.5 s of fade and slide, then a
             // 0.25 s hold.
             await new WaitForTween(obj);
 
-            // ADD: step 3 — build toggle group now that the view is visible and animated,
+            // Build toggle group now that the view is visible and animated,
             // then show the counter tooltip prompt and wait for the player to interact with it
             FightViewController.I.beastView.GetComponent<ToggleButtonGroup>().BuildSortedToggleList();
             // The prompt is not awaited so tooltips are enabled and focus is registered while it
@@ -115,34 +115,34 @@ namespace BeastBreaker.Battle.Tutorial
             TooltipData.disableTooltips = false;
             ToggleButtonGroup.RegisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
 
-            // ADD: block until player opens the rampage counter tooltip
+            // Block until player opens the rampage counter tooltip
             await WaitForTooltip(
                 view.GetComponent<ShowTooltipWhenSelected>(),
                 rampageCounterPrompt
             );
 
-            // ADD: tear down prompt and tooltip state
+            // Tear down prompt and tooltip state
             ToggleButtonGroup.UnregisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
             AsyncUtils.FireAndForget(() => rampageCounterPrompt.Hide());
             // Tooltips go back to disabled once this prompt is done; every opening in these phases
             // is paired with this reset.
             TooltipData.disableTooltips = true;
 
-            // ADD: after this point we no longer need the turn-start handler —
+            // After this point we no longer need the turn-start handler —
             // subsequent turns are handled by the core-die and ability-end handlers
             FightManager.I.onPlayerTurnStart -= OnTurnStart;
 
-            // ADD: watch for core death so the core dialogue can follow
+            // Watch for core death so the core dialogue can follow
             FightManager.I.beast.onCoreDie += OnCoreDie;
 
-            // ADD: watch for ability usage to detect completion of the rampage count tutorial
+            // Watch for ability usage to detect completion of the rampage count tutorial
             FightManager.I.avatar.onAbilityEnd += OnAbilityEnd;
 
             // Only the first vital is watched, so the beast must have at least one vital when the
             // first turn setup finishes.
             FightManager.I.beast.vitals[0].entity.onAttacked += OnVitalCoreAttacked;
 
-            // ADD: restore buttons now that all setup awaits are done,
+            // Restore buttons now that all setup awaits are done,
             // right before the player is expected to take their first action
             SetButtonsInteractable(true);
         }
@@ -176,7 +176,7 @@ namespace BeastBreaker.Battle.Tutorial
         /// </summary>
         private async Task OnCoreDie(BeastCore core)
         {
-            // ADD: unregister so we don't trigger again on any subsequent core death
+            // Unregister so we don't trigger again on any subsequent core death
             FightManager.I.beast.onCoreDie -= OnCoreDie;
 
             // Only the flag is set; the core dialogue waits for the next OnAbilityEnd so it never
@@ -191,7 +191,7 @@ namespace BeastBreaker.Battle.Tutorial
         /// </summary>
         private async Task OnAbilityEnd(PlayerAbility ability)
         {
-            // ADD: nothing to do until the core has been destroyed
+            // Nothing to do until the core has been destroyed
             if (didDestroyCore == false)
                 return;
 
@@ -201,34 +201,34 @@ namespace BeastBreaker.Battle.Tutorial
 
             await Await.Seconds(0.3f);
 
-            // ADD: grab the rampage view reference for easier use
+            // Grab the rampage view reference for easier use
             var view = FightViewController.I.beastView.aggView;
             view.gameObject.SetActive(true);
 
             (view.GetComponent<ToggleButton>().group as ToggleButtonGroup).BuildSortedToggleList();
 
-            // ADD: fade the view in
+            // Fade the view in
             await new WaitForTween(
                 view.gameObject.AddComponent<CanvasGroup>().DOFade(0f, 0.5f).From()
             );
 
-            // ADD: show the second tutorial prompt explaining the stat view, then wait for player to open it
+            // Show the second tutorial prompt explaining the stat view, then wait for player to open it
             AsyncUtils.FireAndForget(() => rampageStatPrompt.Show());
             TooltipData.disableTooltips = false;
             ToggleButtonGroup.RegisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
 
-            // ADD: block until player opens the rampage stat tooltip
+            // Block until player opens the rampage stat tooltip
             await WaitForTooltip(
                 view.GetComponent<ShowTooltipWhenSelected>(),
                 rampageStatPrompt
             );
 
-            // ADD: tear down — hide prompt and remove the pending focus request
+            // Tear down — hide prompt and remove the pending focus request
             ToggleButtonGroup.UnregisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
             AsyncUtils.FireAndForget(() => rampageStatPrompt.Hide());
             TooltipData.disableTooltips = true;
 
-            // ADD: show the final dialogue wrapping up the tutorial
+            // Show the final dialogue wrapping up the tutorial
             await ShowConvo(finalDialogue);
 
             // Unsubscribed only after the final dialogue, so up to this point every ability end
@@ -240,11 +240,11 @@ namespace BeastBreaker.Battle.Tutorial
             FightManager.I.beast.vitals[0].entity.onAttacked -= OnVitalCoreAttacked;
         }
 
-        // ADD: utility methods
+        // Utility methods
 
         private void SetButtonsInteractable(bool interactable)
         {
-            // ADD: toggle all ability buttons
+            // Toggle all ability buttons
             foreach (var playerAbilityView in FightManager.I.avatar.weapon.abilityViews)
             {
                 // Both ability and end turn buttons must be toggled together, or the player could
@@ -252,7 +252,7 @@ namespace BeastBreaker.Battle.Tutorial
                 playerAbilityView.button.interactable = interactable;
             }
 
-            // ADD: toggle the end turn button too
+            // Toggle the end turn button too
             FightManager.I.avatar.weapon.endTurnButton.interactable = interactable;
         }
     }

@@ -24,21 +24,21 @@ namespace BeastBreaker.Battle.Tutorial
 
 		public override async void OnBegin()
 		{
-			// ADD: cache beast and avatar refs upfront to avoid repeated FightManager.I lookups
+			// Cache beast and avatar refs upfront to avoid repeated FightManager.I lookups
 			Beast beast = FightManager.I.beast;
 			// Fully qualified because the UnityEngine import makes the bare name Avatar ambiguous.
 			BeastBreaker.Player.Avatar avatar = FightManager.I.avatar;
 
-			// ADD: hide essence and companion views, they're not used in this mode
+			// Hide essence and companion views, they're not used in this mode
 			FightViewController.I.essenceView.gameObject.SetActive(value: false);
 			FightViewController.I.companionsView.gameObject.SetActive(value: false);
 
-			// ADD: hide the consumables view
+			// Hide the consumables view
 			avatar.weapon.consumablesView.gameObject.SetActive(value: false);
 
 			avatar.weapon.enableHotkeys = false;
 
-			// ADD: freeze beast animation so it doesn't start moving before intro
+			// Freeze beast animation so it doesn't start moving before intro
 			beast.animator.speed = 0f;
 
 			// The beast is parked two arena widths to the right while the avatar is set up, then
@@ -52,13 +52,13 @@ namespace BeastBreaker.Battle.Tutorial
 			beast.animator.speed = 1f; // resume normal animation speed
 			FightManager.I.RunFightLoop(IntroMode.AmbushIntro);
 
-			// ADD: listen for when the player's turn starts so we can gate the tooltip prompt
+			// Listen for when the player's turn starts so we can gate the tooltip prompt
 			FightManager.I.onPlayerTurnStart += OnPlayerTurnStart;
 		}
 
 		public override void OnEnd()
 		{
-			// ADD: clean up listener to avoid firing on subsequent phases
+			// Clean up listener to avoid firing on subsequent phases
 			FightManager.I.onPlayerTurnStart -= OnPlayerTurnStart;
 		}
 
@@ -69,7 +69,7 @@ namespace BeastBreaker.Battle.Tutorial
 		/// </summary>
 		private async Task OnPlayerTurnStart()
 		{
-			// ADD: if we've already seen the intro, this is the second turn — show the second dialogue and advance
+			// If we've already seen the intro, this is the second turn — show the second dialogue and advance
 			if (introSeen)
 			{
 				// Any turn after the first lands here, but NextPhase ends this phase and drops the
@@ -80,10 +80,10 @@ namespace BeastBreaker.Battle.Tutorial
 				return;
 			}
 
-			// ADD: show Granny's first-turn dialogue before anything else
+			// Show Granny's first-turn dialogue before anything else
 			await ShowConvo(grannyDialogue);
 
-			// ADD: grab the tooltip component on the modifiers view so we can wait on it
+			// Grab the tooltip component on the modifiers view so we can wait on it
 			var showTooltip = FightViewController.I.beastTileModifiersView.GetComponentInChildren<ShowTooltipWhenSelected>();
 
 			// NOTE: this allows to interact with now enabled weapon.toggleButtonGroup
@@ -95,23 +95,23 @@ namespace BeastBreaker.Battle.Tutorial
 			// NOTE: enable keepsake button focus
 			ToggleButtonGroup.RegisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
 
-			// ADD: show the tooltip prompt and re-enable tooltips so the player can actually open them
+			// Show the tooltip prompt and re-enable tooltips so the player can actually open them
 			AsyncUtils.FireAndForget(() => modifiersPrompt.Show());
 			// Tooltips are blocked elsewhere, so they must be enabled before the wait or the
 			// player could never open the one being waited for.
 			TooltipData.disableTooltips = false;
 
-			// ADD: block until the player opens the Keepsakes tooltip
+			// Block until the player opens the Keepsakes tooltip
 			await WaitForTooltip(showTooltip, modifiersPrompt);
 
-			// ADD: tear down the prompt and tooltip block once interaction is detected
+			// Tear down the prompt and tooltip block once interaction is detected
 			AsyncUtils.FireAndForget(() => modifiersPrompt.Hide());
 			TooltipData.disableTooltips = true;
 
-			// ADD: remove focus request so normal focus resumes after this moment
+			// Remove focus request so normal focus resumes after this moment
 			ToggleButtonGroup.UnregisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
 
-			// ADD: formally remove focus so the button isn't left in a lingering selected visual state
+			// Formally remove focus so the button isn't left in a lingering selected visual state
 			ToggleButtonGroup.LoseFocusAll("Default");
 
 			// NOTE: enable weapon's end turn button for next player turns
