@@ -32,7 +32,7 @@ namespace Battle {
             // Freezes the game while the menu is open; line 299 sets it back to 1 regardless of
             // what the scale was before.
             Time.timeScale = 0f;
-            PauseMenuController pauseMenu = await ((GalnefenToolbox)BBToolbox.I).GetPauseMenu();
+            PauseMenuController pauseMenu = await BBToolbox.I.GetPauseMenu();
 
             pauseMenu.warnOnQuit = true;
             pauseMenu.unsavedAlertContent = unsavedAlertContent;

@@ -83,7 +83,7 @@ namespace BeastBreaker.Battle.Companions
             {
                 int damage = 1;
                 // Beast cores at 1 health or less are not damaged by a direct hit.
-                if (entity.isBeastCore && (int) entity.health <= 1)
+                if (entity.isBeastCore && entity.health <= 1)
                 {
                     continue;
                 }
@@ -107,11 +107,11 @@ namespace BeastBreaker.Battle.Companions
             foreach (Entity entity in entities)
             {
                 int damage = 1;
-                if (entity.isBeastCore && (int) entity.health <= 1)
+                if (entity.isBeastCore && entity.health <= 1)
                 {
                     // A core at 1 health takes 0 damage here, so the area damage never brings a
                     // core below 1.
-                    damage = (int) entity.health - 1;
+                    damage = entity.health - 1;
                 }
 
                 await entity.Damage(damage, this);

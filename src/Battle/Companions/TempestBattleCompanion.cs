@@ -132,8 +132,8 @@ namespace BeastBreaker.Battle.Companions {
 				int damage = 1;
 				// A vital core with health 1 or less takes health minus 1 damage, for example 1 -
 				// 1 = 0, so this hit never finishes the core.
-				if (entity.isBeastCore && VoSingleton<FightManager>.I.beast.vitalEntities.Contains(entity) && (int)entity.health <= 1) {
-					damage = (int)entity.health - 1;
+				if (entity.isBeastCore && VoSingleton<FightManager>.I.beast.vitalEntities.Contains(entity) && entity.health <= 1) {
+					damage = entity.health - 1;
 				}
 				await entity.Damage(damage, this);
 			}

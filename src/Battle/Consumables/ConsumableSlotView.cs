@@ -87,7 +87,7 @@ namespace BeastBreaker.Battle.Consumables {
 			return new TooltipDetail {
 				title = consumable.data.displayName,
 				description = AbilityTextUtil.BuildTooltipString(
-					(AbilityVariableData)consumable.data,
+					consumable.data,
 					consumable.data.effectDescription,
 					false
 				)

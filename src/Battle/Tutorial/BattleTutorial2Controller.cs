@@ -60,7 +60,7 @@ namespace BeastBreaker.Battle.Tutorial
       // Outside phase 3, a lost flee meter is refilled to the beast's aggro, so the fight cannot
       // end early in these phases.
       if (currentPhase != phase3)
-        await FightManager.I.flee.SetAmount((int)FightManager.I.beast.stats.aggro);
+        await FightManager.I.flee.SetAmount(FightManager.I.beast.stats.aggro);
     }
 
     async Task OnRampagePushedZero(ResourceChangeRecord record)
@@ -68,7 +68,7 @@ namespace BeastBreaker.Battle.Tutorial
       // The screen goes fully black before the flee meter is refilled, so the player never sees it
       // jump. The rampage dialogue plays only on the first reset.
       await fadeToBlack.DOFade(1, 1f).WaitForTween();
-      await FightManager.I.flee.SetAmount((int)FightManager.I.beast.stats.aggro);
+      await FightManager.I.flee.SetAmount(FightManager.I.beast.stats.aggro);
       await Await.Seconds(0.5f);
       await fadeToBlack.DOFade(0, 1f).WaitForTween();
 

@@ -70,7 +70,7 @@ namespace BeastBreaker.Battle.Tutorial
 
             await FightManager.I.avatar.entity.Resurrect(0);
             FightManager.I.avatar.transform.position =
-                (Vector3)FightManager.I.beast.avatarSpawnPoints.ambushPoint;
+                FightManager.I.beast.avatarSpawnPoints.ambushPoint;
             await FightManager.I.avatar.actions.FillToMax();
             await Await.Seconds(0.5f);
             

@@ -55,7 +55,7 @@ namespace BeastBreaker.Battle.Tutorial
 			// aggro value.
 			if(currentPhase != phase3)
 			{
-				await FightManager.I.flee.SetAmount((int) FightManager.I.beast.stats.aggro);
+				await FightManager.I.flee.SetAmount(FightManager.I.beast.stats.aggro);
 			}
 		}
 
@@ -67,8 +67,7 @@ namespace BeastBreaker.Battle.Tutorial
 		{
 			await new WaitForTween(fadeToBlack.DOFade(1, 1));
 			AsyncUtils.FireAndForget(() => FightManager.I.avatar.entity.Resurrect(0));
-			var spawnPos = (Vector3) FightManager.I.beast.avatarSpawnPoints.ambushPoint;
-			FightManager.I.avatar.transform.position = spawnPos;
+			FightManager.I.avatar.transform.position = FightManager.I.beast.avatarSpawnPoints.ambushPoint;
 			await FightManager.I.avatar.actions.FillToMax();
 			await Await.Seconds(0.5f);
 			await new WaitForTween(fadeToBlack.DOFade(0, 1));

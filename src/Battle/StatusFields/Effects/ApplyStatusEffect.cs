@@ -33,13 +33,13 @@ namespace BeastBreaker.Battle.StatusFields.Effects {
                 case ValueMode.BeastStat:
                     switch (stat) {
                         case BeastStat.Strength:
-                            realValue = (int)FightManager.I.beast.stats.strength;
+                            realValue = FightManager.I.beast.stats.strength;
                             break;
                         case BeastStat.Defense:
-                            realValue = (int)FightManager.I.beast.stats.defense;
+                            realValue = FightManager.I.beast.stats.defense;
                             break;
                         case BeastStat.Aggro:
-                            realValue = (int)FightManager.I.beast.stats.aggro;
+                            realValue = FightManager.I.beast.stats.aggro;
                             break;
                         // An unlisted stat leaves the value at 0.
                         default:
