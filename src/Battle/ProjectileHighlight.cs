@@ -26,7 +26,7 @@ namespace BeastBreaker.Battle
             gameObject.SetActive(false);
         }
 
-        private void OnProjectileEndMove(Projectile projectile, MovePath arg)
+        private void OnProjectileEndMove(Projectile projectile, MovePath movePath)
         {
             gameObject.SetActive(true);
         }

@@ -53,7 +53,7 @@ namespace BeastBreaker.Pickups
             enabled = true;
         }
 
-        private void OnProjectileEndMove(Projectile projectile, MovePath arg)
+        private void OnProjectileEndMove(Projectile projectile, MovePath movePath)
         {
             enabled = false;
         }
