@@ -40,13 +40,13 @@ namespace BeastBreaker.Battle
             animId++;
             int id = animId;
 
-            float _t = 0;
-            while (_t < animTime)
+            float elapsed = 0;
+            while (elapsed < animTime)
             {
-				_t += Time.deltaTime;
-                // Normalised to 0..1 for the curves; with animTime 0.5 and _t 0.25 the curves are
+				elapsed += Time.deltaTime;
+                // Normalised to 0..1 for the curves; with animTime 0.5 and elapsed 0.25 the curves are
                 // read at 0.5.
-                float time = Mathf.Clamp01(_t / animTime);
+                float time = Mathf.Clamp01(elapsed / animTime);
                 textField.fontSizeMax = maxFontSize * sizeCurve.Evaluate(time);
                 textField.color = textField.color.HardAlpha(alphaCurve.Evaluate(time));
                 yield return null;

@@ -104,8 +104,8 @@ namespace BeastBreaker.Battle.Companions
 
 			Instantiate(upgraded ? upgradedParticlePrefab : particlePrefab, particleParent);
 
-            ParticleSystem p = upgraded ? bgParticlesUpgraded : bgParticles;
-            p.Play();
+            ParticleSystem backgroundParticles = upgraded ? bgParticlesUpgraded : bgParticles;
+            backgroundParticles.Play();
 
             
 			SoundController.I.PlayOneShot(battleCompanion.appearSound);
@@ -120,8 +120,8 @@ namespace BeastBreaker.Battle.Companions
 
             // Background particles are stopped and cleared so the next splash starts with none
             // left over.
-            p.Stop();
-            p.Clear();
+            backgroundParticles.Stop();
+            backgroundParticles.Clear();
             
 			await canvasGroup.DOFade(0, .15f).WaitForCompletion();
 			animator.SetTrigger("Clear");

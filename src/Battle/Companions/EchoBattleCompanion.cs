@@ -140,8 +140,8 @@ namespace BeastBreaker.Battle.Companions
 
 
             // Hit particles spawn for every impact, whether or not anything was hit.
-            var part = Instantiate(hitParticles);
-            part.transform.position = impact.pos;
+            var particles = Instantiate(hitParticles);
+            particles.transform.position = impact.pos;
         }
 
         private async Task OnAoeOverlapEntities(List<Entity> entities)

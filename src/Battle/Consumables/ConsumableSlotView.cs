@@ -78,10 +78,10 @@ namespace BeastBreaker.Battle.Consumables {
 				if (isOn) button.isOn = false;
 			}
 		}
-		private void OnUsedStateChange(bool flag) {
-			usedOverlay.SetActive(flag);
+		private void OnUsedStateChange(bool isUsed) {
+			usedOverlay.SetActive(isUsed);
 			// Used this turn means the overlay is shown and the button cannot be pressed.
-			button.isUsable = !flag;
+			button.isUsable = !isUsed;
 		}
 		protected override TooltipDetail GetTooltipDetails() {
 			return new TooltipDetail {

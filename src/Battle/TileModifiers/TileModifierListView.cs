@@ -56,9 +56,9 @@ namespace BeastBreaker.Battle.TileModifiers
         /// </summary>
         private async Task OnTileModifierRemoved(TileModifier modifier)
         {
-            if (views.TryGetValue(modifier.GetType(), out TileModifierView viz))
+            if (views.TryGetValue(modifier.GetType(), out TileModifierView view))
             {
-                modifierPool.Despawn(viz);
+                modifierPool.Despawn(view);
                 views.Remove(modifier.GetType());
             }
         }
