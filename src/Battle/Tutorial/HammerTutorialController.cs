@@ -20,8 +20,8 @@ namespace BeastBreaker.Battle.Tutorial {
         [SerializeField] private AssetReferenceDialogueData momentumDialogue;
         [SerializeField] private AssetReferenceDialogueData loseInertiaDialogue;
 
-        [SerializeField] private global::BeastBreaker.Shared.Tutorial.TutorialPrompt gainInertiaPrompt;
-        [SerializeField] private global::BeastBreaker.Shared.Tutorial.TutorialPrompt loseInertiaPrompt;
+        [SerializeField] private TutorialPrompt gainInertiaPrompt;
+        [SerializeField] private TutorialPrompt loseInertiaPrompt;
 
         public override bool shouldShowScoringScreen => true;
         private bool didLoseInertia = false;
