@@ -77,18 +77,18 @@ namespace BeastBreaker.Battle.Tutorial
 
             // Canvas groups are added so the name and element can fade from 0 to 1; a second run
             // would add another group to each object.
-            var cg1 = beastView.nameField.gameObject.AddComponent<CanvasGroup>();
-            var cg2 = beastView.elementView.gameObject.AddComponent<CanvasGroup>();
-            cg1.alpha = 0;
-            cg2.alpha = 0;
+            var nameCanvasGroup = beastView.nameField.gameObject.AddComponent<CanvasGroup>();
+            var elementCanvasGroup = beastView.elementView.gameObject.AddComponent<CanvasGroup>();
+            nameCanvasGroup.alpha = 0;
+            elementCanvasGroup.alpha = 0;
 
             // Index 0 is skipped so only the first ability stays visible; the rest stay hidden.
             for (int i = 1; i < FightManager.I.avatar.weapon.abilityViews.Count; i++)
                 FightManager.I.avatar.weapon.abilityViews[i].gameObject.SetActive(false);
 
             var seq = DOTween.Sequence();
-            seq.Insert(0, cg1.DOFade(1, beastNameElementFadeIn));
-            seq.Insert(0, cg2.DOFade(1, beastNameElementFadeIn));
+            seq.Insert(0, nameCanvasGroup.DOFade(1, beastNameElementFadeIn));
+            seq.Insert(0, elementCanvasGroup.DOFade(1, beastNameElementFadeIn));
             seq.AppendInterval(delayBetweenBeastInfoAndAbility);
 
             await new WaitForTween(seq);

@@ -60,18 +60,18 @@ namespace BeastBreaker.Battle.Tutorial
             ToggleButtonGroup.RegisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
             AsyncUtils.FireAndForget(() => prompt.Show());
             
-            // add bonus
+            // watch the tooltip
             TooltipData.disableTooltips = false;
-            var bonusView = view.GetComponent<ShowTooltipWhenSelected>();
-            bonusView.onShow += OnTooltipShow;
-            bonusView.onHide += OnTooltipHide;
+            var tooltip = view.GetComponent<ShowTooltipWhenSelected>();
+            tooltip.onShow += OnTooltipShow;
+            tooltip.onHide += OnTooltipHide;
             
             // wait
             await Await.Until(HasTooltipBeenShownLongEnough);
         
-            // remove bonus
-            bonusView.onShow -= OnTooltipShow;
-            bonusView.onHide -= OnTooltipHide;
+            // stop watching the tooltip
+            tooltip.onShow -= OnTooltipShow;
+            tooltip.onHide -= OnTooltipHide;
             ToggleButtonGroup.UnregisterPendingFocus(FightManager.I.avatar.weapon.toggleButtonGroup);
             ToggleButtonGroup.LoseFocusAll("Default");
             

@@ -90,21 +90,21 @@ namespace BeastBreaker.Battle.Tutorial
             );
 
             // Build sequence — fade in + slide to home position, then brief pause
-            var obj = DOTween.Sequence();
+            var sequence = DOTween.Sequence();
             // From() makes the fade run from 0 up to the group's current alpha, so the view starts
             // hidden and ends fully visible, in step with the slide.
-            obj.Insert(0f, canvasGroup.DOFade(0f, rampageAnimationDuration).From());
-            obj.Insert(0f, trans.DOAnchorPosX(
+            sequence.Insert(0f, canvasGroup.DOFade(0f, rampageAnimationDuration).From());
+            sequence.Insert(0f, trans.DOAnchorPosX(
                 anchoredPosition.x,
                 rampageAnimationDuration
             ).SetEase(Ease.OutQuad));
 
             // Hold the final frame for a beat before continuing
-            obj.AppendInterval(rampageAnimationDuration / 2f);
+            sequence.AppendInterval(rampageAnimationDuration / 2f);
 
             // With the default 0.5 duration this waits 0.75 s: 0.5 s of fade and slide, then a
             // 0.25 s hold.
-            await new WaitForTween(obj);
+            await new WaitForTween(sequence);
 
             // Build toggle group now that the view is visible and animated,
             // then show the counter tooltip prompt and wait for the player to interact with it

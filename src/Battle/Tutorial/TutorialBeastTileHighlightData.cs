@@ -15,8 +15,8 @@ namespace BeastBreaker.Battle.Tutorial {
         /// Tiles are gathered once in Start; tiles added later are not included.
         /// </summary>
         void Start() {
-            foreach (var gameObject in bodyPartsToHide) {
-                foreach (var tile in gameObject.GetComponentsInChildren<Tile>()) {
+            foreach (var bodyPart in bodyPartsToHide) {
+                foreach (var tile in bodyPart.GetComponentsInChildren<Tile>()) {
                     if (tile.data.type != TileType.Barrier) {
                         tiles.Add(tile);
                     }
