@@ -29,7 +29,7 @@ namespace Battle {
             if (GlobalGameData.I.dialogueManager.currentlyPlayingId != null)
                 return;
 
-            // Freezes the game while the menu is open; line 299 sets it back to 1 regardless of
+            // Freezes the game while the menu is open; it is set back to 1 once the menu closes, regardless of
             // what the scale was before.
             Time.timeScale = 0f;
             PauseMenuController pauseMenu = await BBToolbox.I.GetPauseMenu();
