@@ -14,17 +14,17 @@ namespace BeastBreaker.Player.StatusEffects
         protected override async void StartListeners()
         {
 			// The method is async void, so callers do not wait for all costs to reach zero.
-			foreach(PlayerAbility pAbility in avatar.weapon.playerAbilities)
+			foreach(PlayerAbility ability in avatar.weapon.playerAbilities)
 			{
-				await pAbility.chargeCost.SetAmount(0);
+				await ability.chargeCost.SetAmount(0);
 			}
         }
 
         protected override async void StopListeners()
         {
-			foreach (PlayerAbility pAbility in avatar.weapon.playerAbilities)
+			foreach (PlayerAbility ability in avatar.weapon.playerAbilities)
 			{
-				await pAbility.chargeCost.SetAmount(pAbility.chargeCost.startAmount);
+				await ability.chargeCost.SetAmount(ability.chargeCost.startAmount);
 			}
         }
     }
