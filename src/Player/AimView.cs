@@ -78,32 +78,32 @@ namespace BeastBreaker.Player
             float totalDist = (data.end - data.start).magnitude;
 
             // With an unbounded segment length and a count of one, the loop draws a single segment
-            // from f1 = 0 to f2 = totalDist. So neither radius inset below applies, and the line
-            // runs exactly from start to end.
-            float l = float.MaxValue;
+            // from segmentStart = 0 to segmentEnd = totalDist. So neither radius inset below
+            // applies, and the line runs exactly from start to end.
+            float segmentLength = float.MaxValue;
             var count = 1;
             var startCol = Color.white;
             if (data.isSolid)
             {
                 for (int i = 0; i < count; ++i)
                 {
-                    float f1 = l * i;
-                    float f2 = Mathf.Min(f1 + l, totalDist);
+                    float segmentStart = segmentLength * i;
+                    float segmentEnd = Mathf.Min(segmentStart + segmentLength, totalDist);
 
                     // Insets apply only to inner segment ends, leaving a radius-sized gap between
                     // consecutive segments.
-                    if (f1 > 0) f1 += data.radius;
-                    if (f2 < totalDist) f2 -= data.radius;
-                    points[0] = data.start + dir * f1;
-                    points[1] = data.start + dir * f2;
+                    if (segmentStart > 0) segmentStart += data.radius;
+                    if (segmentEnd < totalDist) segmentEnd -= data.radius;
+                    points[0] = data.start + dir * segmentStart;
+                    points[1] = data.start + dir * segmentEnd;
 
-                    var line1 = linePool.Spawn<AimLine>();
-                    var l1 = line1.line;
-                    l1.SetPositions(points);
-                    l1.sharedMaterial = solidMaterial;
+                    var aimLine = linePool.Spawn<AimLine>();
+                    var line = aimLine.line;
+                    line.SetPositions(points);
+                    line.sharedMaterial = solidMaterial;
                     // Width is the diameter, so the line matches the body's footprint.
-                    l1.startWidth = data.radius * 2f;
-                    l1.endWidth = data.radius * 2f;
+                    line.startWidth = data.radius * 2f;
+                    line.endWidth = data.radius * 2f;
                 }
             }
             else
@@ -115,15 +115,15 @@ namespace BeastBreaker.Player
 
                 points[0] = firstPos;
                 points[1] = data.end;
-                var line1 = linePool.Spawn<AimLine>();
-                var l2 = line1.line;
-                l2.SetPositions(points);
+                var aimLine = linePool.Spawn<AimLine>();
+                var line = aimLine.line;
+                line.SetPositions(points);
                 // A projectile ability without a prefab is drawn with the avatar material.
-                l2.sharedMaterial = data.projectileData.prefab == null ? dottedMaterialAvatar : dottedMaterialProjectile;
-                l2.startWidth = data.radius * 2f;
-                l2.endWidth = data.radius * 2f;
-                l2.startColor = startCol;
-                l2.endColor = startCol;
+                line.sharedMaterial = data.projectileData.prefab == null ? dottedMaterialAvatar : dottedMaterialProjectile;
+                line.startWidth = data.radius * 2f;
+                line.endWidth = data.radius * 2f;
+                line.startColor = startCol;
+                line.endColor = startCol;
             }
 
 
@@ -218,11 +218,11 @@ namespace BeastBreaker.Player
                 yield return null;
                 if (id != animId) yield break;
                 t += Time.deltaTime;
-                var p = Mathf.Clamp01(t / showTime);
-                remainderPoints[0] = Vector2.Lerp(data.end, remainderEndPos, p);
+                var progress = Mathf.Clamp01(t / showTime);
+                remainderPoints[0] = Vector2.Lerp(data.end, remainderEndPos, progress);
                 remainderLine.SetPositions(remainderPoints);
             }
-            // Snaps to the exact end, since the last frame may stop short of p = 1.
+            // Snaps to the exact end, since the last frame may stop short of progress = 1.
             remainderPoints[0] = remainderEndPos;
             remainderLine.SetPositions(remainderPoints);
         }
@@ -241,24 +241,24 @@ namespace BeastBreaker.Player
         {
             if (prefab == null) Debug.LogError("Trying to aim with an AOE, but the AOE prefab is null.");
 
-            AreaOfEffect obj = null;
+            AreaOfEffect preview = null;
 
             // Reuses any pooled preview and instantiates only when none is free. Pooled objects
             // are not matched to the prefab passed in.
             if (inactiveAoePreviews.Count == 0)
             {
-                obj = Instantiate(prefab);
-                allAoePreviews.Add(obj);
+                preview = Instantiate(prefab);
+                allAoePreviews.Add(preview);
             }
             else
-                obj = inactiveAoePreviews.Dequeue();
+                preview = inactiveAoePreviews.Dequeue();
 
-            obj.ShowAsPreview();
-            obj.transform.position = position;
-            obj.transform.up = direction;
-            obj.transform.localScale = Vector3.one * scale;
+            preview.ShowAsPreview();
+            preview.transform.position = position;
+            preview.transform.up = direction;
+            preview.transform.localScale = Vector3.one * scale;
 
-            obj.gameObject.SetActive(true);
+            preview.gameObject.SetActive(true);
         }
 
         void ClearAoe(bool destroy = false)
