@@ -147,11 +147,11 @@ namespace BeastBreaker.Player.Weapons
       playerAbilities = new List<PlayerAbility>();
       foreach (Weapon weapon in equipment)
       {
-        foreach (AbilityData abilityRef in weapon.GetAllAbilities())
+        foreach (AbilityData abilityData in weapon.GetAllAbilities())
         {
-          bool isUpgraded = GlobalGameData.I.avatarData.equipment.IsAbilityUpgraded(weapon, abilityRef);
+          bool isUpgraded = GlobalGameData.I.avatarData.equipment.IsAbilityUpgraded(weapon, abilityData);
 
-          AssetReference prefabRef = isUpgraded ? abilityRef.upgradedBattlePrefab : abilityRef.battlePrefab;
+          AssetReference prefabRef = isUpgraded ? abilityData.upgradedBattlePrefab : abilityData.battlePrefab;
           // Abilities load one at a time in equipment order, so the toolbar slot order follows
           // weapon and ability order.
           GameObject go = await prefabRef.InstantiateAsync(transform, false).Task;
@@ -159,16 +159,16 @@ namespace BeastBreaker.Player.Weapons
           // Could not asynchronously load the prefab.
           if (go == null)
           {
-            throw new Exception($"Could not instantiate prefab for ability \"{abilityRef.GetDisplayName(isUpgraded)}\" (\"{abilityRef.name}\")");
+            throw new Exception($"Could not instantiate prefab for ability \"{abilityData.GetDisplayName(isUpgraded)}\" (\"{abilityData.name}\")");
           }
 
           PlayerAbility ability = go.GetComponent<PlayerAbility>();
           if (ability == null)
           {
-            throw new Exception($"Could not get player ability component for \"{abilityRef.GetDisplayName(isUpgraded)}\" (\"{abilityRef.name}\")");
+            throw new Exception($"Could not get player ability component for \"{abilityData.GetDisplayName(isUpgraded)}\" (\"{abilityData.name}\")");
           }
 
-          ability.Initialize(avatar, isUpgraded, abilityRef);
+          ability.Initialize(avatar, isUpgraded, abilityData);
           playerAbilities.Add(ability);
         }
       }
