@@ -667,8 +667,8 @@ namespace BeastBreaker.Player.Weapons
       {
         // Update the player angle based on where the player's clicking.
         Vector2 mousePos = Mouse.current.position.ReadValue();
-        Vector3 p = WorldCamera.I.GetWorldPos(mousePos);
-        aimAngle = VoHelp2D.GetAngle(p - avatar.transform.position);
+        Vector3 mouseWorldPos = WorldCamera.I.GetWorldPos(mousePos);
+        aimAngle = VoHelp2D.GetAngle(mouseWorldPos - avatar.transform.position);
 
         // Hide the aim if we're going off-screen.
         bool isInBounds = mousePos.x >= 0f && mousePos.x <= Screen.width
