@@ -852,8 +852,6 @@ namespace BeastBreaker.Player.Weapons
 
       if (ability == null || ability == selectedAbility || !canSelectAbility) return;
 
-      PlayerAbilityView __ = GetAbilityView(ability);
-      
       // Immediately deselect the current ability, in case the deselection animation is awaited.
       if (selectedAbility != null)
       {
