@@ -3,7 +3,7 @@ using BeastBreaker.Resources;
 
 namespace BeastBreaker.Player.Armor {
     /// <summary>
-    /// Raises max charge by amount without gaining the added charge, per the existing comment.
+    /// Raises max charge by amount without gaining the added charge.
     /// </summary>
     public class IncreaseMaxChargeEffect : ArmorEffect {
         [SerializeField] private int amount = 5;
