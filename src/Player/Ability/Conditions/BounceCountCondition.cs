@@ -27,7 +27,7 @@ namespace BeastBreaker.Player.Ability.Conditions
 				return true;
 			
 			// The threshold is resolved per call, so upgraded abilities can use a different value.
-			return Compare(comparison, conditionData.projectile.movePath.bounceCount, threshold.GetValue((AbilityVariableData)conditionData.ability.abilityData, conditionData.ability.isUpgraded));
+			return Compare(comparison, conditionData.projectile.movePath.bounceCount, threshold.GetValue(conditionData.ability.abilityData, conditionData.ability.isUpgraded));
 		}
 	}
 }

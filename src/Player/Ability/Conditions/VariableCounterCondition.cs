@@ -13,9 +13,8 @@ namespace BeastBreaker.Player.Ability.Conditions
 
         protected override bool EvaluateCondition(CheckConditionData conditionData)
         {
-            // The casts to AbilityVariableData assume the ability's data is of that type. The
-            // upgraded flag picks which value applies.
-            int numberOfStatue = reference.GetValue((AbilityVariableData)conditionData.ability.abilityData, conditionData.ability.isUpgraded);
+            // The upgraded flag picks which value applies.
+            int numberOfStatue = reference.GetValue(conditionData.ability.abilityData, conditionData.ability.isUpgraded);
             return Compare(comparison, numberOfStatue, threshold);
            
         }
