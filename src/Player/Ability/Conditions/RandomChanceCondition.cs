@@ -18,14 +18,14 @@ namespace BeastBreaker.Player.Ability.Conditions
 		protected override bool EvaluateCondition(CheckConditionData conditionData)
 		{
 			var avatar = conditionData.ability.targetAvatar;
-			// Draw number of type int
-			var drawnRoll = Mathf.RoundToInt(chance * 100);
+			// The chance as a whole percent
+			var chancePercent = Mathf.RoundToInt(chance * 100);
 			// Drawing from the avatar's deck instead of a plain random roll changes the deck's
 			// state on every check.
-			var whatCardGot = avatar.chanceDeck.Draw();
-			var success = drawnRoll >= whatCardGot;
+			var drawnCard = avatar.chanceDeck.Draw();
+			var success = chancePercent >= drawnCard;
 
-			Debug.Log($"[RandomChanceCondition] Chance:{drawnRoll} >= Deck:{whatCardGot} = {success}");
+			Debug.Log($"[RandomChanceCondition] Chance:{chancePercent} >= Deck:{drawnCard} = {success}");
 
 			return success;
 		}

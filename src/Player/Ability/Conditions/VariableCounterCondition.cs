@@ -14,8 +14,8 @@ namespace BeastBreaker.Player.Ability.Conditions
         protected override bool EvaluateCondition(CheckConditionData conditionData)
         {
             // The upgraded flag picks which value applies.
-            int numberOfStatue = reference.GetValue(conditionData.ability.abilityData, conditionData.ability.isUpgraded);
-            return Compare(comparison, numberOfStatue, threshold);
+            int value = reference.GetValue(conditionData.ability.abilityData, conditionData.ability.isUpgraded);
+            return Compare(comparison, value, threshold);
            
         }
     }
