@@ -23,10 +23,10 @@ namespace BeastBreaker.Player.Ability.Effects
             }
 
             // The counter lives in the ability's variable data, as every other reference reads it.
-            AbilityVariableData abilityData = ability.variableData;
-            AbilityCounter c = abilityData.GetCounter(counter.GetId());
-            // The amount is read from the same ability data as the counter.
-            c.value = ModifyInt.Modify(c.value, operation, amount.GetValue(abilityData, ability.isUpgraded));
+            AbilityVariableData variableData = ability.variableData;
+            AbilityCounter c = variableData.GetCounter(counter.GetId());
+            // The amount is read from the same variable data as the counter.
+            c.value = ModifyInt.Modify(c.value, operation, amount.GetValue(variableData, ability.isUpgraded));
         }
     }
 }

@@ -43,9 +43,9 @@ namespace BeastBreaker.Player.Ability.Effects
 				AsyncUtils.FireAndForget(() => proj.Aim(dir, ability.projectileData, ability));
 				
 				// Stop hiding and shoot it, pew pew pew
-				foreach (var n in proj.gameObject.GetComponentsInChildren<Renderer>())
+				foreach (var renderer in proj.gameObject.GetComponentsInChildren<Renderer>())
 				{
-					n.enabled = true;
+					renderer.enabled = true;
 				}
 
 				if (projectileData.doesModifyCollision)
