@@ -23,10 +23,6 @@ namespace BeastBreaker.Player.Ability.Effects {
         [SerializeField, ShowIfEnum(nameof(mode), nameof(PlayerAvatarAnimationMode.Trigger))]
         private string trigger;
 
-        private void Awake() {
-            var whatever = mode;
-        }
-
         /// <summary>
         /// Only the trigger for the current mode is used; the other mode's triggers are ignored.
         /// </summary>
