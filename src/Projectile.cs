@@ -382,7 +382,7 @@ namespace BeastBreaker
                     await PerformMovement(startPosition, startDirection, ability);
                 }
 
-                ChecKForSuspiciousMovement();
+                CheckForSuspiciousMovement();
 
                 // Update area-of-effect handler, if present
                 if (constantAoe != null)
@@ -602,7 +602,6 @@ namespace BeastBreaker
                                         Vector2.Angle(moveDir, perpendicular) < 30;
 
                 var oldDir = moveDir;
-                var angle = Vector2.Angle(moveDir, perpendicular);
 
                 if (isGrindingImpact)
                 {
@@ -909,7 +908,7 @@ namespace BeastBreaker
             await onPierce.Invoke(this, pierceImpact, movePath);
         }
 
-        private void ChecKForSuspiciousMovement()
+        private void CheckForSuspiciousMovement()
         {
             // We might be stuck in an infinite loop somehow. Check if we've recorded 10 frames in a row
             // of terrible movement to get out of this collider
