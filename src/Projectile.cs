@@ -221,7 +221,7 @@ namespace BeastBreaker
 
                 // If the surface is grindable, we're colliding with the whole side of the 
                 // tile, and this ability supports grinding, make a grinding impact
-                aimData.doesGrind = hitTile && hitTile.data.isGrindable && Vector2.Angle(direction, perpendicular) < 30;
+                aimData.doesGrind = hitTile && hitTile.data.isGrindable && Vector2.Angle(direction, perpendicular) < Constants.MAX_GRIND_ANGLE;
 
                 if (aimData.doesGrind)
                 {
@@ -599,7 +599,7 @@ namespace BeastBreaker
                 // If the surface is grindable, we're colliding with the whole side of the 
                 // tile, and we're moving at a time, make a grinding impact
                 bool isGrindingImpact = hitTile && hitTile.data.isGrindable &&
-                                        Vector2.Angle(moveDir, perpendicular) < 30;
+                                        Vector2.Angle(moveDir, perpendicular) < Constants.MAX_GRIND_ANGLE;
 
                 var oldDir = moveDir;
 
@@ -772,7 +772,7 @@ namespace BeastBreaker
         {
             // Stop the grind if we're aren't colliding for a certain
             // number of frames
-            if (isGrinding && Time.time > grindTime + 1f / 12f)
+            if (isGrinding && Time.time > grindTime + Constants.GRIND_TIME_THRESHOLD)
             {
                 await InvokeGrindEnd();
                 CheckIfProjectileHasBeenDestroyed("after invoking onGrindEnd (due to reaching time threshold)");
