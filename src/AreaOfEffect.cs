@@ -48,7 +48,7 @@ namespace BeastBreaker
         private void Reset()
         {
             // Sets the default layer when the component is added in the editor.
-            gameObject.layer = 11;
+            gameObject.layer = (int)GameLayer.AvatarAttack;
         }
 
         public void OnEnable()

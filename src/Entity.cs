@@ -30,10 +30,10 @@ namespace BeastBreaker
 		public bool isInvulnerable { get; set; }
 
 		public bool isBeastComponent => isBeastScale || isBeastCore || isBeastBarrier;
-		public bool isBeastScale => gameObject.layer == 13;
-		public bool isBeastBreakable => gameObject.layer == 17;
-		public bool isBeastCore => gameObject.layer == 12;
-		public bool isBeastBarrier => gameObject.layer == 10;
+		public bool isBeastScale => gameObject.layer == (int)GameLayer.BeastScale;
+		public bool isBeastBreakable => gameObject.layer == (int)GameLayer.BeastBreakable;
+		public bool isBeastCore => gameObject.layer == (int)GameLayer.BeastCore;
+		public bool isBeastBarrier => gameObject.layer == (int)GameLayer.BeastBarrier;
 		
 		[EventRef]
 		public string blockSound;
