@@ -453,13 +453,13 @@ namespace BeastBreaker {
             this.didBeastWakeUp = true;
         }
 
-        public void SetAttackVisibility(bool flag) {
+        public void SetAttackVisibility(bool isVisible) {
             // An empty GetMask complemented gives every layer. The hidden state drops the
             // damage-zone and pickup-radius layers from the world camera.
             LayerMask debugLayerMask = ~LayerMask.GetMask();
             LayerMask playerLayerMask = ~LayerMask.GetMask("DamageZone", "PickupRadius");
 
-            if(flag) {
+            if(isVisible) {
                 FightViewController.I.worldCamera.camera.cullingMask = debugLayerMask;
             } else {
                 FightViewController.I.worldCamera.camera.cullingMask = playerLayerMask;
@@ -568,7 +568,7 @@ namespace BeastBreaker {
                     didCompanionActivate = true;
 
                     // Pick the first unused companion.
-                    BattleCompanion randomCompanion = readyCompanions[0];
+                    BattleCompanion companion = readyCompanions[0];
 
                     await this.beast.PlayRampageAnimation();
 
@@ -576,9 +576,9 @@ namespace BeastBreaker {
                     // acts on physics.
                     Physics2D.SyncTransforms();
 
-                    await this.onCompanionActivated.Invoke(randomCompanion);
-                    await randomCompanion.Execute();
-                    await this.onCompanionCompleted.Invoke(randomCompanion);
+                    await this.onCompanionActivated.Invoke(companion);
+                    await companion.Execute();
+                    await this.onCompanionCompleted.Invoke(companion);
 
                     // This refills the counter to aggro, so the tick below is skipped through
                     // didCompanionActivate.
@@ -760,15 +760,15 @@ namespace BeastBreaker {
                 // When tracking is skipped, the battle scene gets fresh tracking data with no
                 // stats and three empty consumable slots.
                 if(expeditionData.quest.skipTracking) {
-                    TrackingData trackingData2 = new TrackingData();
-                    trackingData2.beastIdentity = expeditionData.beast.identity;
-                    trackingData2.beastStats = new BeastStats(expeditionData.beast.identity, expeditionData.beast.level);
-                    trackingData2.essenceData = null;
-                    trackingData2.consumables = new ConsumableData[3];
-                    trackingData2.didPlayerStartFight = false;
-                    trackingData2.stats = new StatData[0];
+                    TrackingData nextTrackingData = new TrackingData();
+                    nextTrackingData.beastIdentity = expeditionData.beast.identity;
+                    nextTrackingData.beastStats = new BeastStats(expeditionData.beast.identity, expeditionData.beast.level);
+                    nextTrackingData.essenceData = null;
+                    nextTrackingData.consumables = new ConsumableData[3];
+                    nextTrackingData.didPlayerStartFight = false;
+                    nextTrackingData.stats = new StatData[0];
 
-                    BBToolbox.I.sceneTransitioner.TransitionToScene(SceneID.Battle, expeditionData, trackingData2);
+                    BBToolbox.I.sceneTransitioner.TransitionToScene(SceneID.Battle, expeditionData, nextTrackingData);
                 } else {
                     BBToolbox.I.sceneTransitioner.TransitionToScene(SceneID.PackPreparation, expeditionData);
                 }
