@@ -46,7 +46,7 @@ public class BeastShadow : MonoBehaviour
     {
         AllocateRenderTexture();
 
-        VoSingleton<FightManager>.I.onFightStart += OnFightStart;
+        FightManager.I.onFightStart += OnFightStart;
         Galnefen.PlatformState.onChangeScreenSize += OnChangeScreenSize;
     }
 
@@ -54,8 +54,8 @@ public class BeastShadow : MonoBehaviour
     {
         DeallocateRenderTexture();
 
-        if (VoSingleton<FightManager>.I != null)
-            VoSingleton<FightManager>.I.onFightStart -= OnFightStart;
+        if (FightManager.I != null)
+            FightManager.I.onFightStart -= OnFightStart;
 
         Galnefen.PlatformState.onChangeScreenSize -= OnChangeScreenSize;
     }
