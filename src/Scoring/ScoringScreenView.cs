@@ -184,8 +184,8 @@ namespace BeastBreaker.Scoring
                 {
                     onPhase = i;
                     animationCanceller = new CancellationTokenSource();
-                    List<IAnimatedView> list = revealPhases[i];
-                    foreach (IAnimatedView animatedView in list)
+                    List<IAnimatedView> phaseViews = revealPhases[i];
+                    foreach (IAnimatedView animatedView in phaseViews)
                     {
                         // Views in a phase are shown one after another. After a cancel, the
                         // remaining views in that phase are skipped by SkipAnimation rather than
@@ -233,9 +233,9 @@ namespace BeastBreaker.Scoring
             }
             else if (onPhase < revealPhases.Count)
             {
-                List<IAnimatedView> list = revealPhases[onPhase];
+                List<IAnimatedView> phaseViews = revealPhases[onPhase];
 
-                foreach (IAnimatedView animatedView in list)
+                foreach (IAnimatedView animatedView in phaseViews)
                 {
                     animatedView.Skip();
                 }
