@@ -98,10 +98,10 @@ namespace BeastBreaker.Scoring
 			
 			// Load the sprite collection prefab
 			var assetReference = companion.spritesPrefab;
-			var spriteColletionPrefab = await BBAssetManager.I.Load<GameObject>(assetReference, BBAssetGroup.Battle, $"sprite prefab for companion \"{companion.name}\" during end of combat");
+			var spriteCollectionPrefab = await BBAssetManager.I.Load<GameObject>(assetReference, BBAssetGroup.Battle, $"sprite prefab for companion \"{companion.name}\" during end of combat");
 			
 			// The portrait prefab is added under portraitParent each time Setup runs.
-			var spawned = Instantiate(spriteColletionPrefab, portraitParent, false);
+			var spawned = Instantiate(spriteCollectionPrefab, portraitParent, false);
 			characterSprites = spawned.GetComponent<CharacterSpriteCollection>();
 			characterSprites.assetGroup = BBAssetGroup.Battle;
 			
