@@ -61,15 +61,15 @@ namespace BeastBreaker.Scoring
             fillBar.onGainXpTick -= OnGainTick;
         }
 
-        private void OnGainTick(int count)
+        private void OnGainTick(int xp)
         {
             // Fill fraction of the current level, scaled by tickSoundParamMax for the Mote Up
             // parameter; e.g. 3 of 10 with max 10 gives 3.
-            var guess = (float)fillBar.values.current.xp / (float)fillBar.values.current.threshold;
-            SoundController.I.PlayOneShot(tickSound, "Mote Up", guess * tickSoundParamMax);
+            var fillFraction = (float)fillBar.values.current.xp / (float)fillBar.values.current.threshold;
+            SoundController.I.PlayOneShot(tickSound, "Mote Up", fillFraction * tickSoundParamMax);
         }
 
-        private void OnLevelUp(int count)
+        private void OnLevelUp(int level)
         {
             SoundController.I.PlayOneShot(completeSound);
         }
