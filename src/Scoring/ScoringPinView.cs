@@ -56,7 +56,7 @@ namespace BeastBreaker.Scoring
 
 		public void Signal_PlayFlash()
 		{
-			flash.gameObject.SetActive(true);
+			flash.SetActive(true);
 			SoundController.I.PlayOneShot(flashEvent);
 		}
 
