@@ -33,8 +33,7 @@ namespace BeastBreaker.Data
 
         public void Freeze(AbilityVariableData data, bool isUpgraded)
         {
-            int value = data.CalculateVariable(this, isUpgraded);
-            frozen = value;
+            frozen = data.CalculateVariable(this, isUpgraded);
         }
 
         public void Unfreeze()
