@@ -11,9 +11,8 @@ namespace BeastBreaker.DebugTools.Tools
 
         public override void Execute() 
         {
-            viewController.ShowValuePopup().Then(x => 
+            viewController.ShowValuePopup().Then(rate => 
             {
-                int rate = x;
                 // Applies the entered value as Unity's global target frame rate.
                 Application.targetFrameRate = rate;
                 // Returned because the Then callback expects a value.
