@@ -312,12 +312,12 @@ namespace BeastBreaker.UI
                     targetZoom = 0f;
             }
 
-            float tzScale = (SettingsController.I.state as BBSettings).game.zoomIntensity;
+            float zoomIntensity = (SettingsController.I.state as BBSettings).game.zoomIntensity;
 
             // Frame-rate based exponential smoothing; the snap values set how quickly position and
             // zoom catch up to their targets.
             trackingPosition = Vector2.Lerp(trackingPosition, camTargetPos, Time.deltaTime * zoomBehaviour.trackingSnap);
-            zoom = Mathf.Lerp(zoom, targetZoom * tzScale, Time.deltaTime * (isTrackingAvatar ? zoomBehaviour.zoomSnap : zoomBehaviour.unzoomSnap));
+            zoom = Mathf.Lerp(zoom, targetZoom * zoomIntensity, Time.deltaTime * (isTrackingAvatar ? zoomBehaviour.zoomSnap : zoomBehaviour.unzoomSnap));
 
             // Once fully unzoomed after a move, marks the behaviour idle so UpdateZoom returns to
             // following the avatar directly.
