@@ -221,7 +221,7 @@ namespace BeastBreaker
 
                 // If the surface is grindable, we're colliding with the whole side of the 
                 // tile, and this ability supports grinding, make a grinding impact
-                aimData.doesGrind = hitTile && hitTile.data.isGrindable && Vector2.Angle(direction, perpendicular) < 30;
+                aimData.doesGrind = hitTile && hitTile.data.isGrindable && Vector2.Angle(direction, perpendicular) < Constants.MAX_GRIND_ANGLE;
 
                 if (aimData.doesGrind)
                 {
@@ -382,7 +382,7 @@ namespace BeastBreaker
                     await PerformMovement(startPosition, startDirection, ability);
                 }
 
-                ChecKForSuspiciousMovement();
+                CheckForSuspiciousMovement();
 
                 // Update area-of-effect handler, if present
                 if (constantAoe != null)
@@ -599,10 +599,9 @@ namespace BeastBreaker
                 // If the surface is grindable, we're colliding with the whole side of the 
                 // tile, and we're moving at a time, make a grinding impact
                 bool isGrindingImpact = hitTile && hitTile.data.isGrindable &&
-                                        Vector2.Angle(moveDir, perpendicular) < 30;
+                                        Vector2.Angle(moveDir, perpendicular) < Constants.MAX_GRIND_ANGLE;
 
                 var oldDir = moveDir;
-                var angle = Vector2.Angle(moveDir, perpendicular);
 
                 if (isGrindingImpact)
                 {
@@ -773,7 +772,7 @@ namespace BeastBreaker
         {
             // Stop the grind if we're aren't colliding for a certain
             // number of frames
-            if (isGrinding && Time.time > grindTime + 1f / 12f)
+            if (isGrinding && Time.time > grindTime + Constants.GRIND_TIME_THRESHOLD)
             {
                 await InvokeGrindEnd();
                 CheckIfProjectileHasBeenDestroyed("after invoking onGrindEnd (due to reaching time threshold)");
@@ -909,7 +908,7 @@ namespace BeastBreaker
             await onPierce.Invoke(this, pierceImpact, movePath);
         }
 
-        private void ChecKForSuspiciousMovement()
+        private void CheckForSuspiciousMovement()
         {
             // We might be stuck in an infinite loop somehow. Check if we've recorded 10 frames in a row
             // of terrible movement to get out of this collider
