@@ -29,8 +29,8 @@ namespace Battle {
             if (GlobalGameData.I.dialogueManager.currentlyPlayingId != null)
                 return;
 
-            // Freezes the game while the menu is open; it is set back to 1 once the menu closes, regardless of
-            // what the scale was before.
+            // Freezes the game while the menu is open; it is set back to 1 once the menu closes,
+            // regardless of what the scale was before.
             Time.timeScale = 0f;
             PauseMenuController pauseMenu = await BBToolbox.I.GetPauseMenu();
 
